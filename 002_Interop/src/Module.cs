@@ -1,0 +1,245 @@
+using System;
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+using Microsoft.VisualC;
+using caddr_t=System.IntPtr;
+using DWORD=System.UInt32;
+using size_t=System.UInt32;
+using Microsoft.Win32;
+
+#pragma warning disable 626 //ECMA CLI required private implementation details
+#pragma warning disable 169 //Never Used Warning
+
+internal partial class Module  // global functions
+{
+    #region Unmanaged Functions
+
+    /// <summary>
+    /// PreserveSig: failures come back as the returned HRESULT instead of an exception, so every
+    /// caller must check the value.
+    /// </summary>
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [System.Security.SuppressUnmanagedCodeSecurity]
+    public extern static unsafe int CoCreateInstance(_GUID* p0, IUnknown* p1, uint p2, _GUID* p3, void** p4);
+
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [System.Security.SuppressUnmanagedCodeSecurity]
+    public extern static unsafe void delete(void* p0);
+
+    /// <summary>
+    /// Pairs with CoTaskMemAlloc below; the two allocators must not be mixed.
+    /// </summary>
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [System.Security.SuppressUnmanagedCodeSecurity]
+    public extern static unsafe void CoTaskMemFree(void* p0);
+
+    /// <summary>
+    /// Returns null when the allocation fails, and callers treat that as out of memory.
+    /// </summary>
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [System.Security.SuppressUnmanagedCodeSecurity]
+    public extern static unsafe void* CoTaskMemAlloc(uint p0);
+
+    /// <summary>
+    /// Used to allocate the Info block in the DShowFilterDump constructor, and that block is
+    /// released through delete.
+    /// </summary>
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [System.Security.SuppressUnmanagedCodeSecurity]
+    public extern static unsafe void* @new(uint p0);
+    /// <summary>
+    /// The editor is written through p0 and the HRESULT is returned unchanged.
+    /// </summary>
+    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [System.Security.SuppressUnmanagedCodeSecurity]
+    public extern static unsafe int WMCreateEditor(IWMMetadataEditor** p0);
+
+    #endregion
+
+    #region Native Method Helpers
+
+    /// <summary>
+    /// Module.ex always runs first. The storage is freed only when bit 0 of flags is set, so flags
+    /// 0 keeps the memory and flags 1 frees it. The original address is returned in both cases,
+    /// even when it now dangles.
+    /// </summary>
+    public static unsafe void* DestroyInfo(EltaLin.Interop.Info* info, uint flags)
+    {
+        Module.ex(info);
+        if ((flags & 1) != 0)
+        {
+            Module.delete((void*)info);
+        }//end of if
+        return (void*)info;
+    }//end of DestroyInfo
+
+    /// <summary>
+    /// A 4-byte zero makes the wrapped pointer start out null. Every Init* helper below follows the
+    /// same pattern.
+    /// </summary>
+    public static unsafe PointerBase_Guid* InitGuidPointerBase(PointerBase_Guid* ptr)
+    {
+        *(Int32*)ptr = 0;
+        return ptr;
+    }//end of InitGuidPointerBase
+
+    /// <summary>
+    /// Returns the stored pointer with no null check and no AddRef, so the caller must know it is
+    /// set before calling through it.
+    /// </summary>
+    public static unsafe __UnknownConstPtr_Guid* GuidPointerArrow(Pointer_Guid* ptr)
+    {
+        return *(__UnknownConstPtr_Guid**)ptr;
+    }//end of GuidPointerArrow
+
+    public static unsafe PointerBase_IPin* InitPinPointerBase(PointerBase_IPin* ptr)
+    {
+        *(Int32*)ptr = 0;
+        return ptr;
+    }//end of InitPinPointerBase
+
+    /// <summary>
+    /// Hands out the slot itself so a COM out-parameter can fill it. Anything already held there is
+    /// overwritten and not released.
+    /// </summary>
+    public static unsafe IPin** PinPointerAddress(Pointer_IPin* ptr)
+    {
+        return (IPin**)ptr;
+    }//end of PinPointerAddress
+
+    public static unsafe __UnknownConstPtr_IPin* PinPointerArrow(Pointer_IPin* ptr)
+    {
+        return *(__UnknownConstPtr_IPin**)ptr;
+    }//end of PinPointerArrow
+
+    /// <summary>
+    /// Compares raw addresses only, with no QueryInterface identity check. The result is marshalled
+    /// as a one-byte bool.
+    /// </summary>
+    [return: MarshalAs(UnmanagedType.U1)]
+    public static unsafe bool PinPointerEquals(Pointer_IPin* ptr, IPin* pT)
+    {
+        return *(IPin**)ptr == pT ? true : false;
+    }//end of PinPointerEquals
+
+    public static unsafe PointerBase_IFileSourceFilter* InitFileSourceFilterPointerBase(PointerBase_IFileSourceFilter* ptr)
+    {
+        *(Int32*)ptr = 0;
+        return ptr;
+    }//end of InitFileSourceFilterPointerBase
+
+    public static unsafe IFileSourceFilter** FileSourceFilterPointerAddress(Pointer_IFileSourceFilter* ptr)
+    {
+        return (IFileSourceFilter**)ptr;
+    }//end of FileSourceFilterPointerAddress
+
+    public static unsafe __UnknownConstPtr_IFileSourceFilter* FileSourceFilterPointerArrow(Pointer_IFileSourceFilter* ptr)
+    {
+        return *(__UnknownConstPtr_IFileSourceFilter**)ptr;
+    }//end of FileSourceFilterPointerArrow
+
+    public static unsafe PointerBase_IAsyncReader* InitAsyncReaderPointerBase(PointerBase_IAsyncReader* ptr)
+    {
+        *(Int32*)ptr = 0;
+        return ptr;
+    }//end of InitAsyncReaderPointerBase
+
+    public static unsafe IAsyncReader** AsyncReaderPointerAddress(Pointer_IAsyncReader* ptr)
+    {
+        return (IAsyncReader**)ptr;
+    }//end of AsyncReaderPointerAddress
+
+    public static unsafe __UnknownConstPtr_IAsyncReader* AsyncReaderPointerArrow(Pointer_IAsyncReader* ptr)
+    {
+        return *(__UnknownConstPtr_IAsyncReader**)ptr;
+    }//end of AsyncReaderPointerArrow
+
+    public static unsafe PointerBase_IEnumPins* InitEnumPinsPointerBase(PointerBase_IEnumPins* ptr)
+    {
+        *(Int32*)ptr = 0;
+        return ptr;
+    }//end of InitEnumPinsPointerBase
+
+    public static unsafe IEnumPins** EnumPinsPointerAddress(Pointer_IEnumPins* ptr)
+    {
+        return (IEnumPins**)ptr;
+    }//end of EnumPinsPointerAddress
+
+    public static unsafe __UnknownConstPtr_IEnumPins* EnumPinsPointerArrow(Pointer_IEnumPins* ptr)
+    {
+        return *(__UnknownConstPtr_IEnumPins**)ptr;
+    }//end of EnumPinsPointerArrow
+
+    public static unsafe Pointer_Guid* InitGuidPointer(Pointer_Guid* ptr)
+    {
+        *(Int32*)ptr = 0;
+        return ptr;
+    }//end of InitGuidPointer
+
+    public static unsafe Pointer_IPin* InitPinPointer(Pointer_IPin* ptr)
+    {
+        *(Int32*)ptr = 0;
+        return ptr;
+    }//end of InitPinPointer
+
+    public static unsafe Pointer_IFileSourceFilter* InitFileSourceFilterPointer(Pointer_IFileSourceFilter* ptr)
+    {
+        *(Int32*)ptr = 0;
+        return ptr;
+    }//end of InitFileSourceFilterPointer
+
+    public static unsafe Pointer_IAsyncReader* InitAsyncReaderPointer(Pointer_IAsyncReader* ptr)
+    {
+        *(Int32*)ptr = 0;
+        return ptr;
+    }//end of InitAsyncReaderPointer
+
+    public static unsafe Pointer_IEnumPins* InitEnumPinsPointer(Pointer_IEnumPins* ptr)
+    {
+        *(Int32*)ptr = 0;
+        return ptr;
+    }//end of InitEnumPinsPointer
+
+    /// <summary>
+    /// Ownership stays with the wrapper, because no reference is added here.
+    /// </summary>
+    public static unsafe IPin* PinPointerGet(Pointer_IPin* ptr)
+    {
+        return *(IPin**)ptr;
+    }//end of PinPointerGet
+
+    public static unsafe PointerBase_IWMHeaderInfo3* InitHeaderInfoPointerBase(PointerBase_IWMHeaderInfo3* ptr)
+    {
+        *(Int32*)ptr = 0;
+        return ptr;
+    }//end of InitHeaderInfoPointerBase
+
+    /// <summary>
+    /// The same ownership rule as PinPointerGet applies, since the pointer is returned as stored.
+    /// </summary>
+    public static unsafe IWMHeaderInfo3* HeaderInfoPointerGet(Pointer_IWMHeaderInfo3* ptr)
+    {
+        return (IWMHeaderInfo3*)(*(IWMHeaderInfo3**)ptr);
+    }//end of HeaderInfoPointerGet
+
+    public static unsafe IWMHeaderInfo3** HeaderInfoPointerAddress(Pointer_IWMHeaderInfo3* ptr)
+    {
+        return (IWMHeaderInfo3**)((IWMHeaderInfo3**)ptr);
+    }//end of HeaderInfoPointerAddress
+
+    public static unsafe __UnknownConstPtr_IWMHeaderInfo3* HeaderInfoPointerArrow(Pointer_IWMHeaderInfo3* ptr)
+    {
+        return *(__UnknownConstPtr_IWMHeaderInfo3**)ptr;
+    }//end of HeaderInfoPointerArrow
+
+    public static unsafe Pointer_IWMHeaderInfo3* InitHeaderInfoPointer(Pointer_IWMHeaderInfo3* ptr)
+    {
+        *(Int32*)ptr = 0;
+        return ptr;
+    }//end of InitHeaderInfoPointer
+
+    #endregion
+}//end of Module
+
+#pragma warning restore 169 //Never Used Warning
+#pragma warning restore 626 //ECMA CLI required private implementation details
