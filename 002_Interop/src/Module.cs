@@ -63,7 +63,7 @@ internal partial class Module  // global functions
     /// 0 keeps the memory and flags 1 frees it. The original address is returned in both cases,
     /// even when it now dangles.
     /// </summary>
-    public static unsafe void* DestroyInfo(EltaLin.Interop.Info* info, uint flags)
+    public static unsafe void* DestroyInfo(EtiVo.Interop.Info* info, uint flags)
     {
         Module.ex(info);
         if ((flags & 1) != 0)

@@ -1,9 +1,9 @@
 using System.ServiceProcess;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
-using EltaLin.Service;
+using EtiVo.Service;
 
-namespace EltaLin.Service
+namespace EtiVo.Service
 {
 	/// <summary>
 	/// Windows service that delegates its work to the service surrogate.
@@ -16,7 +16,7 @@ namespace EltaLin.Service
         /// Static, so every service instance and the static entry point share one surrogate, and it
         /// exists before Main runs.
         /// </summary>
-        private static EltaLinServiceSurrogate m_surrogate = new EltaLinServiceSurrogate();
+        private static EtiVoServiceSurrogate m_surrogate = new EtiVoServiceSurrogate();
 
 		public EltaLinService()
 		{
@@ -28,7 +28,7 @@ namespace EltaLin.Service
         /// return surrogate object
         /// </summary>
         /// <returns></returns>
-        public EltaLinServiceSurrogate GetSurrogate()
+        public EtiVoServiceSurrogate GetSurrogate()
         {
             return m_surrogate;
         }
@@ -39,7 +39,7 @@ namespace EltaLin.Service
 		{
             // The surrogate decides how to run the process; this instance is passed so it can be
             // handed to the service host.
-            EltaLinServiceSurrogate.MainSurrogate(args, new EltaLinService());
+            EtiVoServiceSurrogate.MainSurrogate(args, new EltaLinService());
 		}
 
 		private void InitializeComponent()
@@ -47,7 +47,7 @@ namespace EltaLin.Service
             // 
             // EltaLin
             // 
-            this.ServiceName = "EltaLinService";
+            this.ServiceName = "EtiVoServer";
 
 		}
 

@@ -1,7 +1,7 @@
 using System.ComponentModel;
 using System.Configuration.Install;
 
-namespace EltaLin.Service
+namespace EtiVo.Service
 {
 	/// <summary>
 	/// Summary description for ProjectInstaller.
@@ -58,13 +58,13 @@ namespace EltaLin.Service
 			// 
 			// serviceInstaller1
 			// 
-			this.serviceInstaller1.ServiceName = "EltaLinServer";
+			this.serviceInstaller1.ServiceName = "EtiVoServer";
             this.serviceInstaller1.ServicesDependedOn = new string[] { "lanmanserver" };
             this.serviceInstaller1.StartType = System.ServiceProcess.ServiceStartMode.Automatic;
             // 
             // serviceController1
             // 
-            this.serviceController1.ServiceName = "EltaLinServer";
+            this.serviceController1.ServiceName = "EtiVoServer";
 			this.Installers.AddRange(new System.Configuration.Install.Installer[] {
 																					   this.serviceProcessInstaller1,
 																					   this.serviceInstaller1});
@@ -102,7 +102,7 @@ namespace EltaLin.Service
 
             System.Reflection.Assembly currentAssembly = System.Reflection.Assembly.GetExecutingAssembly();
             string strDirName = System.IO.Path.GetDirectoryName(currentAssembly.Location);
-            string fileName = System.IO.Path.Combine(strDirName, "EltaLinControl.exe");
+            string fileName = System.IO.Path.Combine(strDirName, "EtiVoControl.exe");
             System.Diagnostics.Process thisProcess = System.Diagnostics.Process.GetCurrentProcess();
 
             // The control program is looked up beside the installed assembly, not in the
@@ -116,20 +116,20 @@ namespace EltaLin.Service
 
         private void ProjectInstaller_AfterInstall(object sender, System.Configuration.Install.InstallEventArgs e)
         {
-            EltaLin.Service.UI.UIUtils.AddStartupProgram();
-            EltaLin.Service.UI.UIUtils.RunEltaLinStatus();
+            EtiVo.Service.UI.UIUtils.AddStartupProgram();
+            EtiVo.Service.UI.UIUtils.RunEtiVoStatus();
         }
 
         private void ProjectInstaller_AfterUninstall(object sender, System.Configuration.Install.InstallEventArgs e)
         {
-            EltaLin.Service.UI.UIUtils.RemoveStartupProgram();
+            EtiVo.Service.UI.UIUtils.RemoveStartupProgram();
         }
 
         private void ProjectInstaller_BeforeUninstall(object sender, System.Configuration.Install.InstallEventArgs e)
         {
             // Matched by process name without the .exe extension; every running instance of each
             // name is killed.
-            string[] processesToKill = new string[] {"GarneNor", "EltaLinControl", "EltaLinBackup"};
+            string[] processesToKill = new string[] {"GarneNor", "EtiVoControl", "EltaLinBackup"};
             foreach (string pname in processesToKill)
             {
                 try

@@ -6,7 +6,7 @@ using System.ServiceProcess;
 using System.Collections.Generic;
 
 using EtiVo.Lib;
-using EtiVoInterop;
+using EtiVo.Interop;
 
 namespace EtiVo.Service
 {

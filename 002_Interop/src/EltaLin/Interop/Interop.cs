@@ -1,7 +1,7 @@
 #pragma warning disable 626 //ECMA CLI required private implementation details
 #pragma warning disable 169 //Never Used Warning
 
-namespace EltaLin.Interop
+namespace EtiVo.Interop
 {
     using System;
     using System.Collections;
@@ -56,7 +56,7 @@ namespace EltaLin.Interop
         {
             Info* pimpl;
             // If the allocation returns null, m_pimpl stays null, and Dispose then does nothing.
-            Info* memory = ((EltaLin.Interop.Info*)(Module.@new(88u)));
+            Info* memory = ((EtiVo.Interop.Info*)(Module.@new(88u)));
             if (memory != null)
             {
                 pimpl = Module.er(memory);

@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Globalization;
 using System.Xml;
+using LocationInfo = EtiVo.Service.Api.WebService.LocationInfo;
 namespace EtiVo.Service.Api
 {
     /// <summary>
