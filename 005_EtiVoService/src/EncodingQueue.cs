@@ -5,7 +5,6 @@ using System.IO;
 using System.Threading;
 using System.Globalization;
 
-using PluginUtility;
 using EtiVo.Service.Addin;
 using EtiVo.Service.Api;
 using EtiVo.Lib;

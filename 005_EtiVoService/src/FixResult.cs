@@ -5,6 +5,7 @@ namespace EtiVo.Service {
 	internal enum FixResult {
 		Error = 0,
 		FileOK = 1,
-		FileFixed = 2
+		FileFixed = 2,
+		ReadWriteError = Error
 	}
 }

@@ -17,6 +17,10 @@ namespace EtiVo.Service {
 		AddinManager = 10,
 		Addin = 11,
 		TiVoToGo = 12,
-		EtiVoFetcher = 13
+		EtiVoFetcher = 13,
+		Encode = 14,
+		Core = 15,
+		Default = 16,
+		ShowInfo = 17
 	}
 }

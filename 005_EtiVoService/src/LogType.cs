@@ -4,9 +4,16 @@ namespace EtiVo.Service {
 	/// used exactly as spelled.
 	/// </summary>
 	public enum LogType {
+		Forced = -1,
 		Error = 0,
+		Essential = Error,
 		Warnning = 1,
+		Warning = Warnning,
 		Info = 2,
-		Verbose = 3
+		Normal = Info,
+		Verbose = 3,
+		Details = Verbose,
+		Trace = Verbose,
+		Debug = 4
 	}
 }

@@ -189,8 +189,8 @@ namespace EtiVo.Service {
 		/// We need to make the queue thread safe, this function
 		/// creates a thread safe version.
 		/// </summary>
-		Queue m_queueMain = new Queue ();
-		Queue m_queue;
+		System.Collections.Queue m_queueMain = new System.Collections.Queue ();
+		System.Collections.Queue m_queue;
 
 		/// <summary>
 		/// This is a per thread event that signifies whenerver to log of not.

@@ -2,8 +2,7 @@ using System;
 using System.Collections;
 using System.Xml;
 using System.IO;
-using Utils;
-using EtiVo.WebService;
+using static EtiVo.Service.Utils;
 using System.Globalization;
 
 namespace EtiVo.Service

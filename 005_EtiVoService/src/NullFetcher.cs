@@ -1,5 +1,5 @@
 using System;
-using Utils;
+using static EtiVo.Service.Utils;
 using EtiVo.Service.Addin;
 using System.IO;
 using System.Threading;

@@ -1,6 +1,6 @@
 using System;
 using System.Xml;
-using Utils;
+using static EtiVo.Service.Utils;
 using EtiVo.Service.Addin;
 using System.IO;
 using System.Collections;
@@ -27,7 +27,7 @@ namespace EtiVo.Service
 		protected internal override System.Collections.ICollection GetFileList()
 		{
 			ArrayList a = new ArrayList();
-			string sampleFileName = "c:\\ShowInfo.xml";
+			string sampleFileName = Path.Combine(Config.EtiVoServerDirectory, "ShowInfo.xml");
 			Utils.FixXmlFile(sampleFileName);
 			XmlDocument doc = new XmlDocument();
 			doc.XmlResolver = null;

@@ -1,6 +1,6 @@
 using System;
 using System.Xml;
-using Utils;
+using static EtiVo.Service.Utils;
 using EtiVo.Service.Addin;
 using EtiVo.Service.Management;
 

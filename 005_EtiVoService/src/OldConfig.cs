@@ -9,7 +9,6 @@ using System.Xml;
 
 using EtiVo.Service.Management;
 using EtiVo.Lib;
-using EtiVo.Lib.Config;
 
 namespace EtiVo.Service
 {

@@ -4,7 +4,6 @@ using System.Threading;
 using System.Globalization;
 using Ftp;
 using EtiVo.Lib;
-using EtiVo.Lib.Config;
 using EtiVo.Service.Addin;
 
 namespace EtiVo.Service

@@ -3,7 +3,6 @@ using System.Threading;
 
 using Ftp;
 using EtiVo.Lib;
-using EtiVo.Lib.Config;
 using EtiVo.Service.Addin;
 using EtiVo.Service.Management;
 using System.Windows.Forms;

@@ -835,7 +835,7 @@ namespace EtiVo.Service
             }
             catch (Exception ex)
             {
-                Logger.Log(Lib.LogType.Info, "Cannot presently delete show {0} - deletion will be delayed. When trying to rename directory, got the following error: {1}", Signature, ex.ToString());
+                Logger.Log(LogType.Info, "Cannot presently delete show {0} - deletion will be delayed. When trying to rename directory, got the following error: {1}", Signature, ex.ToString());
                 return false;
             }
 
@@ -849,7 +849,7 @@ namespace EtiVo.Service
             }
             catch (Exception ex)
             {
-                Logger.Log(Lib.LogType.Forced, "Cannot delete moved show from disk. Show name is {0}, you will have to delete it manually. Error is: {1}", newDeletionDirName, ex.ToString());
+                Logger.Log(LogType.Forced, "Cannot delete moved show from disk. Show name is {0}, you will have to delete it manually. Error is: {1}", newDeletionDirName, ex.ToString());
                 return false;
             }
 

@@ -4,7 +4,6 @@ namespace EtiVo.Service {
 	using System.Collections;
 	using System.Text;
 
-	enum Fit { Accept, Reject, Unknown }
 
 	internal class SearchEngine {
 

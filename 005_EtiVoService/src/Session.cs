@@ -1468,7 +1468,7 @@ namespace EtiVo.Service
 		private string m_encoderResultPrefix = string.Empty;
 		private string m_encoderWorkDir = string.Empty;
 		private string m_encoderTransformationFile = string.Empty;
-		private Encoder m_encoder = null;
+		private Addin.Encoder m_encoder = null;
 		private Logger m_logger = new Logger(LogMod.Session);
 
 		private class QueueItemStatusComparer : IComparer

@@ -4,7 +4,6 @@ using System.Xml;
 
 using EtiVo.Lib;
 using EtiVo.Service.Addin;
-using PluginUtility;
 
 namespace EtiVo.Service.Addin {
 	// Summary:

@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Windows.Forms;
 using EtiVo.Service.Api;
-using EtiVo.Service.Diagnostics;
 using EtiVo.Service.Management;
 using System.IO;
 

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using EtiVo.Service.Api;
 using EtiVo.Service.Management;
-using EtiVo.Upload;
 
 namespace EtiVo.Service.UI
 {

@@ -3,7 +3,6 @@ using System.IO;
 using System.Threading;
 using System.Diagnostics;
 using System.Windows.Forms;
-using EtiVo.Upload;
 using Process=System.Diagnostics.Process;
 
 namespace EtiVo.Service.UI
