@@ -232,11 +232,11 @@ namespace EtiVo.Service
 					}
 					else if (pTemp.StartsWith("PREVIEWSOURCE:"))
 					{
-						m_testImageSource = pTemp.Substring("PREVIEWSOURCE:".Length);
+						m_testImageSource = pArg.Substring(1 + "PREVIEWSOURCE:".Length);
 					}
 					else if (pTemp.StartsWith("PREVIEWTARGET:"))
 					{
-						m_testImageTarget = pTemp.Substring("PREVIEWTARGET:".Length);
+						m_testImageTarget = pArg.Substring(1 + "PREVIEWTARGET:".Length);
 					}
 					else if (pTemp.StartsWith("P"))
 					{
@@ -249,12 +249,12 @@ namespace EtiVo.Service
 					}
 					else if (pTemp.StartsWith("S:"))
 					{
-						m_sourceFiles = pTemp.Substring(2);
+						m_sourceFiles = pArg.Substring(3);
 						m_commandLineEncoder = true;
 					}
 					else if (pTemp.StartsWith("T:"))
 					{
-						m_targetDir = pTemp.Substring(2);
+						m_targetDir = pArg.Substring(3);
 						m_commandLineEncoder = true;
 					}
 					else if (pTemp.StartsWith("RESIG"))
@@ -267,7 +267,7 @@ namespace EtiVo.Service
 					}
 					else if (pTemp.StartsWith("SIG:"))
 					{
-						m_resigNewSignature = pTemp.Substring("SIG:".Length);
+						m_resigNewSignature = pArg.Substring(1 + "SIG:".Length);
 					}
 					else if (pTemp.StartsWith("RESTORE:"))
 					{

@@ -375,7 +375,7 @@ namespace EtiVo.Service
 			if (!EtiVoServiceSurrogate.RunningAsService)
 				return ReturnCode.NotRunningAsService;
 			ProcessStartInfo info = new ProcessStartInfo();
-			info.FileName = Path.Combine(Config.EtiVoServerDirectory, "EtivoSrv.exe");
+			info.FileName = Path.Combine(Config.EtiVoServerDirectory, "EtiVoSrv.exe");
 			info.Arguments = "-restart";
 			info.WindowStyle = ProcessWindowStyle.Hidden;
 
