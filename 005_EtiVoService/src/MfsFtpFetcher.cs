@@ -122,7 +122,7 @@ namespace EtiVo.Service
 							// Failure to copy the show info file is no big deal.
 						}
 					}
-				} catch (Ftp.FtpClient.FtpException fe) {
+				} catch (EnterpriseDT.Net.Ftp.FTPException fe) {
 					throw new InvalidOperationException("Could not download - FTP Error: " + fe.Message, fe );
 				} finally {
 					try {
@@ -153,7 +153,7 @@ namespace EtiVo.Service
 				EnterpriseDT.Net.Ftp.FTPClient ftp = null;
 				try {
 					ftp = m_fac.CreateFtpClient();
-				} catch (Ftp.FtpClient.FtpException fe) {
+				} catch (EnterpriseDT.Net.Ftp.FTPException fe) {
 					throw new InvalidOperationException ("Ftp returned error:" + fe.Message, fe);
 				}
 				try {
@@ -166,7 +166,7 @@ namespace EtiVo.Service
 						// Marks the queued item so that IsValid rejects it from now on.
 						queueItem.ShowInfo.WriteRuntimeSetting ("MfsFtp_DeletedFromSource", "true");
 					}
-				} catch (Ftp.FtpClient.FtpException fe) {
+				} catch (EnterpriseDT.Net.Ftp.FTPException fe) {
 					throw new InvalidOperationException("Could not download - FTP Error: "
 						+ fe.Message, fe );
 				} finally {

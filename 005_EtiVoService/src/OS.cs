@@ -18,7 +18,7 @@ namespace EtiVo.Service
 		/// </summary>
 		internal static long GetDiskFreeSpace(string dir)
 		{
-			return new DriveInfo(dir).AvailableFreeSpace;
+			return new DriveInfo(Path.GetFullPath(dir)).AvailableFreeSpace;
 		}
 
 		internal enum SidNameUse

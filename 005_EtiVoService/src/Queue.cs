@@ -333,6 +333,7 @@ namespace EtiVo.Service
 					if (m_queue.ContainsItem(m_item)) {
 						if (m_queue.TryDequeue(m_item)) {
 							m_item.SetFailure("Show processing was aborted by user.");
+							result = true;
 						}
 					}
 					return result;

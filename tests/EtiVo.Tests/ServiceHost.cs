@@ -17,7 +17,7 @@ namespace EtiVo.Tests
 	public sealed class ServiceHost : IDisposable
 	{
 		public static readonly string ProgramDir = Path.GetFullPath(Path.Combine(
-			Path.GetDirectoryName(typeof(ServiceHost).Assembly.Location), "..", "..", "..", "bin"));
+			Path.GetDirectoryName(new Uri(typeof(ServiceHost).Assembly.CodeBase).LocalPath), "..", "..", "..", "bin"));
 
 		public string Dir { get; private set; }
 		public int Port { get; private set; }
@@ -44,10 +44,11 @@ namespace EtiVo.Tests
 		/// <summary>Settings with the simulation source and encoder, one location and one profile.</summary>
 		public static string SimulationSettings(string extra)
 		{
-			return "<simulate>true</simulate>\n<waitTime>500</waitTime>\n" +
+			return "<simulate>true</simulate>\n<waitTime>500</waitTime>\n<checkVersion>false</checkVersion>\n" +
 				"<locations><location dir=\"Shows\" http=\"http://localhost/Shows/\" /></locations>\n" +
 				"<encoderSettings><encoderSetting file=\"Default.wme\" description=\"Default\" /></encoderSettings>\n" +
 				"<sources><source name=\"Simulation\" type=\"EtiVo.Service.NullSource\" fail=\"0\" time=\"1\" fileToCopy=\"sample.mpg\" /></sources>\n" +
+				"<encoder type=\"EtiVo.Service.NullEncoder\"><settings fail=\"0\" time=\"1\" /></encoder>\n" +
 				extra;
 		}
 
@@ -145,7 +146,7 @@ namespace EtiVo.Tests
 					break;
 				Thread.Sleep(250);
 			}
-			throw new TimeoutException("Timed out waiting for " + what + ". " + (last != null ? last.Message : "") + "\nService output:\n" + Output);
+			throw new TimeoutException("Timed out waiting for " + what + ". " + (last != null ? last.ToString() : "") + "\nService output:\n" + Output);
 		}
 
 		/// <summary>One raw protocol line and its reply up to the NUL, on a new session.</summary>
@@ -163,7 +164,7 @@ namespace EtiVo.Tests
 					stream.Write(bytes, 0, bytes.Length);
 					reply = ReadUntil(stream, '\0');
 				}
-				return reply.TrimStart('>');
+				return reply;
 			}
 		}
 
@@ -181,13 +182,25 @@ namespace EtiVo.Tests
 			return Result.CreateResult(new XmlTextReader(reply, XmlNodeType.Element, null));
 		}
 
+		private static readonly Random m_random = new Random();
+
+		/// <summary>A free port that fits the service's short listenPort.</summary>
 		public static int FreePort()
 		{
-			TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-			listener.Start();
-			int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-			listener.Stop();
-			return port;
+			while (true)
+			{
+				int port = m_random.Next(20000, 32000);
+				TcpListener listener = new TcpListener(IPAddress.Any, port);
+				try
+				{
+					listener.Start();
+					listener.Stop();
+					return port;
+				}
+				catch (SocketException)
+				{
+				}
+			}
 		}
 
 		public static void CopyDirectory(string from, string to)
