@@ -20,25 +20,25 @@ internal partial class Module  // global functions
     /// </summary>
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [System.Security.SuppressUnmanagedCodeSecurity]
-    public extern static unsafe int CoCreateInstance(_GUID* p0, IUnknown* p1, uint p2, _GUID* p3, void** p4);
+    public static unsafe int CoCreateInstance(_GUID* p0, IUnknown* p1, uint p2, _GUID* p3, void** p4) { return Ole32.CoCreateInstance(p0, p1, p2, p3, p4); }
 
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [System.Security.SuppressUnmanagedCodeSecurity]
-    public extern static unsafe void delete(void* p0);
+    public static unsafe void delete(void* p0) { Msvcrt.Delete(p0); }
 
     /// <summary>
     /// Pairs with CoTaskMemAlloc below; the two allocators must not be mixed.
     /// </summary>
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [System.Security.SuppressUnmanagedCodeSecurity]
-    public extern static unsafe void CoTaskMemFree(void* p0);
+    public static unsafe void CoTaskMemFree(void* p0) { Ole32.CoTaskMemFree(p0); }
 
     /// <summary>
     /// Returns null when the allocation fails, and callers treat that as out of memory.
     /// </summary>
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [System.Security.SuppressUnmanagedCodeSecurity]
-    public extern static unsafe void* CoTaskMemAlloc(uint p0);
+    public static unsafe void* CoTaskMemAlloc(uint p0) { return Ole32.CoTaskMemAlloc(p0); }
 
     /// <summary>
     /// Used to allocate the Info block in the DShowFilterDump constructor, and that block is
@@ -46,13 +46,13 @@ internal partial class Module  // global functions
     /// </summary>
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [System.Security.SuppressUnmanagedCodeSecurity]
-    public extern static unsafe void* @new(uint p0);
+    public static unsafe void* @new(uint p0) { return Msvcrt.New(p0); }
     /// <summary>
     /// The editor is written through p0 and the HRESULT is returned unchanged.
     /// </summary>
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [System.Security.SuppressUnmanagedCodeSecurity]
-    public extern static unsafe int WMCreateEditor(IWMMetadataEditor** p0);
+    public static unsafe int WMCreateEditor(IWMMetadataEditor** p0) { return WMVCore.WMCreateEditor(p0); }
 
     #endregion
 
@@ -74,12 +74,12 @@ internal partial class Module  // global functions
     }//end of DestroyInfo
 
     /// <summary>
-    /// A 4-byte zero makes the wrapped pointer start out null. Every Init* helper below follows the
-    /// same pattern.
+    /// A zeroed pointer slot makes the wrapped pointer start out null. Every Init* helper below
+    /// follows the same pattern.
     /// </summary>
     public static unsafe PointerBase_Guid* InitGuidPointerBase(PointerBase_Guid* ptr)
     {
-        *(Int32*)ptr = 0;
+        *(IntPtr*)ptr = IntPtr.Zero;
         return ptr;
     }//end of InitGuidPointerBase
 
@@ -94,7 +94,7 @@ internal partial class Module  // global functions
 
     public static unsafe PointerBase_IPin* InitPinPointerBase(PointerBase_IPin* ptr)
     {
-        *(Int32*)ptr = 0;
+        *(IntPtr*)ptr = IntPtr.Zero;
         return ptr;
     }//end of InitPinPointerBase
 
@@ -124,7 +124,7 @@ internal partial class Module  // global functions
 
     public static unsafe PointerBase_IFileSourceFilter* InitFileSourceFilterPointerBase(PointerBase_IFileSourceFilter* ptr)
     {
-        *(Int32*)ptr = 0;
+        *(IntPtr*)ptr = IntPtr.Zero;
         return ptr;
     }//end of InitFileSourceFilterPointerBase
 
@@ -140,7 +140,7 @@ internal partial class Module  // global functions
 
     public static unsafe PointerBase_IAsyncReader* InitAsyncReaderPointerBase(PointerBase_IAsyncReader* ptr)
     {
-        *(Int32*)ptr = 0;
+        *(IntPtr*)ptr = IntPtr.Zero;
         return ptr;
     }//end of InitAsyncReaderPointerBase
 
@@ -156,7 +156,7 @@ internal partial class Module  // global functions
 
     public static unsafe PointerBase_IEnumPins* InitEnumPinsPointerBase(PointerBase_IEnumPins* ptr)
     {
-        *(Int32*)ptr = 0;
+        *(IntPtr*)ptr = IntPtr.Zero;
         return ptr;
     }//end of InitEnumPinsPointerBase
 
@@ -172,31 +172,31 @@ internal partial class Module  // global functions
 
     public static unsafe Pointer_Guid* InitGuidPointer(Pointer_Guid* ptr)
     {
-        *(Int32*)ptr = 0;
+        *(IntPtr*)ptr = IntPtr.Zero;
         return ptr;
     }//end of InitGuidPointer
 
     public static unsafe Pointer_IPin* InitPinPointer(Pointer_IPin* ptr)
     {
-        *(Int32*)ptr = 0;
+        *(IntPtr*)ptr = IntPtr.Zero;
         return ptr;
     }//end of InitPinPointer
 
     public static unsafe Pointer_IFileSourceFilter* InitFileSourceFilterPointer(Pointer_IFileSourceFilter* ptr)
     {
-        *(Int32*)ptr = 0;
+        *(IntPtr*)ptr = IntPtr.Zero;
         return ptr;
     }//end of InitFileSourceFilterPointer
 
     public static unsafe Pointer_IAsyncReader* InitAsyncReaderPointer(Pointer_IAsyncReader* ptr)
     {
-        *(Int32*)ptr = 0;
+        *(IntPtr*)ptr = IntPtr.Zero;
         return ptr;
     }//end of InitAsyncReaderPointer
 
     public static unsafe Pointer_IEnumPins* InitEnumPinsPointer(Pointer_IEnumPins* ptr)
     {
-        *(Int32*)ptr = 0;
+        *(IntPtr*)ptr = IntPtr.Zero;
         return ptr;
     }//end of InitEnumPinsPointer
 
@@ -210,7 +210,7 @@ internal partial class Module  // global functions
 
     public static unsafe PointerBase_IWMHeaderInfo3* InitHeaderInfoPointerBase(PointerBase_IWMHeaderInfo3* ptr)
     {
-        *(Int32*)ptr = 0;
+        *(IntPtr*)ptr = IntPtr.Zero;
         return ptr;
     }//end of InitHeaderInfoPointerBase
 
@@ -234,7 +234,7 @@ internal partial class Module  // global functions
 
     public static unsafe Pointer_IWMHeaderInfo3* InitHeaderInfoPointer(Pointer_IWMHeaderInfo3* ptr)
     {
-        *(Int32*)ptr = 0;
+        *(IntPtr*)ptr = IntPtr.Zero;
         return ptr;
     }//end of InitHeaderInfoPointer
 
