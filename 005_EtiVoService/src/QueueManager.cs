@@ -38,6 +38,10 @@ namespace EtiVo.Service
 
 		private AutoTiVoList m_autoTiVoList;
 
+		// The AutoTiVo timer: reads the sources' lists again on this period.
+		private static readonly TimeSpan ListReloadPeriod = TimeSpan.FromMinutes(30);
+		private System.Threading.Timer m_listReloadTimer;
+
 		// Stats
 		DateTime m_bootTime = DateTime.Now;
 		int m_successfulOperations = 0;
@@ -186,6 +190,7 @@ namespace EtiVo.Service
 				// Ready is set before addins are told that startup is complete. If anything above
 				// throws, IsReady stays false and the error goes to InitErrorString.
 				SetReady();
+				m_listReloadTimer = new System.Threading.Timer(new System.Threading.TimerCallback(ReloadListsJob), null, TimeSpan.Zero, ListReloadPeriod);
 
 				// startup complete for addins
 				foreach(AddinWrapper addinw in this.EtiVoService.AddinManager.AddinWrapperCollection)
@@ -654,6 +659,39 @@ namespace EtiVo.Service
 			foreach (Addin.VideoSource addin in VideoSourceCollection)
 			{
 				addin.ResetList();
+			}
+			if (m_listReloadTimer != null)
+				m_listReloadTimer.Change(TimeSpan.Zero, ListReloadPeriod);
+		}
+
+		/// <summary>
+		/// The AutoTiVo timer's job: with autoTiVo on, every listed show that an active rule accepts
+		/// (or that no rule decides, when all are queued by default) is queued with the rule's profile.
+		/// </summary>
+		private void ReloadListsJob(object state)
+		{
+			if (!Config.AutoTivo)
+				return;
+
+			foreach (Addin.VideoSource source in VideoSourceCollection)
+			{
+				try
+				{
+					foreach (QueueItem item in QueryFileList(source))
+					{
+						AutoTiVoItem rule;
+						if (!AutoTiVoList.Fits(item, out rule))
+							continue;
+						if (rule != null)
+							item.WmeFileToUse = rule.WmeFileToUse.FileName;
+						Logger.Log("AutoTiVo is queuing {0}.", item.Signature);
+						StartProcessing(item);
+					}
+				}
+				catch (Exception e)
+				{
+					Logger.Log(LogType.Warning, "AutoTiVo could not queue the shows of {0}: {1}", source.Name, e.Message);
+				}
 			}
 		}
 

@@ -33,18 +33,17 @@ namespace EtiVo.Service.Api
 		/// </summary>
 		public static EtiVoServer CreateEtiVoServer(string host, int port, int timeout, string password)
 		{
-			TcpClient client = new TcpClient();
-			client.SendTimeout = timeout;
-			client.ReceiveTimeout = timeout;
+			TcpClient client;
 			try
 			{
-				client.Connect(host, port);
+				client = new TcpClient(host, port);
 			}
 			catch (SocketException)
 			{
-				client.Close();
 				return null;
 			}
+			client.SendTimeout = timeout;
+			client.ReceiveTimeout = timeout;
 			EtiVoServer server = new EtiVoServer(client, timeout);
 			try
 			{
