@@ -18,25 +18,25 @@ internal partial class Module  // global functions
     /// PreserveSig: failures come back as the returned HRESULT instead of an exception, so every
     /// caller must check the value.
     /// </summary>
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [MethodImpl(MethodImplOptions.PreserveSig)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     public static unsafe int CoCreateInstance(_GUID* p0, IUnknown* p1, uint p2, _GUID* p3, void** p4) { return Ole32.CoCreateInstance(p0, p1, p2, p3, p4); }
 
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [MethodImpl(MethodImplOptions.PreserveSig)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     public static unsafe void delete(void* p0) { Msvcrt.Delete(p0); }
 
     /// <summary>
     /// Pairs with CoTaskMemAlloc below; the two allocators must not be mixed.
     /// </summary>
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [MethodImpl(MethodImplOptions.PreserveSig)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     public static unsafe void CoTaskMemFree(void* p0) { Ole32.CoTaskMemFree(p0); }
 
     /// <summary>
     /// Returns null when the allocation fails, and callers treat that as out of memory.
     /// </summary>
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [MethodImpl(MethodImplOptions.PreserveSig)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     public static unsafe void* CoTaskMemAlloc(uint p0) { return Ole32.CoTaskMemAlloc(p0); }
 
@@ -44,13 +44,13 @@ internal partial class Module  // global functions
     /// Used to allocate the Info block in the DShowFilterDump constructor, and that block is
     /// released through delete.
     /// </summary>
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [MethodImpl(MethodImplOptions.PreserveSig)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     public static unsafe void* @new(uint p0) { return Msvcrt.New(p0); }
     /// <summary>
     /// The editor is written through p0 and the HRESULT is returned unchanged.
     /// </summary>
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [MethodImpl(MethodImplOptions.PreserveSig)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     public static unsafe int WMCreateEditor(IWMMetadataEditor** p0) { return WMVCore.WMCreateEditor(p0); }
 

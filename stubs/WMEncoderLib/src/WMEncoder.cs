@@ -49,7 +49,6 @@ namespace WMEncoderLib
 	{
 		/// <summary>The encoder encodes the first group added.</summary>
 		IWMEncSourceGroup Add(string bstrName);
-		int Count { get; }
 	}
 
 	public interface IWMEncSourceGroup

@@ -228,7 +228,7 @@ namespace WMEncoderLib
 				return group;
 			}
 
-			public int Count { get { return m_groups.Count; } }
+			internal int Count { get { return m_groups.Count; } }
 
 			internal SourceGroup First { get { return (SourceGroup)m_groups[0]; } }
 		}
