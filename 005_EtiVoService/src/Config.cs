@@ -396,7 +396,7 @@ namespace EtiVo.Service {
     internal static string EtiVoWebUrl {
       get {
         if(m_etiVoWebUrl == null) {
-          m_etiVoWebUrl = (string)GetValue(EtiVoWebUrlElement, typeof(String), "http://localhost/EtiVoWeb");
+          m_etiVoWebUrl = (string)GetValue(EtiVoWebUrlElement, typeof(String), "http://localhost/EtiVoWeb/");
         }
 
         return m_etiVoWebUrl;

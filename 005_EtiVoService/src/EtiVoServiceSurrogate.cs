@@ -604,6 +604,7 @@ namespace EtiVo.Service
 			Utils.LogDevice = Utils.AddFileLogIfNeeded(new ConsoleLogDevice(), "EtiVoMaint.log");
 			AssemblyManager am = new AssemblyManager();
 			am.LoadAssemblies();
+			LoggerService.Wait();
 		}
 
 		/// <summary>

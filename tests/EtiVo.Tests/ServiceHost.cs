@@ -19,6 +19,24 @@ namespace EtiVo.Tests
 		public static readonly string ProgramDir = Path.GetFullPath(Path.Combine(
 			Path.GetDirectoryName(new Uri(typeof(ServiceHost).Assembly.CodeBase).LocalPath), "..", "..", "..", "bin"));
 
+		public static readonly string RepoDir = Path.GetDirectoryName(ProgramDir);
+
+		/// <summary>Starts a stand-in of stubs/ (built into stubs/NAME/bin/NAME.exe) and waits for its "ready".</summary>
+		public static Process StartStandIn(string name, string arguments)
+		{
+			ProcessStartInfo info = new ProcessStartInfo("mono", Path.Combine(RepoDir, "stubs", name, "bin", name + ".exe") + " " + arguments);
+			info.UseShellExecute = false;
+			info.RedirectStandardOutput = true;
+			Process process = Process.Start(info);
+			string line;
+			while ((line = process.StandardOutput.ReadLine()) != null && line != "ready")
+			{
+			}
+			if (line == null)
+				throw new InvalidOperationException("The stand-in " + name + " did not start.");
+			return process;
+		}
+
 		public string Dir { get; private set; }
 		public int Port { get; private set; }
 		public string ShowsDir { get { return Path.Combine(Dir, "Shows"); } }
@@ -50,6 +68,14 @@ namespace EtiVo.Tests
 				"<sources><source name=\"Simulation\" type=\"EtiVo.Service.NullSource\" fail=\"0\" time=\"1\" fileToCopy=\"sample.mpg\" /></sources>\n" +
 				"<encoder type=\"EtiVo.Service.NullEncoder\"><settings fail=\"0\" time=\"1\" /></encoder>\n" +
 				extra;
+		}
+
+		/// <summary>Runs a program of this machine and waits for it.</summary>
+		public static void Exec(string file, string arguments)
+		{
+			ProcessStartInfo info = new ProcessStartInfo(file, arguments);
+			info.UseShellExecute = false;
+			Process.Start(info).WaitForExit();
 		}
 
 		public static ProcessStartInfo Mono(string dir, string arguments)
@@ -122,6 +148,9 @@ namespace EtiVo.Tests
 		public void Dispose()
 		{
 			Stop();
+			string lockFile = Path.Combine(Dir, "EtiVoServer.lock");
+			if (File.Exists(lockFile))
+				Exec("kill", "-9 " + File.ReadAllText(lockFile).Trim());
 			try { Directory.Delete(Dir, true); } catch (IOException) { } catch (UnauthorizedAccessException) { }
 		}
 
