@@ -2,7 +2,7 @@ using System.Drawing;
 using System.Xml.Serialization;
 using System.Security.Cryptography;
 
-using EtiVo.Lib.SharedUtils;
+using static EtiVo.Lib.SharedUtils;
 
 namespace EtiVo.Control
 {

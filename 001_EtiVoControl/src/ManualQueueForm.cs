@@ -6,8 +6,7 @@ using System.Threading;
 
 using EtiVo.Lib;
 using EtiVo.Lib.UI;
-using EtiVo.Lib.SharedUtils;
-using EtiVo.Lib.Crypto;
+using static EtiVo.Lib.SharedUtils;
 using EtiVo.Service.Api;
 using System.Collections;
 

@@ -4,7 +4,7 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using mshtml;
 
-using EtiVo.Lib.SharedUtils;
+using static EtiVo.Lib.SharedUtils;
 
 namespace EtiVo.Control
 {

@@ -598,20 +598,20 @@ namespace EtiVo.Control
             using (ConfigWriter writer = new ConfigWriter())
             {
                 writer.Load();
-                // The password comes from tivoToGo/password in the config. If it is missing or
-                // empty, the daemon is not started.
+                // The password comes from the password attribute of tivoToGo in the config (see
+                // TiVoToGoInfo). If it is missing or empty, the daemon is not started.
                 XmlElement element = writer.GetElement("tivoToGo", false);
                 string pw = String.Empty;
                 if (element != null)
                 {
-                    element = (XmlElement)element.SelectSingleNode("password");
-                    if (element != null)
+                    XmlNode password = element.SelectSingleNode("@password");
+                    if (password != null)
                     {
-                        pw = element.InnerText;
+                        pw = password.InnerText;
                     }
                 }
 
-                if (Utils.IsNullOrEmpty(pw))
+                if (SharedUtils.IsNullOrEmpty(pw))
                 {
                     MessageBox.Show(this, "Cannot start the TiVo To Go Daemon until you set " +
                         "up your TiVo To Go password in EtiVo's configuration", "EtiVo");
@@ -653,7 +653,7 @@ namespace EtiVo.Control
                 writer.Load();
                 string uri = writer.EtiVoWebUri;
                 // With no configured address, the local default is used.
-                if (Utils.IsNullOrEmpty(uri))
+                if (SharedUtils.IsNullOrEmpty(uri))
                 {
                     uri = "http://localhost/etivoweb";
                 }

@@ -46,7 +46,7 @@ namespace EtiVo.Control
 
             string dontInformThisVersion = null;
             if (RegistryOptions.TryGetOption("MessageControl",
-                "DontInfromThisVersion", out dontInformThisVersion))
+                "DontInfromThisVersion", ref dontInformThisVersion))
             {
                 // An unparsable saved or new version string leaves the result true, so the notice
                 // is shown.
@@ -71,7 +71,7 @@ namespace EtiVo.Control
         {
             int dontShowOnNewVersion = 0;
             RegistryOptions.TryGetOption("MessageControl",
-                "DontInfomOnNewVersion", out dontShowOnNewVersion);
+                "DontInfomOnNewVersion", ref dontShowOnNewVersion);
 
             // Only a stored value of exactly 1 suppresses the balloon; a missing option leaves 0.
             bool shouldShow = (dontShowOnNewVersion != 1);

@@ -106,12 +106,19 @@ namespace EtiVo.Service.Api
 				+ UrlPair(Commands.FileName, fileName));
 		}
 
-		/// <summary>Sends one command line and parses its reply.</summary>
+		/// <summary>
+		/// Sends one command line and parses its reply. One command at a time: the control
+		/// program's windows share a connection between their worker and their buttons.
+		/// </summary>
 		private Result Execute(string command)
 		{
 			byte[] line = Encoding.UTF8.GetBytes(command + "\r\n");
-			m_stream.Write(line, 0, line.Length);
-			string reply = ReadReply('\0');
+			string reply;
+			lock (this)
+			{
+				m_stream.Write(line, 0, line.Length);
+				reply = ReadReply('\0');
+			}
 			// A fragment reader takes a leading prompt, data followed by a <Result> and empty replies.
 			XmlTextReader reader = new XmlTextReader(reply, XmlNodeType.Element, null);
 			return Result.CreateResult(reader);
