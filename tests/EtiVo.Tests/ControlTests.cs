@@ -1,0 +1,311 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using EtiVo.Service.Api;
+using Xunit;
+
+namespace EtiVo.Tests
+{
+	/// <summary>
+	/// The control program (EtiVoControl.exe): its windows run in an application domain based on
+	/// a copy of the program folder, with the service of that copy running, and are driven by
+	/// calling their handlers on their own thread.
+	/// </summary>
+	public class ControlTests
+	{
+		private const string Source = "Simulation";
+
+		/// <summary>Runs one of the scenarios below in a domain based on the host's folder.</summary>
+		private static void Run(ServiceHost host, string scenario, params string[] args)
+		{
+			AppDomainSetup setup = new AppDomainSetup();
+			setup.ApplicationBase = host.Dir;
+			AppDomain domain = AppDomain.CreateDomain("EtiVoControl", null, setup);
+			string cwd = Environment.CurrentDirectory;
+			try
+			{
+				Environment.CurrentDirectory = host.Dir;
+				Ui ui = (Ui)domain.CreateInstanceFromAndUnwrap(Ui.TestAssembly, typeof(Ui).FullName);
+				string failure = ui.Run(scenario, args);
+				if (failure != null)
+					throw new Exception(failure + "\nService output:\n" + host.Output);
+			}
+			finally
+			{
+				Environment.CurrentDirectory = cwd;
+				AppDomain.Unload(domain);
+			}
+		}
+
+		[Fact]
+		public void StatusTrayFollowsTheServiceAndStartsAndStopsIt()
+		{
+			using (ServiceHost host = new ServiceHost(ServiceHost.SimulationSettings("")))
+				Run(host, "StatusStartsAndStops", host.Port.ToString());
+		}
+
+		/// <summary>
+		/// The tray with the service down, Start (the service runs under mono-service), running
+		/// with the service's figures, Stop.
+		/// </summary>
+		public static void StatusStartsAndStops(Ui ui, string[] args)
+		{
+			Form status = ui.Open("EtiVo.Control.StatusForm");
+			ui.WaitFor(() => Ui.Text(status, "statusLabel") == "EtiVo is currently down", "the tray to show the service down");
+			Assert.Equal("EtiVo is currently down", ui.Get<string>(ui.Field(status, "statusNotification"), "Text"));
+			Assert.Same(ui.TrayIcon("Stopped"), ui.Get<object>(ui.Field(status, "statusNotification"), "Icon"));
+			Assert.True(ui.Get<bool>(ui.Field(status, "startServiceButton"), "Enabled"));
+
+			ui.Click(status, "startServiceButton_Click");
+			ui.WaitFor(() => Ui.Text(status, "statusLabel") == "EtiVo is up and running", "the service to run");
+			Assert.StartsWith("EtiVo is up and running - Uptime is: 0 days, 00:", ui.Get<string>(ui.Field(status, "statusNotification"), "Text"));
+			Assert.Same(ui.TrayIcon("Running"), ui.Get<object>(ui.Field(status, "statusNotification"), "Icon"));
+			using (EtiVoServer server = EtiVoServer.CreateEtiVoServer("127.0.0.1", int.Parse(args[0]), 20000, ""))
+			{
+				StatusResult figures = (StatusResult)server.GetStatus();
+				Assert.Equal(figures.TotalEncodedShows.ToString(), Ui.Text(status, "totalShowsTextbox"));
+				Assert.Equal(figures.SuccessfulEncodings.ToString(), Ui.Text(status, "processedShowsTextbox"));
+			}
+			ui.WaitFor(() => ui.Get<bool>(ui.Field(status, "stopServiceButton"), "Enabled"), "Stop to be offered");
+
+			ui.Click(status, "stopServiceButton_Click");
+			ui.WaitFor(() => Ui.Text(status, "statusLabel") == "EtiVo is currently down", "the service to stop");
+			ui.Click(status, "exitMenuItem_Click");
+			ui.WaitFor(() => status.IsDisposed, "Exit to close the tray");
+		}
+
+		[Fact]
+		public void QueueWindowsQueueAbortRequeueAndClear()
+		{
+			string settings = ServiceHost.SimulationSettings("").Replace("fail=\"0\" time=\"1\" />", "fail=\"100\" time=\"1\" />")
+				.Replace("fail=\"0\" time=\"1\" fileToCopy", "fail=\"0\" time=\"5\" fileToCopy");
+			using (ServiceHost host = new ServiceHost(settings).Start())
+			{
+				Run(host, "QueueAbortRequeueClear", host.Port.ToString());
+				using (EtiVoServer server = host.Connect())
+				{
+					Assert.Empty(((QueueListResult)server.GetQueueList()).List);
+					Assert.Empty(((QueueListResult)server.GetCompletedList()).List.Cast<ShowQueueItem>().Where(i => i.FailReason.Length > 0 && !i.FailReason.Contains("bort")));
+				}
+			}
+		}
+
+		/// <summary>
+		/// Queue Shows queues a show with the profile (every encoding fails); Queue Status shows it
+		/// failed with its reason, requeues it and clears it once it failed again; a second show is
+		/// aborted while it is fetched.
+		/// </summary>
+		public static void QueueAbortRequeueClear(Ui ui, string[] args)
+		{
+			Form status = ui.Open("EtiVo.Control.StatusForm");
+			ui.Click(status, "queueShowsMenuItem_Click");
+			Form manual = ui.Window("EtiVo.Control.ManualQueueForm");
+			ListView sources = (ListView)ui.Field(manual, "sourceList");
+			ui.WaitFor(() => ui.Get<bool>(sources, "Enabled") && ui.Get<int>(ui.Get<object>(sources, "Items"), "Count") == 1, "the source");
+			Assert.Equal("Default.wme", ui.Get<string>(ui.Field(manual, "profileCombo"), "Text"));
+			string failing = Queue(ui, manual, 0);
+
+			ui.Click(status, "queueStatusMenuItem_Click");
+			Form queue = ui.Window("EtiVo.Control.QueuedShowsForm");
+			ListView queued = (ListView)ui.Field(queue, "processingShowsList");
+			ListView completed = (ListView)ui.Field(queue, "completedShowsList");
+			ui.Select(ui.WaitForItem(completed, failing, "the failed show"));
+			ui.Click(queue, "completedContextMenu_Popup");
+			Assert.True(ui.Get<bool>(ui.Field(queue, "requeueShowMenuItem"), "Enabled"));
+			ui.ClickModal(queue, "failureInfoMenuItem_Click");
+			Form info = ui.Window("EtiVo.Control.FailureInfoForm");
+			Assert.Contains("Simulated", Ui.Text(info, "reasonTextbox"));
+			ui.On(() => { info.Close(); return null; });
+
+			ui.Click(queue, "requeueShowMenuItem_Click");
+			ui.WaitForItem(queued, failing, "the requeued show");
+			ui.WaitFor(() => ui.Find(queued, failing) == null && ui.Find(completed, failing) != null, "the requeued show to fail again");
+			ui.Click(queue, "clearFailedButton_Click");
+			ui.WaitFor(() => ui.Find(completed, failing) == null, "Clear Failed");
+
+			string aborted = Queue(ui, manual, 1);
+			ui.Select(ui.WaitForItem(queued, aborted, "the second show"));
+			ui.WaitFor(() => ((ShowQueueItem)ui.Find(queued, aborted).Tag).Abortable, "the second show to fetch");
+			ui.Click(queue, "queuedContextMenu_Popup");
+			Assert.True(ui.Get<bool>(ui.Field(queue, "abortQueuedMenuItem"), "Enabled"));
+			ui.Click(queue, "abortQueuedMenuItem_Click");
+			ui.WaitFor(() => ui.Find(queued, aborted) == null, "the second show to abort");
+		}
+
+		/// <summary>Selects the source in Queue Shows, checks one of its shows and processes it.</summary>
+		private static string Queue(Ui ui, Form manual, int show)
+		{
+			ListView sources = (ListView)ui.Field(manual, "sourceList");
+			ListView shows = (ListView)ui.Field(manual, "showList");
+			ui.Select((ListViewItem)ui.On(() => sources.Items[0]));
+			ui.WaitFor(() => ui.Get<int>(ui.Get<object>(shows, "Items"), "Count") == 10 - show, "the unqueued shows of the source");
+			ListViewItem item = (ListViewItem)ui.On(() => shows.Items[show]);
+			ui.On(() => item.Checked = true);
+			Assert.True(ui.Get<bool>(ui.Field(manual, "processButton"), "Enabled"));
+			ui.Click(manual, "processButton_Click");
+			return ((ShowQueueItem)item.Tag).ShowName;
+		}
+	}
+
+	/// <summary>
+	/// Runs scenarios in the control program's domain: a thread with a message loop for the
+	/// windows, reflection on their fields and handlers.
+	/// </summary>
+	public class Ui : MarshalByRefObject
+	{
+		/// <summary>The test assembly where the build put it (the runner runs a shadow copy).</summary>
+		public static string TestAssembly
+		{
+			get { return new Uri(typeof(Ui).Assembly.CodeBase).LocalPath; }
+		}
+
+		private Control m_invoker;
+		private Assembly m_control;
+
+		/// <summary>Runs the scenario; null when it passed, else what failed.</summary>
+		public string Run(string scenario, string[] args)
+		{
+			m_control = Assembly.LoadFrom(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "EtiVoControl.exe"));
+			ManualResetEvent ready = new ManualResetEvent(false);
+			Thread thread = new Thread(delegate()
+			{
+				m_invoker = new Control();
+				m_invoker.CreateControl();
+				ready.Set();
+				Application.Run();
+			});
+			thread.SetApartmentState(ApartmentState.STA);
+			thread.Start();
+			ready.WaitOne();
+			try
+			{
+				typeof(ControlTests).GetMethod(scenario).Invoke(null, new object[] { this, args });
+				return null;
+			}
+			catch (TargetInvocationException e)
+			{
+				return e.InnerException.ToString();
+			}
+			finally
+			{
+				On(delegate
+				{
+					foreach (Form form in Application.OpenForms.Cast<Form>().ToArray())
+						form.Dispose();
+					Application.ExitThread();
+					return null;
+				});
+				thread.Join(10000);
+			}
+		}
+
+		/// <summary>Runs code on the windows' thread.</summary>
+		public object On(Func<object> code)
+		{
+			return m_invoker.Invoke(code);
+		}
+
+		/// <summary>Creates a window of EtiVoControl.exe (or another loaded assembly) and shows it.</summary>
+		public Form Open(string type, params object[] args)
+		{
+			return (Form)On(delegate
+			{
+				Type t = m_control.GetType(type) ?? AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(type)).First(x => x != null);
+				Form form = (Form)Activator.CreateInstance(t, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, args, null);
+				form.Show();
+				return form;
+			});
+		}
+
+		/// <summary>A private field of an object.</summary>
+		public object Field(object o, string name)
+		{
+			for (Type t = o.GetType(); t != null; t = t.BaseType)
+			{
+				FieldInfo field = t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+				if (field != null)
+					return field.GetValue(o);
+			}
+			throw new MissingFieldException(o.GetType().Name, name);
+		}
+
+		/// <summary>A property, read on the windows' thread.</summary>
+		public T Get<T>(object o, string property)
+		{
+			return (T)On(() => o.GetType().GetProperty(property, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(o, null));
+		}
+
+		public static string Text(Form form, string control)
+		{
+			Control c = null;
+			form.Invoke(new MethodInvoker(delegate { c = form.Controls.Find(control, true).FirstOrDefault(); }));
+			return (string)form.Invoke(new Func<object>(() => c.Text));
+		}
+
+		/// <summary>Calls a handler (sender, EventArgs) and waits for it.</summary>
+		public void Click(object o, string handler)
+		{
+			On(() => o.GetType().GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)
+				.Invoke(o, new object[] { o, EventArgs.Empty }));
+		}
+
+		/// <summary>Calls a handler without waiting: it opens a modal window.</summary>
+		public void ClickModal(object o, string handler)
+		{
+			m_invoker.BeginInvoke(new MethodInvoker(delegate
+			{
+				o.GetType().GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)
+					.Invoke(o, new object[] { o, EventArgs.Empty });
+			}));
+		}
+
+		/// <summary>The open window of that type.</summary>
+		public Form Window(string type)
+		{
+			Form form = null;
+			WaitFor(() => (form = (Form)On(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().FullName == type && f.Visible))) != null, type + " to open");
+			return form;
+		}
+
+		public void Select(ListViewItem item)
+		{
+			On(() => item.Selected = true);
+		}
+
+		/// <summary>The row of a show list whose ShowQueueItem has that name, or null.</summary>
+		public ListViewItem Find(ListView list, string showName)
+		{
+			return (ListViewItem)On(() => list.Items.Cast<ListViewItem>().FirstOrDefault(i => ((ShowQueueItem)i.Tag).ShowName == showName));
+		}
+
+		public ListViewItem WaitForItem(ListView list, string showName, string what)
+		{
+			ListViewItem item = null;
+			WaitFor(() => (item = Find(list, showName)) != null, what);
+			return item;
+		}
+
+		/// <summary>The tray icon IconCollection holds for a state.</summary>
+		public object TrayIcon(string name)
+		{
+			Type icons = m_control.GetType("EtiVo.Control.IconCollection");
+			object state = Enum.Parse(m_control.GetType("EtiVo.Control.TrayIcons"), name);
+			return icons.GetMethod("GetIcon", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new object[] { state });
+		}
+
+		public void WaitFor(Func<bool> condition, string what)
+		{
+			DateTime end = DateTime.Now.AddSeconds(60);
+			while (!condition())
+			{
+				if (DateTime.Now > end)
+					throw new TimeoutException("Timed out waiting for " + what);
+				Thread.Sleep(200);
+			}
+		}
+	}
+}
