@@ -194,7 +194,7 @@ namespace EtiVo.Service.UI
 		public ConfigForm()
 		{
 			InitializeComponent();
-            Application.EnableVisualStyles();
+            System.Windows.Forms.Application.EnableVisualStyles();
 		}
 
 		/// <summary>

@@ -244,7 +244,7 @@ namespace EtiVo.Service.UI
 					try
 					{
 						ShowQueueItem si1 = (ShowQueueItem) qlr.List[i];
-						foreach( VideoFile vf1 in si1.VideoFileCollection )
+						foreach( Api.VideoFile vf1 in si1.VideoFileCollection )
 						{
 							string localPath1 = null;
 							foreach( ShowUri su in vf1.ShowUriCollection )

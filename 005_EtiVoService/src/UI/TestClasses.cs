@@ -67,7 +67,7 @@ namespace EtiVo.Service.UI
                     // here is reported as a connection failure.
                     server = EtiVoServer.CreateEtiVoServer(s.Host, s.Port, 120000, s.Password);
                 }
-                catch (EtiVoException e)
+                catch (Api.EtiVoException e)
                 {
                     m_lastStep = e.Message;
                     throw;
