@@ -5,6 +5,7 @@ using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
+using System.Xml;
 using EtiVo.Service.Api;
 using Xunit;
 
@@ -136,6 +137,60 @@ namespace EtiVo.Tests
 			ui.WaitFor(() => ui.Find(queued, aborted) == null, "the second show to abort");
 		}
 
+		[Fact]
+		public void InitialConfigWritesAWorkingSettingsFile()
+		{
+			using (ServiceHost host = new ServiceHost(""))
+			{
+				// the settings as installed, on a port of the test
+				string settings = Path.Combine(host.Dir, "Settings.Xml");
+				File.Copy(Path.Combine(ServiceHost.ProgramDir, "Settings.Xml"), settings, true);
+				XmlDocument doc = new XmlDocument();
+				doc.Load(settings);
+				doc.SelectSingleNode("/settings/listenPort").InnerText = host.Port.ToString();
+				doc.Save(settings);
+				string shows = Path.Combine(host.Dir, "Recordings");
+				Run(host, "InitialConfigSaves", shows);
+
+				doc.Load(settings);
+				Assert.Equal(shows, doc.SelectSingleNode("/settings/locations/location/@dir").Value);
+				Assert.Equal("0123456789", doc.SelectSingleNode("/settings/tivoToGo/@mak").Value);
+				Assert.True(Directory.Exists(shows));
+				host.Start();
+				using (EtiVoServer server = host.Connect())
+				{
+					StatusResult status = (StatusResult)server.GetStatus();
+					Assert.Equal(shows, ((EtiVo.Service.Api.WebService.LocationInfo)Assert.Single(status.LocationList)).LocationDir);
+				}
+
+				// no settings at all: the window makes the file before reading it
+				File.Delete(settings);
+				Run(host, "InitialConfigSaves", shows);
+				doc.Load(settings);
+				Assert.Equal("Default.wme", doc.SelectSingleNode("/settings/encoderSettings/encoderSetting/@file").Value);
+				Assert.Equal(shows, doc.SelectSingleNode("/settings/locations/location/@dir").Value);
+			}
+		}
+
+		/// <summary>
+		/// The first-run window: the directory, the media access key through the TiVo To Go dialog,
+		/// OK without starting the service.
+		/// </summary>
+		public static void InitialConfigSaves(Ui ui, string[] args)
+		{
+			Form initial = ui.Open("EtiVo.Service.UI.InitialConfig, EtiVoSrvDll");
+			Assert.Equal("Default.wme", Ui.Text(initial, "profileCombo"));
+			ui.On(() => ((Control)ui.Field(initial, "directoryTextbox")).Text = args[0]);
+			ui.ClickModal(initial, "tivoToGoButton_Click");
+			Form tivoToGo = ui.Window("EtiVo.Service.UI.TiVoToGoInfoConfigForm");
+			ui.On(() => ((Control)ui.Field(tivoToGo, "makTextbox")).Text = "0123456789");
+			ui.Click(tivoToGo, "okButton_Click");
+			ui.WaitFor(() => Ui.Text(initial, "makLabel") == "set", "the key to be set");
+			ui.On(() => ((CheckBox)ui.Field(initial, "startServiceCheckbox")).Checked = false);
+			ui.Click(initial, "okButton_Click");
+			Assert.Equal(DialogResult.OK, ui.Get<DialogResult>(initial, "DialogResult"));
+		}
+
 		/// <summary>Selects the source in Queue Shows, checks one of its shows and processes it.</summary>
 		private static string Queue(Ui ui, Form manual, int show)
 		{
@@ -214,7 +269,7 @@ namespace EtiVo.Tests
 		{
 			return (Form)On(delegate
 			{
-				Type t = m_control.GetType(type) ?? AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(type)).First(x => x != null);
+				Type t = m_control.GetType(type) ?? Type.GetType(type, true);
 				Form form = (Form)Activator.CreateInstance(t, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, args, null);
 				form.Show();
 				return form;
