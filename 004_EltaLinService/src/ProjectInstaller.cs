@@ -11,7 +11,7 @@ namespace EtiVo.Service
 	{
 		private System.ServiceProcess.ServiceProcessInstaller serviceProcessInstaller1;
 		private System.ServiceProcess.ServiceInstaller serviceInstaller1;
-        private System.ServiceProcess.ServiceController serviceController1;
+        private ServiceController serviceController1;
 		/// <summary>
 		/// Required designer variable.
 		/// </summary>
@@ -48,7 +48,7 @@ namespace EtiVo.Service
 		{
 			this.serviceProcessInstaller1 = new System.ServiceProcess.ServiceProcessInstaller();
             this.serviceInstaller1 = new System.ServiceProcess.ServiceInstaller();
-            this.serviceController1 = new System.ServiceProcess.ServiceController();
+            this.serviceController1 = new ServiceController();
 			// 
 			// serviceProcessInstaller1
 			// 
@@ -129,7 +129,7 @@ namespace EtiVo.Service
         {
             // Matched by process name without the .exe extension; every running instance of each
             // name is killed.
-            string[] processesToKill = new string[] {"GarneNor", "EtiVoControl", "EltaLinBackup"};
+            string[] processesToKill = new string[] {"GarneNor", "EtiVoControl", "EtiVoBackup"};
             foreach (string pname in processesToKill)
             {
                 try
