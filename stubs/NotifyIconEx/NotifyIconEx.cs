@@ -1,7 +1,8 @@
 // Stand-in for NotifyIconEx, a third-party tray-icon class (a Shell_NotifyIcon wrapper with
 // balloons) that no registry serves. Only the members EtiVoControl's StatusForm calls, handed on
 // to System.Windows.Forms.NotifyIcon, which shows the icon in the desktop's system tray and its
-// balloon tips.
+// balloon tips. The icon goes away with the window thread that made it, as a tray icon goes
+// with its program.
 using System;
 using System.Drawing;
 using System.Windows.Forms;
@@ -24,6 +25,13 @@ public class NotifyIconEx
 	{
 		m_icon.DoubleClick += new EventHandler(Icon_DoubleClick);
 		m_icon.BalloonTipClicked += new EventHandler(Icon_BalloonTipClicked);
+		Application.ThreadExit += new EventHandler(Application_ThreadExit);
+	}
+
+	private void Application_ThreadExit(object sender, EventArgs e)
+	{
+		Application.ThreadExit -= new EventHandler(Application_ThreadExit);
+		m_icon.Dispose();
 	}
 
 	public ContextMenu ContextMenu

@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -120,7 +121,7 @@ namespace EtiVo.Tests
 			ui.ClickModal(queue, "failureInfoMenuItem_Click");
 			Form info = ui.Window("EtiVo.Control.FailureInfoForm");
 			Assert.Contains("Simulated", Ui.Text(info, "reasonTextbox"));
-			ui.On(() => { info.Close(); return null; });
+			ui.Close(info);
 
 			ui.Click(queue, "requeueShowMenuItem_Click");
 			ui.WaitForItem(queued, failing, "the requeued show");
@@ -135,6 +136,108 @@ namespace EtiVo.Tests
 			Assert.True(ui.Get<bool>(ui.Field(queue, "abortQueuedMenuItem"), "Enabled"));
 			ui.Click(queue, "abortQueuedMenuItem_Click");
 			ui.WaitFor(() => ui.Find(queued, aborted) == null, "the second show to abort");
+		}
+
+		[Fact]
+		public void ConfigurationWindowSavesTheSettingsAndReadsThemBack()
+		{
+			using (ServiceHost host = new ServiceHost(ServiceHost.SimulationSettings("")))
+				Run(host, "ConfigurationSavesAndReadsBack", ServiceHost.FreePort().ToString());
+		}
+
+		/// <summary>EtiVoControl.exe without arguments: the configuration window with its tabs.</summary>
+		public static void ConfigurationSavesAndReadsBack(Ui ui, string[] args)
+		{
+			ui.Start();
+			Form config = ui.Window("EtiVo.Service.UI.ConfigForm");
+			TabControl tabs = (TabControl)ui.Field(config, "mainTab");
+			Assert.Equal(new[] { "General", "Basic", "Video Sources", "Locations", "Signatures", "Encoding Profiles", "Formats", "Remote Encoders" },
+				(string[])ui.On(() => tabs.TabPages.Cast<TabPage>().Select(t => t.Text).ToArray()));
+			ui.On(() => ((Control)ui.Field(config, "listenTextbox")).Text = args[0]);
+			ui.Click(config, "listenTextbox_Leave");
+			ui.On(() => ((Control)ui.Field(config, "passwordTextbox")).Text = "secret");
+			ui.Click(config, "passwordTextbox_Leave");
+			ui.Click(config, "applyButton_Click");
+			XmlDocument doc = new XmlDocument();
+			doc.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Settings.Xml"));
+			Assert.Equal(args[0], doc.SelectSingleNode("/settings/listenPort").InnerText);
+			Assert.Equal("secret", doc.SelectSingleNode("/settings/password").InnerText);
+			ui.Dispose(config);
+
+			ui.Start();
+			config = ui.Window("EtiVo.Service.UI.ConfigForm");
+			Assert.Equal(args[0], Ui.Text(config, "listenTextbox"));
+			Assert.Equal("secret", Ui.Text(config, "passwordTextbox"));
+		}
+
+		[Fact]
+		public void TrayMenusOpenTheirWindows()
+		{
+			int port = ServiceHost.FreePort();
+			Process updates = ServiceHost.StartStandIn("UpdateService", "--port " + port + " --product EtiVo2 --version 9.0 --text Newer --html <b>new</b>&nbsp;things --link http://127.0.0.1/new");
+			try
+			{
+				using (ServiceHost host = new ServiceHost(ServiceHost.SimulationSettings("<tivoToGo mak=\"0123456789\" password=\"decoder\" />").Replace("<checkVersion>false</checkVersion>",
+					"<checkVersion>true</checkVersion><infoWebService>http://127.0.0.1:" + port + "/Info.asmx</infoWebService>")).Start())
+				{
+					Run(host, "TrayMenus", host.ShowsDir);
+				}
+			}
+			finally
+			{
+				updates.Kill();
+			}
+		}
+
+		/// <summary>
+		/// The balloon of an empty EtiVo, the new version and its window, About, Configure,
+		/// Regenerate Metadata, AutoPassword, Find problematic shows (deleting one).
+		/// </summary>
+		public static void TrayMenus(Ui ui, string[] args)
+		{
+			Form status = ui.Open("EtiVo.Control.StatusForm");
+			ui.WaitFor(() => Ui.Text(status, "newVersionLink") == "Version 9.0 of EtiVo is available!", "the new version");
+			ui.Click(status, "statusNotification_BalloonClick");
+			ui.Close(ui.Window("EtiVo.Control.ManualQueueForm"));
+
+			ui.Call(status, "newVersionLink_LinkClicked", status, null);
+			Form version = ui.Window("EtiVo.Control.NewVersionForm");
+			Assert.Equal("New Version Information - 9.0", ui.Get<string>(version, "Text"));
+			Control page = (Control)ui.Field(ui.Field(version, "webBrowser"), "m_view");
+			ui.WaitFor(() => ui.Get<string>(page, "Text") == "new\u00a0things", "the release notes");
+			ui.On(() => ((CheckBox)ui.Field(version, "noThisVersionCheckbox")).Checked = true);
+			Assert.Equal("9.0", Microsoft.Win32.Registry.CurrentUser.OpenSubKey(@"Software\Fennonix\EtiVo\MessageControl").GetValue("DontInfromThisVersion"));
+			ui.On(() => ((CheckBox)ui.Field(version, "noThisVersionCheckbox")).Checked = false);
+			Assert.Null(Microsoft.Win32.Registry.CurrentUser.OpenSubKey(@"Software\Fennonix\EtiVo\MessageControl").GetValue("DontInfromThisVersion"));
+			ui.Click(version, "closeButton_Click");
+
+			ui.ClickModal(status, "aboutMenu_Click");
+			Form about = ui.Window("EtiVo.Control.AboutForm");
+			Assert.Equal("Version 1.0.1924.2", Ui.Text(about, "versionLabel"));
+			ui.Press(about, "OK");
+
+			ui.Click(status, "configureMenu_Click");
+			ui.Dispose(ui.Window("EtiVo.Service.UI.ConfigForm"));
+			ui.Click(status, "regenMetaDataMenuItem_Click");
+			ui.Close(ui.Window("EtiVo.Service.UI.RedoMetadataForm"));
+
+			MenuItem autoPassword = (MenuItem)ui.Field(status, "autoPasswordMenu");
+			ui.Click(status, "autoPasswordMenu_Click");
+			Assert.True(ui.Get<bool>(autoPassword, "Checked"));
+			ui.Click(status, "autoPasswordMenu_Click");
+			Assert.False(ui.Get<bool>(autoPassword, "Checked"));
+
+			string broken = Path.Combine(args[0], "Broken.show");
+			Directory.CreateDirectory(broken);
+			File.WriteAllText(Path.Combine(broken, "Broken.ty"), "not a show");
+			ui.Click(status, "findProblematicShowsMenuItem_Click");
+			Form bad = ui.Window("EtiVo.Control.BadShowsForm");
+			ListView list = (ListView)ui.Field(bad, "showList");
+			Assert.Equal(broken, (string)ui.On(() => list.Items.Cast<ListViewItem>().Single().Text));
+			ui.On(() => list.Items[0].Checked = true);
+			ui.ClickModal(bad, "deleteButton_Click");
+			ui.Press(ui.Window("System.Windows.Forms.MessageBox+MessageBoxForm"), "Yes");
+			ui.WaitFor(() => !Directory.Exists(broken), "the problematic show to be deleted");
 		}
 
 		[Fact]
@@ -191,16 +294,24 @@ namespace EtiVo.Tests
 			Assert.Equal(DialogResult.OK, ui.Get<DialogResult>(initial, "DialogResult"));
 		}
 
-		/// <summary>Selects the source in Queue Shows, checks one of its shows and processes it.</summary>
+		/// <summary>
+		/// Selects the source in Queue Shows, checks one of its shows and processes it; all ten
+		/// shows are unqueued then (a show that failed and was cleared is unqueued again).
+		/// </summary>
 		private static string Queue(Ui ui, Form manual, int show)
 		{
 			ListView sources = (ListView)ui.Field(manual, "sourceList");
 			ListView shows = (ListView)ui.Field(manual, "showList");
 			ui.Select((ListViewItem)ui.On(() => sources.Items[0]));
-			ui.WaitFor(() => ui.Get<int>(ui.Get<object>(shows, "Items"), "Count") == 10 - show, "the unqueued shows of the source");
-			ListViewItem item = (ListViewItem)ui.On(() => shows.Items[show]);
-			ui.On(() => item.Checked = true);
-			Assert.True(ui.Get<bool>(ui.Field(manual, "processButton"), "Enabled"));
+			ui.WaitFor(() => ui.Get<int>(ui.Get<object>(shows, "Items"), "Count") == 10, "the unqueued shows of the source");
+			// a refresh may rebuild the list meanwhile: check the show until Process is offered
+			ListViewItem item = null;
+			ui.WaitFor(() => (bool)ui.On(delegate
+			{
+				item = shows.Items[show];
+				item.Checked = true;
+				return ((Button)ui.Field(manual, "processButton")).Enabled;
+			}), "Process to be offered");
 			ui.Click(manual, "processButton_Click");
 			return ((ShowQueueItem)item.Tag).ShowName;
 		}
@@ -258,10 +369,15 @@ namespace EtiVo.Tests
 			}
 		}
 
-		/// <summary>Runs code on the windows' thread.</summary>
+		/// <summary>Runs code on the windows' thread; a minute at most, in case a window went modal.</summary>
 		public object On(Func<object> code)
 		{
-			return m_invoker.Invoke(code);
+			if (!m_invoker.InvokeRequired)
+				return code();
+			IAsyncResult call = m_invoker.BeginInvoke(code);
+			if (!call.AsyncWaitHandle.WaitOne(60000))
+				throw new TimeoutException("The windows' thread is busy (a modal window?)");
+			return m_invoker.EndInvoke(call);
 		}
 
 		/// <summary>Creates a window of EtiVoControl.exe (or another loaded assembly) and shows it.</summary>
@@ -308,6 +424,40 @@ namespace EtiVo.Tests
 				.Invoke(o, new object[] { o, EventArgs.Empty }));
 		}
 
+		/// <summary>Calls a method with these arguments and waits for it.</summary>
+		public object Call(object o, string method, params object[] args)
+		{
+			return On(() => o.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Invoke(o, args));
+		}
+
+		/// <summary>Starts EtiVoControl.exe without arguments (Startup.Main), which shows a modal window.</summary>
+		public void Start(params string[] args)
+		{
+			MethodInfo main = m_control.GetType("EtiVo.Control.Startup").GetMethod("Main", BindingFlags.Static | BindingFlags.NonPublic);
+			m_invoker.BeginInvoke(new MethodInvoker(delegate { main.Invoke(null, new object[] { args }); }));
+		}
+
+		/// <summary>Presses the button of a window with that text.</summary>
+		public void Press(Form form, string text)
+		{
+			On(delegate
+			{
+				Button button = AllControls(form).OfType<Button>().First(b => b.Text.Replace("&", "") == text);
+				button.PerformClick();
+				return null;
+			});
+		}
+
+		private static System.Collections.Generic.IEnumerable<Control> AllControls(Control parent)
+		{
+			foreach (Control c in parent.Controls)
+			{
+				yield return c;
+				foreach (Control child in AllControls(c))
+					yield return child;
+			}
+		}
+
 		/// <summary>Calls a handler without waiting: it opens a modal window.</summary>
 		public void ClickModal(object o, string handler)
 		{
@@ -324,6 +474,17 @@ namespace EtiVo.Tests
 			Form form = null;
 			WaitFor(() => (form = (Form)On(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().FullName == type && f.Visible))) != null, type + " to open");
 			return form;
+		}
+
+		public void Close(Form form)
+		{
+			On(() => { form.Close(); return null; });
+		}
+
+		/// <summary>Closes a window without its closing questions.</summary>
+		public void Dispose(Form form)
+		{
+			On(() => { form.Dispose(); return null; });
 		}
 
 		public void Select(ListViewItem item)

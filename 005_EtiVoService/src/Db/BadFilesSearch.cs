@@ -64,9 +64,10 @@ namespace EtiVo.Service.Db
 				{
 					if (IsBadShow(li, subDir))
 					{
-						long size = GetDirectorySize(subDir);
-						m_badDirectories.Add(subDir);
-						m_sizes[subDir] = size;
+						string dir = Path.GetFullPath(subDir);
+						long size = GetDirectorySize(dir);
+						m_badDirectories.Add(dir);
+						m_sizes[dir] = size;
 						m_totalSize += size;
 					}
 				}

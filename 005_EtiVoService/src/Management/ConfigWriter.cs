@@ -143,10 +143,10 @@ namespace EtiVo.Service.Management
 				m_doc.Save(Config.SettingsFileName);
 				if (OnSave != null) OnSave(this, new EventArgs());
 				m_dirty = false;
-				// Records the new write time so that the next Save without overwrite does not take
-				// our own write for an outside edit.
+				// Records the new write time so that neither the next Save without overwrite nor the
+				// watcher takes our own write for an outside edit.
 				FileInfo inf = new FileInfo(Config.SettingsFileName);
-				m_fileTime = inf.LastWriteTime;
+				m_fileTime = m_fileTimeForChange = inf.LastWriteTime;
 			}
 			return performWrite;
 		}
