@@ -7,7 +7,7 @@ using System.IO;
 namespace SampleAddin
 {
     [EncoderInfo(ShortName = "Sample Encoder", ConfigurationType=typeof(SampleConfig))]
-    public class SampleEncoder : Encoder 
+    public class SampleEncoder : EtiVo.Service.Addin.Encoder
     {
         private string m_outputFile = string.Empty;
 

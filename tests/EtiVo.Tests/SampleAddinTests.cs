@@ -1,0 +1,42 @@
+using System.IO;
+using System.Linq;
+using EtiVo.Service.Api;
+using Xunit;
+
+namespace EtiVo.Tests
+{
+	/// <summary>The sample encoder add-in (006), loaded from Addins/ by the service.</summary>
+	public class SampleAddinTests
+	{
+		[Fact]
+		public void QueuedShowIsEncodedByTheSampleEncoder()
+		{
+			string settings = ServiceHost.SimulationSettings("")
+				.Replace("<simulate>true</simulate>", "")
+				.Replace("<encoder type=\"EtiVo.Service.NullEncoder\"><settings fail=\"0\" time=\"1\" /></encoder>",
+					"<encoder type=\"SampleAddin.SampleEncoder, SampleAddin.dll\" />");
+			using (ServiceHost host = new ServiceHost(settings).Start())
+			using (EtiVoServer server = host.Connect())
+			{
+				string show = ((QueueListResult)server.GetNotQueuedList("Simulation")).List.Cast<ShowQueueItem>().First().ShowName;
+				server.Enqueue(show);
+				host.WaitFor(() =>
+				{
+					ShowQueueItem item = server.GetQueueList()[show];
+					return item != null && item.ItemStatusString == "Encoding" && item.PercentComplete > 0;
+				}, 30, "the encoder's progress");
+				host.WaitFor(() => server.GetCompletedList()[show] != null, 60, "the show to finish");
+				ShowQueueItem done = server.GetCompletedList()[show];
+				// The sample encoder fails one run in thirty on purpose: that is a failed show.
+				if (done.ItemStatusString == "Failed")
+				{
+					Assert.Contains("Simulated Encoder Failure", done.FailReason);
+					return;
+				}
+				Assert.Equal("Success", done.ItemStatusString);
+				string folder = Directory.GetDirectories(host.ShowsDir).Single();
+				Assert.Single(Directory.GetFiles(folder, "*.wmv"));
+			}
+		}
+	}
+}
