@@ -35,11 +35,11 @@ namespace EtiVo.Service
 
 
 		// The main entry point for the process
-		static void Main(string[] args)
+		static int Main(string[] args)
 		{
             // The surrogate decides how to run the process; this instance is passed so it can be
-            // handed to the service host.
-            EtiVoServiceSurrogate.MainSurrogate(args, new EltaLinService());
+            // handed to the service host. Its result is the exit code (-testpreviews reports 1).
+            return EtiVoServiceSurrogate.MainSurrogate(args, new EltaLinService());
 		}
 
 		private void InitializeComponent()
