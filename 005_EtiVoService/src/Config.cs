@@ -337,6 +337,18 @@ namespace EtiVo.Service {
       }
     }
 
+    /// <summary>
+    /// The UDP port on which TiVos announce themselves (TtgTracker); a TiVo sends to 2190.
+    /// </summary>
+    internal static int TtgTrackerPort {
+      get {
+        if (m_ttgTrackerPort == null) {
+          m_ttgTrackerPort = GetValue("ttgTrackerPort", typeof(int), 2190);
+        }
+        return (int)m_ttgTrackerPort;
+      }
+    }
+
     internal static int MinimumSourceFileSize {
       get {
         return (1024 * 1024); // 1 meg
@@ -782,6 +794,7 @@ namespace EtiVo.Service {
     static StringCollection m_deleteShowsAfterEncode = null;
     static Object m_imagesPerFile = null;
     static Object m_secondsBetweenImages = null;
+    static Object m_ttgTrackerPort = null;
     static VideoFormat[] m_videoFormats = null;
     static Object m_logLevel = null;
     static TiVoToGoInfo m_tivoToGoInfo = null;

@@ -152,6 +152,7 @@ namespace EtiVo.Service
 			try
 			{
 				System.Net.ServicePointManager.CertificatePolicy = new EtiVoCertificateManager();
+				TtgTracker.Start();
 				m_appication = new Application();
 				m_assemblyManager = new AssemblyManager();
 				m_assemblyManager.LoadAssemblies();
