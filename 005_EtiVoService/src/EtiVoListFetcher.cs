@@ -57,7 +57,7 @@ namespace EtiVo.Service
 						string message = string.Format (CultureInfo.InvariantCulture, "{0}% complete", (int)((count/queueListResult.List.Count)*100));
 						Source.SetProgress (message);
 
-						string urlFileName = Path.Combine (showQueue.RemoteShowDirectory, "EtiVoInfo.xml");
+						string urlFileName = Path.Combine (showQueue.RemoteShowDirectory, "EtiVoInfo.Xml");
 						QueueItem item = null;
 
 						if (currentShowList != null) {

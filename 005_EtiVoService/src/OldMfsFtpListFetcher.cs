@@ -168,7 +168,7 @@ namespace EtiVo.Service
                                 {
                                     startTime = Environment.TickCount;
 
-                                    ShowInfo showInfo = new ShowInfo();
+                                    ShowInfo showInfo = new ShowInfo(false);
                                     try
                                     {
                                         showInfo.ReadExtendedInfo(tempFile);

@@ -401,7 +401,7 @@ namespace EtiVo.Service
                 // Resets the folder's creation time to now, as the comment above it says.
                 Directory.SetCreationTime(FullDirectory, DateTime.Now);
 
-                if (Config.DeleteShowsAfterEncode.Contains(ShowInfo.Title))
+                if (Config.DeleteShowsAfterEncode.Contains(ShowInfo.Title.ToUpper()))
                 {
                     string remoteFile = ShowInfo.ReadRuntimeSetting("RemoteTYFileName");
                     DeleteShowParam param = new DeleteShowParam(QueueManager, remoteFile, Source);
