@@ -76,7 +76,7 @@ namespace EtiVo.Tests
 					string[] shows = ((QueueListResult)server.GetNotQueuedList("Simulation")).List.Cast<ShowQueueItem>()
 						.Select(i => i.ShowName).Where(s => s.StartsWith("{The Simpsons}")).Take(2).ToArray();
 					foreach (string show in shows)
-						server.UEnqueue(show, "Default.prx", "Simulation");
+						server.UEnqueue(show, "Default.wme", "Simulation");
 					host.WaitFor(() => ((QueueListResult)server.GetFinishedList()).Count == 2, 60, "the shows to finish");
 				}
 				host.Stop();

@@ -107,7 +107,7 @@ namespace EtiVo.Tests
 			Form manual = ui.Window("EtiVo.Control.ManualQueueForm");
 			ListView sources = (ListView)ui.Field(manual, "sourceList");
 			ui.WaitFor(() => ui.Get<bool>(sources, "Enabled") && ui.Get<int>(ui.Get<object>(sources, "Items"), "Count") == 1, "the source");
-			Assert.Equal("Default.prx", ui.Get<string>(ui.Field(manual, "profileCombo"), "Text"));
+			Assert.Equal("Default.wme", ui.Get<string>(ui.Field(manual, "profileCombo"), "Text"));
 			string failing = Queue(ui, manual, 0);
 
 			ui.Click(status, "queueStatusMenuItem_Click");
@@ -167,7 +167,7 @@ namespace EtiVo.Tests
 				File.Delete(settings);
 				Run(host, "InitialConfigSaves", shows);
 				doc.Load(settings);
-				Assert.Equal("Default.prx", doc.SelectSingleNode("/settings/encoderSettings/encoderSetting/@file").Value);
+				Assert.Equal("Default.wme", doc.SelectSingleNode("/settings/encoderSettings/encoderSetting/@file").Value);
 				Assert.Equal(shows, doc.SelectSingleNode("/settings/locations/location/@dir").Value);
 			}
 		}
@@ -179,7 +179,7 @@ namespace EtiVo.Tests
 		public static void InitialConfigSaves(Ui ui, string[] args)
 		{
 			Form initial = ui.Open("EtiVo.Service.UI.InitialConfig, EtiVoSrvDll");
-			Assert.Equal("Default.prx", Ui.Text(initial, "profileCombo"));
+			Assert.Equal("Default.wme", Ui.Text(initial, "profileCombo"));
 			ui.On(() => ((Control)ui.Field(initial, "directoryTextbox")).Text = args[0]);
 			ui.ClickModal(initial, "tivoToGoButton_Click");
 			Form tivoToGo = ui.Window("EtiVo.Service.UI.TiVoToGoInfoConfigForm");

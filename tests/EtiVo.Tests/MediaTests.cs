@@ -39,7 +39,7 @@ namespace EtiVo.Tests
 		}
 
 		/// <summary>The default encoder (no &lt;simulate&gt;, no &lt;encoder&gt;) with a source that fetches clip.mpg.</summary>
-		private const string DefaultProfile = "<encoderSetting file=\"Default.prx\" description=\"Default\" />";
+		private const string DefaultProfile = "<encoderSetting file=\"Default.wme\" description=\"Default\" />";
 
 		private static string DefaultEncoderSettings(ServiceHost host, string extra, string profiles = DefaultProfile)
 		{
@@ -67,7 +67,7 @@ namespace EtiVo.Tests
 		private static string EncodeShow(ServiceHost host, EtiVoServer server, out string show)
 		{
 			string signature = ((QueueListResult)server.GetNotQueuedList(Source)).List.Cast<ShowQueueItem>().First(i => i.ShowName.Contains("Demo")).ShowName;
-			Assert.Equal(100, ((CodeResult)server.UEnqueue(signature, "Default.prx", Source)).ResultNumber);
+			Assert.Equal(100, ((CodeResult)server.UEnqueue(signature, "Default.wme", Source)).ResultNumber);
 			host.WaitFor(() => Finished(server, signature) != null, 120, signature + " to finish");
 			show = signature;
 			return Directory.GetDirectories(host.ShowsDir).Single(d => d.Contains("Demo"));
@@ -102,7 +102,7 @@ namespace EtiVo.Tests
 				Assert.Equal("A show of the simulation source.", Attribute(wmv, WMAttributes.Description));
 				Assert.Equal("SMPL", Attribute(wmv, WMAttributes.MediaStationName));
 				Assert.Equal("Fennonix.com EtiVo", Attribute(wmv, WMAttributes.ToolName));
-				Assert.Equal("Default.prx:Default", Attribute(wmv, WMAttributes.EncodingSettings));
+				Assert.Equal("Default.wme:Default", Attribute(wmv, WMAttributes.EncodingSettings));
 
 				host.Stop();
 				host.Start();
@@ -117,9 +117,9 @@ namespace EtiVo.Tests
 		[Fact]
 		public void RegenerateMetaDataRewritesAShowsWmv()
 		{
-			using (ServiceHost host = DefaultEncoderHost("", DefaultProfile + "<encoderSetting file=\"Small.prx\" description=\"Small\" />"))
+			using (ServiceHost host = DefaultEncoderHost("", DefaultProfile + "<encoderSetting file=\"Small.wme\" description=\"Small\" />"))
 			{
-				File.Copy(Path.Combine(host.Dir, "Default.prx"), Path.Combine(host.Dir, "Small.prx"));
+				File.Copy(Path.Combine(host.Dir, "Default.wme"), Path.Combine(host.Dir, "Small.wme"));
 				host.Start();
 				using (EtiVoServer server = host.Connect())
 				{
@@ -137,7 +137,7 @@ namespace EtiVo.Tests
 					Assert.Equal(100, ((CodeResult)server.RegenerateMetaData(show, Path.GetFileName(wmv))).ResultNumber);
 					Assert.StartsWith("Demo", Attribute(wmv, WMAttributes.Title));
 					// the profile is found from the file name's suffix
-					Assert.Equal("Small.prx:Small", Attribute(wmv, WMAttributes.EncodingSettings));
+					Assert.Equal("Small.wme:Small", Attribute(wmv, WMAttributes.EncodingSettings));
 				}
 			}
 		}
@@ -248,7 +248,7 @@ namespace EtiVo.Tests
 							writer.Write(Path.Combine(host.Dir, "clip.mpg"));
 							writer.Write(work);
 							writer.Write("show");
-							writer.Write(Path.Combine(host.Dir, "Default.prx"));
+							writer.Write(Path.Combine(host.Dir, "Default.wme"));
 							writer.Flush();
 							Assert.Equal(HelloSlave, reader.ReadInt32());
 							Assert.Equal(OutputFile, reader.ReadInt32());

@@ -64,7 +64,7 @@ namespace EtiVo.Tests
 		{
 			return "<simulate>true</simulate>\n<waitTime>500</waitTime>\n<checkVersion>false</checkVersion>\n" +
 				"<locations><location dir=\"Shows\" http=\"http://localhost/Shows/\" /></locations>\n" +
-				"<encoderSettings><encoderSetting file=\"Default.prx\" description=\"Default\" /></encoderSettings>\n" +
+				"<encoderSettings><encoderSetting file=\"Default.wme\" description=\"Default\" /></encoderSettings>\n" +
 				"<sources><source name=\"Simulation\" type=\"EtiVo.Service.NullSource\" fail=\"0\" time=\"1\" fileToCopy=\"sample.mpg\" /></sources>\n" +
 				"<encoder type=\"EtiVo.Service.NullEncoder\"><settings fail=\"0\" time=\"1\" /></encoder>\n" +
 				extra;

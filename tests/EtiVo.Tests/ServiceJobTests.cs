@@ -19,7 +19,7 @@ namespace EtiVo.Tests
 
 		private static void Finish(ServiceHost host, EtiVoServer server, string show)
 		{
-			server.UEnqueue(show, "Default.prx", Source);
+			server.UEnqueue(show, "Default.wme", Source);
 			host.WaitFor(() => Signatures(server.GetFinishedList()).Contains(show), 60, show + " to finish");
 		}
 
@@ -71,7 +71,7 @@ namespace EtiVo.Tests
 			{
 				Assert.Contains("<AutoTivo>On</AutoTivo>", host.Raw("AUTOTIVO"));
 				string id = ((AutoTiVoEntryCreatedResult)ServiceHost.Parse(host.Raw("CAT"))).Id;
-				Assert.Contains("Code=\"100\"", host.Raw("SAT ID=" + id + "&TITLE=The Simpsons&ACTIVE=True&INCLUDE=True&WMEFILE=Default.prx&"));
+				Assert.Contains("Code=\"100\"", host.Raw("SAT ID=" + id + "&TITLE=The Simpsons&ACTIVE=True&INCLUDE=True&WMEFILE=Default.wme&"));
 				Assert.Contains("Code=\"402\"", host.Raw("SAT ID=nosuchid&ACTIVE=True&"));
 				AutoTiVoEntry rule = (AutoTiVoEntry)Assert.Single(((AutoTiVoListResult)ServiceHost.Parse(host.Raw("LAT"))).List);
 				Assert.True(rule.Active);

@@ -48,7 +48,7 @@ namespace EtiVo.Tests
 				VideoSourceListResult sources = (VideoSourceListResult)server.GetVideoSourceList();
 				Assert.Equal("NullSource", sources[Source].Type);
 				EncoderSettingListResult profiles = (EncoderSettingListResult)server.GetEncoderSettingList();
-				Assert.Equal("Default.prx", profiles[0].Name);
+				Assert.Equal("Default.wme", profiles[0].Name);
 
 				Assert.StartsWith("><Result Code=\"100\">", host.Raw("NOOP"));
 				Assert.Equal("><Result Code=\"100\">CommandOkay</Result>\n", host.Raw("PROMPT"));
@@ -94,9 +94,9 @@ namespace EtiVo.Tests
 			using (EtiVoServer server = host.Connect())
 			{
 				string[] shows = Signatures(server.GetNotQueuedList(Source));
-				CodeResult queued = (CodeResult)server.UEnqueue(shows[0], "Default.prx", Source);
+				CodeResult queued = (CodeResult)server.UEnqueue(shows[0], "Default.wme", Source);
 				Assert.Equal(100, queued.ResultNumber);
-				Assert.Equal(402, ((CodeResult)server.UEnqueue(shows[0], "Default.prx", Source)).ResultNumber);
+				Assert.Equal(402, ((CodeResult)server.UEnqueue(shows[0], "Default.wme", Source)).ResultNumber);
 				ShowQueueItem pending = Find(server.GetQueueList(), shows[0]);
 				Assert.NotNull(pending);
 				Assert.NotEqual("Success", pending.ItemStatusString);
@@ -127,7 +127,7 @@ namespace EtiVo.Tests
 			{
 				string[] shows = Signatures(server.GetNotQueuedList(Source));
 				foreach (string show in shows.Take(3))
-					server.UEnqueue(show, "Default.prx", Source);
+					server.UEnqueue(show, "Default.wme", Source);
 				Assert.Contains("Code=\"100\"", host.Raw("PRI " + shows[2]));
 				Assert.Contains("Code=\"402\"", host.Raw("PRI {no such show}"));
 				Assert.Equal(100, ((CodeResult)server.Abort(shows[1])).ResultNumber);
@@ -163,7 +163,7 @@ namespace EtiVo.Tests
 				using (EtiVoServer server = host.Connect())
 				{
 					show = Signatures(server.GetNotQueuedList(Source))[0];
-					server.UEnqueue(show, "Default.prx", Source);
+					server.UEnqueue(show, "Default.wme", Source);
 					WaitFinished(host, server, show);
 				}
 				host.Stop();

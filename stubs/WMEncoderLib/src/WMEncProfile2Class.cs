@@ -1,5 +1,5 @@
 // Stand-in for Windows Media Encoder 9's profile object (the WMEncProfile2 coclass of
-// WMEncoderLib): reads from a Windows Media profile (.prx, XML) what the ffmpeg encode needs.
+// WMEncoderLib): reads from a Windows Media profile (XML; the encoder setting files, *.wme) what the ffmpeg encode needs.
 using System;
 using System.Globalization;
 using System.Runtime.InteropServices;

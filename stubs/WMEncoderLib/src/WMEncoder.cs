@@ -77,7 +77,7 @@ namespace WMEncoderLib
 	}
 
 	/// <summary>
-	/// A Windows Media profile (.prx): the bit rates of the audio and video streams and the video
+	/// A Windows Media profile (the encoder setting file): the bit rates of the audio and video streams and the video
 	/// frame size.
 	/// </summary>
 	public interface IWMEncProfile2
