@@ -21,7 +21,7 @@ namespace EtiVo.Tests
 		private const string Source = "Simulation";
 
 		/// <summary>Runs one of the scenarios below in a domain based on the host's folder.</summary>
-		private static void Run(ServiceHost host, string scenario, params string[] args)
+		internal static void Run(ServiceHost host, string scenario, params string[] args)
 		{
 			AppDomainSetup setup = new AppDomainSetup();
 			setup.ApplicationBase = host.Dir;
@@ -172,6 +172,16 @@ namespace EtiVo.Tests
 			}
 		}
 
+		/// <summary>The encoding method is the add-in's, and Configure... opens its dialog.</summary>
+		public static void SampleEncoderIsConfigured(Ui ui, string[] args)
+		{
+			Form config = ui.Open("EtiVo.Service.UI.ConfigForm, EtiVoSrvDll");
+			Assert.Equal("Sample Encoder", Ui.Text(config, "encoderShortNameLabel"));
+			ui.ClickModal(config, "configureEncoderButton_Click");
+			Form dialog = ui.Window("SampleAddin.ConfigEncoder");
+			ui.On(() => dialog.DialogResult = DialogResult.OK);
+		}
+
 		/// <summary>
 		/// The first-run window: the directory, the media access key through the TiVo To Go dialog,
 		/// OK without starting the service.
@@ -210,6 +220,20 @@ namespace EtiVo.Tests
 	/// Runs scenarios in the control program's domain: a thread with a message loop for the
 	/// windows, reflection on their fields and handlers.
 	/// </summary>
+	/// <summary>The sample add-in (006) as the configuration window shows it.</summary>
+	public class SampleAddinConfigTests
+	{
+		[Fact]
+		public void ConfigFormShowsAndConfiguresTheSampleEncoder()
+		{
+			string settings = ServiceHost.SimulationSettings("").Replace("<simulate>true</simulate>", "")
+				.Replace("<encoder type=\"EtiVo.Service.NullEncoder\"><settings fail=\"0\" time=\"1\" /></encoder>",
+					"<encoder type=\"SampleAddin.SampleEncoder, SampleAddin.dll\" />");
+			using (ServiceHost host = new ServiceHost(settings))
+				ControlTests.Run(host, "SampleEncoderIsConfigured");
+		}
+	}
+
 	public class Ui : MarshalByRefObject
 	{
 		/// <summary>The test assembly where the build put it (the runner runs a shadow copy).</summary>
