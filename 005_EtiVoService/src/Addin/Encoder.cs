@@ -48,8 +48,10 @@ namespace EtiVo.Service.Addin {
 			lock (m_lock) {
 				try {
 					if (m_encoderStatus == EncoderStatus.No) {
-						ThreadPool.QueueUserWorkItem(new WaitCallback (this.RunEncoderJob));
+						// Running is set first: a job that fails at once must not have its Failed
+						// overwritten.
 						m_encoderStatus = EncoderStatus.Running;
+						ThreadPool.QueueUserWorkItem(new WaitCallback (this.RunEncoderJob));
 					} else {
 						throw new ApplicationException ("Encoder has already been used.");	
 					}
