@@ -327,10 +327,6 @@ namespace EtiVo.Tests
 		}
 	}
 
-	/// <summary>
-	/// Runs scenarios in the control program's domain: a thread with a message loop for the
-	/// windows, reflection on their fields and handlers.
-	/// </summary>
 	/// <summary>The sample add-in (006) as the configuration window shows it.</summary>
 	public class SampleAddinConfigTests
 	{
@@ -345,6 +341,10 @@ namespace EtiVo.Tests
 		}
 	}
 
+	/// <summary>
+	/// Runs scenarios in the control program's domain: a thread with a message loop for the
+	/// windows, reflection on their fields and handlers.
+	/// </summary>
 	public class Ui : MarshalByRefObject
 	{
 		/// <summary>The test assembly where the build put it (the runner runs a shadow copy).</summary>
