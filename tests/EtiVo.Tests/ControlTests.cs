@@ -27,10 +27,8 @@ namespace EtiVo.Tests
 			AppDomainSetup setup = new AppDomainSetup();
 			setup.ApplicationBase = host.Dir;
 			AppDomain domain = AppDomain.CreateDomain("EtiVoControl", null, setup);
-			string cwd = Environment.CurrentDirectory;
 			try
 			{
-				Environment.CurrentDirectory = host.Dir;
 				Ui ui = (Ui)domain.CreateInstanceFromAndUnwrap(Ui.TestAssembly, typeof(Ui).FullName);
 				string failure = ui.Run(scenario, args);
 				if (failure != null)
@@ -38,7 +36,6 @@ namespace EtiVo.Tests
 			}
 			finally
 			{
-				Environment.CurrentDirectory = cwd;
 				AppDomain.Unload(domain);
 			}
 		}
@@ -177,9 +174,13 @@ namespace EtiVo.Tests
 			Process updates = ServiceHost.StartStandIn("UpdateService", "--port " + port + " --product EtiVo2 --version 9.0 --text Newer --html <b>new</b>&nbsp;things --link http://127.0.0.1/new");
 			try
 			{
-				using (ServiceHost host = new ServiceHost(ServiceHost.SimulationSettings("<tivoToGo mak=\"0123456789\" password=\"decoder\" />").Replace("<checkVersion>false</checkVersion>",
-					"<checkVersion>true</checkVersion><infoWebService>http://127.0.0.1:" + port + "/Info.asmx</infoWebService>")).Start())
+				using (ServiceHost host = new ServiceHost(""))
 				{
+					// the location by its full path: the windows run in this process, elsewhere
+					host.WriteSettings(ServiceHost.SimulationSettings("<tivoToGo mak=\"0123456789\" password=\"decoder\" />")
+						.Replace("<checkVersion>false</checkVersion>", "<checkVersion>true</checkVersion><infoWebService>http://127.0.0.1:" + port + "/Info.asmx</infoWebService>")
+						.Replace("dir=\"Shows\"", "dir=\"" + host.ShowsDir + "\""));
+					host.Start();
 					Run(host, "TrayMenus", host.ShowsDir);
 				}
 			}
@@ -369,6 +370,7 @@ namespace EtiVo.Tests
 				Application.Run();
 			});
 			thread.SetApartmentState(ApartmentState.STA);
+			thread.IsBackground = true;
 			thread.Start();
 			ready.WaitOne();
 			try
