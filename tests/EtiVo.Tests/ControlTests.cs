@@ -17,7 +17,7 @@ namespace EtiVo.Tests
 	/// a copy of the program folder, with the service of that copy running, and are driven by
 	/// calling their handlers on their own thread.
 	/// </summary>
-	public class ControlTests
+	public partial class ControlTests
 	{
 		private const string Source = "Simulation";
 
