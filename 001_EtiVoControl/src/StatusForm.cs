@@ -657,7 +657,7 @@ namespace EtiVo.Control
                 {
                     uri = "http://localhost/etivoweb";
                 }
-                ProcessStartInfo i = new ProcessStartInfo(uri);
+                ProcessStartInfo i = new ProcessStartInfo("explorer.exe", "\"" + uri + "\"");
 
                 Process.Start(i);
             }

@@ -1,10 +1,16 @@
 // Stand-in for Windows' explorer.exe, which the queue window starts to show a show's folder
 // (SharedUtils.OpenDirectoryAndSelect: explorer.exe /select,"path"); Mono has no such program.
 // A plain folder window: "/select,path" lists the folder holding path with path selected, a
-// bare path lists that folder; double-clicking a folder opens it. Mono finds it in the working
-// directory or on the PATH.
+// bare path lists that folder; double-clicking a folder opens it. As explorer.exe does, it opens
+// what is not a folder with its program: a file (or file:// address) in Debian's ffplay, the
+// player, a web address in a plain browser window showing the page's text (loopback addresses
+// only: this machine has no other network). It stands in for the shell's ShellExecute too
+// (SharedUtils.ShellExecute), which Mono can't do here: it finds xdg-open but never runs it.
+// Mono finds it in the working directory or on the PATH.
 using System;
+using System.Diagnostics;
 using System.IO;
+using System.Net;
 using System.Windows.Forms;
 
 public class Explorer : Form
@@ -71,6 +77,47 @@ public class Explorer : Form
 			arg = Path.GetDirectoryName(Path.GetFullPath(selected.TrimEnd('/', '\\')));
 		}
 		arg = arg.Trim('"');
-		Application.Run(new Explorer(arg.Length > 0 ? arg : Environment.CurrentDirectory, selected));
+		Uri uri = null;
+		if (arg.Length > 0 && Uri.TryCreate(arg, UriKind.Absolute, out uri) && uri.IsFile && !Directory.Exists(uri.LocalPath))
+		{
+			ProcessStartInfo player = new ProcessStartInfo("ffplay", "-autoexit -loglevel error \"" + uri.LocalPath + "\"");
+			player.UseShellExecute = false;
+			Process.Start(player);
+		}
+		else if (arg.Length > 0 && uri != null && !uri.IsFile)
+			Application.Run(new Browser(uri));
+		else
+			Application.Run(new Explorer(arg.Length > 0 ? Path.GetFullPath(uri != null ? uri.LocalPath : arg) : Environment.CurrentDirectory, selected));
+	}
+}
+
+/// <summary>The browser: the text of the page at a loopback address.</summary>
+public class Browser : Form
+{
+	private TextBox m_view = new TextBox();
+
+	public Browser(Uri address)
+	{
+		Text = address.ToString();
+		ClientSize = new System.Drawing.Size(640, 480);
+		m_view.Multiline = true;
+		m_view.ReadOnly = true;
+		m_view.ScrollBars = ScrollBars.Vertical;
+		m_view.Dock = DockStyle.Fill;
+		Controls.Add(m_view);
+		if (!address.IsLoopback)
+		{
+			m_view.Text = "Only this machine's pages can be shown: " + address;
+			return;
+		}
+		try
+		{
+			using (WebClient client = new WebClient())
+				m_view.Text = client.DownloadString(address);
+		}
+		catch (WebException e)
+		{
+			m_view.Text = e.Message;
+		}
 	}
 }

@@ -181,7 +181,8 @@ namespace EtiVo.Lib
         #region Shell Stuff
         public static void ShellExecute(string name)
         {
-            Process.Start(name);
+            // The shell opens a folder, a file with its program, an address in the browser
+            Process.Start("explorer.exe", "\"" + name + "\"");
         }
         public static void OpenDirectoryAndSelect(string selectedFile)
         {

@@ -1,0 +1,188 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using System.Windows.Forms;
+using EtiVo.Service.Api;
+using Xunit;
+
+namespace EtiVo.Tests
+{
+	/// <summary>The tray's EtiVoWeb, its add-in links and balloons.</summary>
+	public partial class ControlTests
+	{
+		[Fact]
+		public void TrayOpensTheWebAndWarnsOfProblematicShows()
+		{
+			using (Pages pages = new Pages())
+			using (ServiceHost host = new ServiceHost(""))
+			{
+				host.WriteSettings(ServiceHost.SimulationSettings("<etiVoWebUrl>http://127.0.0.1:" + pages.Port + "/etivoweb/</etiVoWebUrl>")
+					.Replace("dir=\"Shows\"", "dir=\"" + host.ShowsDir + "\""));
+				host.Start();
+				Run(host, "TrayShellJobs", host.ShowsDir);
+				Assert.Contains("/etivoweb/", pages.Paths);
+			}
+		}
+
+		/// <summary>
+		/// The balloon of an empty EtiVo opens Queue Shows; EtiVoWeb opens the service's web
+		/// address in the browser; the add-in links offer their sites; the daily search for
+		/// problematic shows raises its balloon, which opens their window.
+		/// </summary>
+		public static void TrayShellJobs(Ui ui, string[] args)
+		{
+			// the programs the shell starts are found in the program folder, as when it is started there
+			string cwd = Environment.CurrentDirectory;
+			Environment.CurrentDirectory = AppDomain.CurrentDomain.BaseDirectory;
+			try
+			{
+				Form status = ui.Open("EtiVo.Control.StatusForm");
+				ui.WaitFor(() => ui.Field(status, "m_currentBaloon") != null, "the balloon of an empty EtiVo");
+				ui.Click(status, "statusNotification_BalloonClick");
+				ui.Window("EtiVo.Control.ManualQueueForm");
+				ui.Click(status, "navigateEtiVoWebMenu_Click");
+				End(WaitForProgram("explorer.exe", "/etivoweb/"));
+
+				foreach (string addin in new[] { "runAccTiVoMenu_Click", "runEtiVoFaceMenu_Click" })
+				{
+					ui.ClickModal(status, addin);
+					Form offer = ui.Window("System.Windows.Forms.MessageBox+MessageBoxForm");
+					Assert.Equal("EtiVo", ui.Get<string>(offer, "Text"));
+					ui.Press(offer, "No");
+				}
+
+				string broken = Path.Combine(args[0], "Broken.show");
+				Directory.CreateDirectory(broken);
+				File.WriteAllText(Path.Combine(broken, "Broken.ty"), "not a show");
+				Assert.NotNull(ui.Field(status, "m_timer"));
+				// the daily search, on a thread of its own as its timer runs it
+				status.GetType().GetMethod("SearchJob", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(status, new object[] { null });
+				object balloon = ui.Field(status, "m_currentBaloon");
+				Assert.Equal("Found problematic shows", (string)ui.Field(balloon, "Title"));
+				Assert.StartsWith("EtiVo has detected 1 problematic show(s). These shows are taking up 10 on your harddrive(s)", (string)ui.Field(balloon, "Text"));
+				ui.Click(status, "statusNotification_BalloonClick");
+				ui.Window("EtiVo.Control.BadShowsForm");
+			}
+			finally
+			{
+				Environment.CurrentDirectory = cwd;
+			}
+		}
+
+		/// <summary>
+		/// Mono's installutil uninstalls EtiVoSrv.exe from a copy of the program folder, with a
+		/// registry of its own holding the Run key: the status program's Run value goes. (Its
+		/// install stops at OnBeforeInstall: Mono's installutil gives the installer no Context.)
+		/// </summary>
+		[Fact]
+		public void InstallUtilUninstallRemovesTheRunValue()
+		{
+			using (ServiceHost host = new ServiceHost(""))
+			{
+				string registry = Path.Combine(host.Dir, "registry");
+				string values = Path.Combine(registry, "LocalMachine", "software", "microsoft", "windows", "currentversion", "run", "values.xml");
+				Directory.CreateDirectory(Path.GetDirectoryName(values));
+				File.WriteAllText(values, "<values><value name=\"EtiVoSrv.exe\" type=\"string\">" + Path.Combine(host.Dir, "EtiVoControl.exe -status") + "</value></values>");
+				ProcessStartInfo info = new ProcessStartInfo("mono", "/usr/lib/mono/4.5/installutil.exe /u EtiVoSrv.exe");
+				info.WorkingDirectory = host.Dir;
+				info.UseShellExecute = false;
+				info.RedirectStandardOutput = true;
+				info.EnvironmentVariables["MONO_REGISTRY_PATH"] = registry;
+				using (Process p = Process.Start(info))
+				{
+					string output = p.StandardOutput.ReadToEnd();
+					p.WaitForExit();
+					Assert.Contains("M: OnAfterUninstall", output);
+					Assert.DoesNotContain("Can not", output);
+				}
+				Assert.DoesNotContain("EtiVoSrv.exe", File.ReadAllText(values));
+			}
+		}
+
+		/// <summary>The id of a running program whose command line holds these words.</summary>
+		private static int WaitForProgram(string program, string words)
+		{
+			int found = 0;
+			new Ui().WaitFor(delegate
+			{
+				foreach (string dir in Directory.GetDirectories("/proc"))
+				{
+					int pid;
+					if (!int.TryParse(Path.GetFileName(dir), out pid))
+						continue;
+					string line;
+					try { line = File.ReadAllText(Path.Combine(dir, "cmdline")).Replace('\0', ' '); }
+					catch (IOException) { continue; }
+					catch (UnauthorizedAccessException) { continue; }
+					if (line.Contains(program) && line.Contains(words))
+					{
+						found = pid;
+						return true;
+					}
+				}
+				return false;
+			}, program + " " + words);
+			return found;
+		}
+
+		/// <summary>Ends a program this test started, once it has run a little.</summary>
+		private static void End(int pid)
+		{
+			Thread.Sleep(3000);
+			Process p = Process.GetProcessById(pid);
+			Assert.False(p.HasExited);
+			p.Kill();
+		}
+	}
+
+	/// <summary>Pages on a loopback port: answers every GET and keeps the paths asked for.</summary>
+	public sealed class Pages : IDisposable
+	{
+		private TcpListener m_listener = new TcpListener(IPAddress.Loopback, 0);
+		public readonly List<string> Paths = new List<string>();
+		public int Port { get { return ((IPEndPoint)m_listener.LocalEndpoint).Port; } }
+
+		public Pages()
+		{
+			m_listener.Start();
+			Thread thread = new Thread(delegate()
+			{
+				try
+				{
+					while (true)
+						using (TcpClient client = m_listener.AcceptTcpClient())
+						{
+							StreamReader reader = new StreamReader(client.GetStream());
+							string[] request = (reader.ReadLine() ?? "").Split(' ');
+							while (!string.IsNullOrEmpty(reader.ReadLine()))
+							{
+							}
+							lock (Paths)
+								Paths.Add(request.Length > 1 ? request[1] : "");
+							byte[] reply = Encoding.ASCII.GetBytes("HTTP/1.0 200 OK\r\nContent-Type: text/html\r\n\r\n<html>EtiVoWeb</html>");
+							client.GetStream().Write(reply, 0, reply.Length);
+						}
+				}
+				catch (SocketException)
+				{
+				}
+				catch (ObjectDisposedException)
+				{
+				}
+			});
+			thread.IsBackground = true;
+			thread.Start();
+		}
+
+		public void Dispose()
+		{
+			m_listener.Stop();
+		}
+	}
+}
