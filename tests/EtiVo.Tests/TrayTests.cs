@@ -75,6 +75,42 @@ namespace EtiVo.Tests
 			}
 		}
 
+		[Fact]
+		public void QueueStatusPlaysAFinishedShowAndOpensItsFolder()
+		{
+			using (ServiceHost host = MediaTests.DefaultEncoderHost().Start())
+			{
+				string show, folder;
+				using (EtiVoServer server = host.Connect())
+					folder = MediaTests.EncodeShow(host, server, out show);
+				Run(host, "PlayAndOpenDirectory", show, folder);
+			}
+		}
+
+		/// <summary>Queue Status: Play plays the finished show's file, Open Directory shows its folder.</summary>
+		public static void PlayAndOpenDirectory(Ui ui, string[] args)
+		{
+			string cwd = Environment.CurrentDirectory;
+			Environment.CurrentDirectory = AppDomain.CurrentDomain.BaseDirectory;
+			try
+			{
+				Form status = ui.Open("EtiVo.Control.StatusForm");
+				ui.Click(status, "queueStatusMenuItem_Click");
+				Form queue = ui.Window("EtiVo.Control.QueuedShowsForm");
+				ui.Select(ui.WaitForItem((ListView)ui.Field(queue, "completedShowsList"), args[0], "the finished show"));
+				ui.Click(queue, "completedContextMenu_Popup");
+				Assert.True(ui.Get<bool>(ui.Field(queue, "playFromLanMenuItem"), "Enabled"));
+				ui.Click(queue, "playFromLanMenuItem_Click");
+				End(WaitForProgram("ffplay", args[1] + Path.DirectorySeparatorChar));
+				ui.Click(queue, "openDirectoryMenuItem_Click");
+				End(WaitForProgram("explorer.exe", args[1]));
+			}
+			finally
+			{
+				Environment.CurrentDirectory = cwd;
+			}
+		}
+
 		/// <summary>
 		/// Mono's installutil uninstalls EtiVoSrv.exe from a copy of the program folder, with a
 		/// registry of its own holding the Run key: the status program's Run value goes. (Its
