@@ -589,7 +589,7 @@ namespace EtiVo.Service
 					writer.WriteAttributeString("Protocol", protocol);
 					if (protocol == "FILE")
 					{
-						string fileString = "file://" + main.UncMovieFileName;
+						string fileString = new Uri(Path.GetFullPath(main.UncMovieFileName)).AbsoluteUri;
 						writer.WriteString(fileString);
 					}
 					else
@@ -626,7 +626,7 @@ namespace EtiVo.Service
 					writer.WriteAttributeString("Protocol", protocol);
 					if (protocol == "FILE")
 					{
-						string fileString = "file://" + vFile.UncMovieFileName;
+						string fileString = new Uri(Path.GetFullPath(vFile.UncMovieFileName)).AbsoluteUri;
 						writer.WriteString(fileString);
 					}
 					else

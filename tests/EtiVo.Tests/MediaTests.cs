@@ -50,7 +50,7 @@ namespace EtiVo.Tests
 				Path.Combine(host.Dir, "clip.mpg") + "\" /></sources>\n" + extra;
 		}
 
-		private static ServiceHost DefaultEncoderHost(string extra = "", string profiles = DefaultProfile)
+		internal static ServiceHost DefaultEncoderHost(string extra = "", string profiles = DefaultProfile)
 		{
 			ServiceHost host = new ServiceHost("");
 			MakeClip(host.Dir, "clip.mpg");
@@ -64,7 +64,7 @@ namespace EtiVo.Tests
 		}
 
 		/// <summary>Queues the first Demo show and waits until it is finished; returns its folder.</summary>
-		private static string EncodeShow(ServiceHost host, EtiVoServer server, out string show)
+		internal static string EncodeShow(ServiceHost host, EtiVoServer server, out string show)
 		{
 			string signature = ((QueueListResult)server.GetNotQueuedList(Source)).List.Cast<ShowQueueItem>().First(i => i.ShowName.Contains("Demo")).ShowName;
 			Assert.Equal(100, ((CodeResult)server.UEnqueue(signature, "Default.wme", Source)).ResultNumber);
@@ -73,7 +73,7 @@ namespace EtiVo.Tests
 			return Directory.GetDirectories(host.ShowsDir).Single(d => d.Contains("Demo"));
 		}
 
-		private static string Attribute(string file, string name)
+		internal static string Attribute(string file, string name)
 		{
 			using (MetaDataEditor editor = new MetaDataEditor())
 			{

@@ -9,15 +9,16 @@ namespace EtiVo.Service.Management
 	/// <summary>
 	/// Wraps one "timeSlot" element of a remote encoder's "timeTable", as TimeTable reads it:
 	/// days="1234567" (1 is Sunday), from="HH:mm", to="HH:mm". A missing bound means the slot is
-	/// open on that side (MinValue / MaxValue, the service's defaults).
+	/// open on that side (MinValue / MaxValue).
 	/// </summary>
 	public class TimeTableSettings
 	{
 		/// <summary>
-		/// "No start time" and "no end time", the values the service uses for a missing bound.
+		/// "No start time" and "no end time" (a missing bound, open for the service), as times of
+		/// day: TimeTableForm adds them to DateTime.MinValue to show them.
 		/// </summary>
-		public static readonly TimeSpan MinValue = TimeSpan.MinValue;
-		public static readonly TimeSpan MaxValue = TimeSpan.MaxValue;
+		public static readonly TimeSpan MinValue = TimeSpan.Zero;
+		public static readonly TimeSpan MaxValue = new TimeSpan(23, 59, 59);
 
 		private XmlElement m_xmlElement;
 		private ConfigWriter m_writer;
