@@ -73,7 +73,7 @@ namespace EtiVo.Tests
 			return Directory.GetDirectories(host.ShowsDir).Single(d => d.Contains("Demo"));
 		}
 
-		private static string Attribute(string file, string name)
+		internal static string Attribute(string file, string name)
 		{
 			using (MetaDataEditor editor = new MetaDataEditor())
 			{
