@@ -1,0 +1,96 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using System.Xml;
+using EtiVo.Service.Api;
+using Xunit;
+
+namespace EtiVo.Tests
+{
+	/// <summary>The configuration window's list tabs: Locations, Signatures, Encoding Profiles, Formats.</summary>
+	public partial class ControlTests
+	{
+		[Fact]
+		public void ConfigLocationsAndSignaturesReachTheService()
+		{
+			using (ServiceHost host = new ServiceHost(""))
+			{
+				string old = Path.Combine(host.Dir, "Shows");
+				string added = Path.Combine(host.Dir, "New");
+				Directory.CreateDirectory(added);
+				host.WriteSettings(ServiceHost.SimulationSettings("").Replace("dir=\"Shows\" http=\"http://localhost/Shows/\"", "dir=\"" + old + "\""));
+				int port = ServiceHost.FreePort();
+				using (StandIn web = StandIn.Web(added, port, "/New/"))
+				{
+					Run(host, "LocationsAndSignatures", added, "http://127.0.0.1:" + port + "/New/");
+					Assert.Contains("GET /New/EtiVoTest", web.Log);
+				}
+				XmlDocument doc = new XmlDocument();
+				doc.Load(Path.Combine(host.Dir, "Settings.Xml"));
+				Assert.Equal(added, doc.SelectSingleNode("/settings/locations/location/@dir").Value);
+				Assert.Equal("{Title}-{Episode}", doc.SelectSingleNode("/settings/showSignatures/showSignature[@title='The Simpsons']/@signature").Value);
+
+				host.Start();
+				using (EtiVoServer server = host.Connect())
+				{
+					StatusResult status = (StatusResult)server.GetStatus();
+					Assert.Equal(added, ((EtiVo.Service.Api.WebService.LocationInfo)Assert.Single(status.LocationList)).LocationDir);
+					string[] shows = ((QueueListResult)server.GetNotQueuedList(Source)).List.Cast<ShowQueueItem>().Select(i => i.ShowName).ToArray();
+					Assert.Contains(shows, s => s.StartsWith("{The Simpsons}-{"));
+				}
+			}
+		}
+
+		/// <summary>
+		/// Locations: adds one (its folder by the browser), tests both (files and HTTP), removes the
+		/// old one; Signatures: adds one, a custom pattern and its example; Apply, then read back.
+		/// </summary>
+		public static void LocationsAndSignatures(Ui ui, string[] args)
+		{
+			ui.Start();
+			Form config = ui.Window("EtiVo.Service.UI.ConfigForm");
+			ListView locations = (ListView)ui.Field(config, "locationsList");
+			Tab(ui, config, "Locations");
+			ui.Click(config, "locationsAddNewButton_Click");
+			ui.On(() => ((Control)ui.Field(config, "locationDirTextbox")).Text = args[0]);
+			ui.On(() => ((Control)ui.Field(config, "locationHttpTextbox")).Text = args[1]);
+			ui.ClickModal(config, "locationBrowseFolderButton_Click");
+			ui.Press(ui.Window("System.Windows.Forms.CommonDialog+DialogForm"), "OK");
+			ui.ClickModal(config, "locationsTestButton_Click");
+			ui.Press(ui.Window("System.Windows.Forms.MessageBox+MessageBoxForm"), "OK");
+			Assert.Equal(new[] { "Success!", "Success!" }, (string[])ui.On(() => locations.Items.Cast<ListViewItem>().Select(i => i.SubItems[2].Text).ToArray()));
+			ui.Select((ListViewItem)ui.On(() => locations.Items[0]));
+			ui.ClickModal(config, "removeLocationButton_Click");
+			ui.Press(ui.Window("System.Windows.Forms.MessageBox+MessageBoxForm"), "Yes");
+
+			Tab(ui, config, "Signatures");
+			ui.Click(config, "signatureAddNewButton_Click");
+			ui.On(() => ((Control)ui.Field(config, "signatureTitleTextbox")).Text = "The Simpsons");
+			ui.On(() => ((RadioButton)ui.Field(config, "otherSignatureRadio")).Checked = true);
+			Assert.Equal("{Title}{AirDate}{Episode}{Channel}", Ui.Text(config, "otherSignatureTextbox"));
+			ui.On(() => ((Control)ui.Field(config, "otherSignatureTextbox")).Text = "{Title}-{Episode}");
+			Assert.Equal("{The Simpsons}-{Bart does something funny}", Ui.Text(config, "signatureExampleTextbox"));
+			ui.Click(config, "applyButton_Click");
+			ui.Dispose(config);
+
+			ui.Start();
+			config = ui.Window("EtiVo.Service.UI.ConfigForm");
+			locations = (ListView)ui.Field(config, "locationsList");
+			Tab(ui, config, "Locations");
+			Assert.Equal(args[0], (string)ui.On(() => locations.Items.Cast<ListViewItem>().Single().Text));
+			ListView signatures = (ListView)ui.Field(config, "signaturesList");
+			Tab(ui, config, "Signatures");
+			ui.Select((ListViewItem)ui.On(() => signatures.Items.Cast<ListViewItem>().Single(i => i.Text == "The Simpsons")));
+			Assert.True(ui.Get<bool>(ui.Field(config, "otherSignatureRadio"), "Checked"));
+			Assert.Equal("{The Simpsons}-{Bart does something funny}", Ui.Text(config, "signatureExampleTextbox"));
+		}
+
+		/// <summary>Shows a tab of the configuration window, as a click on it does.</summary>
+		private static void Tab(Ui ui, Form config, string text)
+		{
+			TabControl tabs = (TabControl)ui.Field(config, "mainTab");
+			ui.On(() => tabs.SelectedTab = tabs.TabPages.Cast<TabPage>().Single(t => t.Text == text));
+		}
+	}
+}
