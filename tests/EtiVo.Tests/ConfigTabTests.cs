@@ -86,6 +86,100 @@ namespace EtiVo.Tests
 			Assert.Equal("{The Simpsons}-{Bart does something funny}", Ui.Text(config, "signatureExampleTextbox"));
 		}
 
+		[Fact]
+		public void ConfigProfilesAndFormatsAreTestedAndReachTheService()
+		{
+			using (ServiceHost host = new ServiceHost(ServiceHost.SimulationSettings("")))
+			{
+				string outside = Path.Combine(host.Dir, "Profiles");
+				Directory.CreateDirectory(outside);
+				File.Copy(Path.Combine(host.Dir, "Default.wme"), Path.Combine(outside, "Fast.wme"));
+				// the preview test counts every image in its folder: none left from before
+				string previews = Path.Combine(Path.GetTempPath(), "EtiVoTest");
+				if (Directory.Exists(previews))
+					Directory.Delete(previews, true);
+				Run(host, "ProfilesAndFormats", Path.Combine(outside, "Fast.wme"), Path.Combine(host.Dir, "sample.mpg"));
+
+				XmlDocument doc = new XmlDocument();
+				doc.Load(Path.Combine(host.Dir, "Settings.Xml"));
+				Assert.Equal("Fast.wme", doc.SelectSingleNode("/settings/encoderSettings/encoderSetting/@file").Value);
+				Assert.Equal("Fast", doc.SelectSingleNode("/settings/encoderSettings/encoderSetting/@description").Value);
+				Assert.True(File.Exists(Path.Combine(host.Dir, "Fast.wme")));
+				XmlElement format = (XmlElement)doc.SelectSingleNode("/settings/formats/format[@ext='mpg']");
+				Assert.Equal("MPEG", format.GetAttribute("name"));
+				Assert.Equal("True", format.GetAttribute("avoidPreviews"));
+
+				host.Start();
+				using (EtiVoServer server = host.Connect())
+					Assert.Equal(new[] { "Fast.wme" }, ((EncoderSettingListResult)server.GetEncoderSettingList()).Cast<EncoderSettingItem>().Select(p => p.Name).ToArray());
+			}
+		}
+
+		/// <summary>
+		/// Encoding Profiles: adds one (browsed outside the program folder, copied in), moves it up,
+		/// tests the files, removes the old one; Formats: adds one, avoids its previews, tests its
+		/// preview images; Apply, then read back.
+		/// </summary>
+		public static void ProfilesAndFormats(Ui ui, string[] args)
+		{
+			ui.Start();
+			Form config = ui.Window("EtiVo.Service.UI.ConfigForm");
+			ListView profiles = (ListView)ui.Field(config, "encoderProfileList");
+			Tab(ui, config, "Encoding Profiles");
+			ui.ClickModal(config, "encoderProfileAddNewButton_Click");
+			ChooseFile(ui, config, "openEncoderProfileFileDialog", args[0]);
+			ui.Press(ui.Window("System.Windows.Forms.MessageBox+MessageBoxForm"), "Yes");
+			ui.WaitFor(() => Ui.Text(config, "encoderProfileFileNameTextbox") == "Fast.wme", "the profile to be copied");
+			ui.On(() => ((Control)ui.Field(config, "encoderProfileDescriptionTextBox")).Text = "Fast");
+			ui.Click(config, "profileMoveUpButton_Click");
+			ui.ClickModal(config, "encoderProfileTestButton_Click");
+			ui.Press(ui.Window("System.Windows.Forms.MessageBox+MessageBoxForm"), "OK");
+			Assert.Equal(new[] { "Fast.wme:Fast:Success!", "Default.wme:Default:Success!" }, (string[])ui.On(() => profiles.Items.Cast<ListViewItem>()
+				.Select(i => i.Text + ":" + i.SubItems[1].Text + ":" + i.SubItems[2].Text).ToArray()));
+			ui.Select((ListViewItem)ui.On(() => profiles.Items[1]));
+			ui.ClickModal(config, "encoderProfileRemoveButton_Click");
+			ui.Press(ui.Window("System.Windows.Forms.MessageBox+MessageBoxForm"), "Yes");
+
+			Tab(ui, config, "Formats");
+			ui.Click(config, "videoFormatAddButton_Click");
+			ui.On(() => ((Control)ui.Field(config, "videoFormatExtensionTextbox")).Text = "mpg");
+			ui.On(() => ((Control)ui.Field(config, "videoFormatNameTextbox")).Text = "MPEG");
+			ui.On(() => ((CheckBox)ui.Field(config, "videoFormatAvoidPreviewCheckbox")).Checked = true);
+			ui.ClickModal(config, "testFormat_Click");
+			ui.Press(ui.Window("System.Windows.Forms.MessageBox+MessageBoxForm"), "OK");
+			ChooseFile(ui, config, "openFormatTestFile", args[1]);
+			Form images = ui.Window("EtiVo.Service.UI.ImageViewerForm");
+			Assert.NotEqual(0, ui.Get<int>(ui.Get<object>(ui.Field(images, "imageList"), "Items"), "Count"));
+			ui.Press(images, "OK");
+			ui.Click(config, "applyButton_Click");
+			ui.Dispose(config);
+
+			ui.Start();
+			config = ui.Window("EtiVo.Service.UI.ConfigForm");
+			profiles = (ListView)ui.Field(config, "encoderProfileList");
+			Tab(ui, config, "Encoding Profiles");
+			Assert.Equal("Fast.wme", (string)ui.On(() => profiles.Items.Cast<ListViewItem>().Single().Text));
+			ListView formats = (ListView)ui.Field(config, "videoFormatList");
+			Tab(ui, config, "Formats");
+			ui.Select((ListViewItem)ui.On(() => formats.Items.Cast<ListViewItem>().Single(i => i.Text == "mpg")));
+			Assert.True(ui.Get<bool>(ui.Field(config, "videoFormatAvoidPreviewCheckbox"), "Checked"));
+		}
+
+		private static void Dump(Ui ui)
+		{
+			System.Threading.Thread.Sleep(5000);
+			throw new Exception((string)ui.On(() => string.Join("; ", Application.OpenForms.Cast<Form>().Select(f => f.GetType().FullName + " " + f.Visible + " " + f.Text + " " + (f.GetType().Name == "MessageBoxForm" ? (string)ui.Field(f, "msgbox_text") : "")))));
+		}
+
+		/// <summary>Picks a file in an open file dialog of the window: its name typed, then Open.</summary>
+		private static void ChooseFile(Ui ui, Form config, string dialog, string file)
+		{
+			object files = ui.Field(config, dialog);
+			ui.Window("System.Windows.Forms.CommonDialog+DialogForm");
+			ui.On(() => ((Control)ui.Field(files, "fileNameComboBox")).Text = file);
+			ui.On(delegate { ((Button)ui.Field(files, "openSaveButton")).PerformClick(); return null; });
+		}
+
 		/// <summary>Shows a tab of the configuration window, as a click on it does.</summary>
 		private static void Tab(Ui ui, Form config, string text)
 		{
