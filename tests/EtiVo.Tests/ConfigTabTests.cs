@@ -165,12 +165,6 @@ namespace EtiVo.Tests
 			Assert.True(ui.Get<bool>(ui.Field(config, "videoFormatAvoidPreviewCheckbox"), "Checked"));
 		}
 
-		private static void Dump(Ui ui)
-		{
-			System.Threading.Thread.Sleep(5000);
-			throw new Exception((string)ui.On(() => string.Join("; ", Application.OpenForms.Cast<Form>().Select(f => f.GetType().FullName + " " + f.Visible + " " + f.Text + " " + (f.GetType().Name == "MessageBoxForm" ? (string)ui.Field(f, "msgbox_text") : "")))));
-		}
-
 		/// <summary>Picks a file in an open file dialog of the window: its name typed, then Open.</summary>
 		private static void ChooseFile(Ui ui, Form config, string dialog, string file)
 		{
