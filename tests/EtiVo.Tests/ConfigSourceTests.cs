@@ -1,0 +1,144 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using System.Xml;
+using Xunit;
+
+namespace EtiVo.Tests
+{
+	/// <summary>The Video Sources tab of the configuration window and its tests.</summary>
+	public partial class ControlTests
+	{
+		[Fact]
+		public void VideoSourcesAreAddedConfiguredDetectedAndRemoved()
+		{
+			string shows = Path.Combine(Path.GetTempPath(), "tivo-shows-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(shows);
+			File.WriteAllBytes(Path.Combine(shows, "simpsons.mpg"), new byte[1200000]);
+			File.WriteAllText(Path.Combine(shows, "simpsons.info"), "title: The Simpsons\nepisode: Bart Gets Famous\nchannel: 5\ncallsign: KQPC\n");
+			int ftp = ServiceHost.FreePort(), web = ServiceHost.FreePort(), beacon = ServiceHost.FreePort();
+			using (StandIn tivo = StandIn.TiVo(shows, "--ftp " + ftp + " --web " + web + " --beacon " + beacon))
+			using (ServiceHost host = new ServiceHost(ServiceHost.SimulationSettings("")).Start())
+			{
+				// the window's tracker hears the TiVo's beacon on a port of its own
+				host.WriteSettings(ServiceHost.SimulationSettings("<ttgTrackerPort>" + beacon + "</ttgTrackerPort>"));
+				Run(host, "SourcesAddConfigureDetectRemove", ftp.ToString(), web.ToString(), host.Port.ToString());
+				Assert.Contains("RETR", tivo.Log);
+
+				XmlDocument doc = new XmlDocument();
+				doc.Load(Path.Combine(host.Dir, "Settings.Xml"));
+				Assert.Equal("1234567890", doc.SelectSingleNode("/settings/tivoToGo/@mak").Value);
+				Assert.Equal("decoder", doc.SelectSingleNode("/settings/tivoToGo/@password").Value);
+				Assert.Equal(new[] { "Simulation", "Living Room", "FTP", "TTG", "Remote" },
+					doc.SelectNodes("/settings/sources/source/@name").Cast<XmlNode>().Select(n => n.Value).ToArray());
+				XmlElement mfs = (XmlElement)doc.SelectSingleNode("/settings/sources/source[@name='FTP']");
+				Assert.Equal("EtiVo.Service.MfsFtpSource", mfs.GetAttribute("type"));
+				Assert.Equal(ftp.ToString(), mfs.GetAttribute("port"));
+				Assert.Equal("True", mfs.GetAttribute("passive"));
+				Assert.Equal("Living Room", doc.SelectSingleNode("/settings/sources/source[@name='Living Room' and @type='EtiVo.Service.TiVoToGoSource']/@host").Value);
+				Assert.Equal("127.0.0.1:" + web, doc.SelectSingleNode("/settings/sources/source[@name='TTG']/@host").Value);
+				Assert.Equal(host.Port.ToString(), doc.SelectSingleNode("/settings/sources/source[@name='Remote' and @type='EtiVo.Service.EtiVoSource']/etivo/@port").Value);
+			}
+		}
+
+		/// <summary>
+		/// TiVo To Go Info, Auto Detect adding the TiVo heard, a source of each kind Add New...
+		/// offers with its dialog (the MFS FTP test against the TiVo), removing one; Apply, and
+		/// the window opened again reads it all back.
+		/// </summary>
+		public static void SourcesAddConfigureDetectRemove(Ui ui, string[] args)
+		{
+			ui.Start();
+			Form config = ui.Window("EtiVo.Service.UI.ConfigForm");
+			VideoSourcesTab(ui, config);
+			ui.ClickModal(config, "tivoToGoInfoButton_Click");
+			Form info = ui.Window("EtiVo.Service.UI.TiVoToGoInfoConfigForm");
+			Enter(ui, info, "makTextbox", "1234567890");
+			Enter(ui, info, "passwordTextbox", "decoder");
+			ui.Press(info, "OK");
+
+			ui.ClickModal(config, "autoDetectButton_Click");
+			Form wait = ui.Window("EtiVo.Service.UI.CancelForm");
+			// ends as its timer would, once the TiVo was heard
+			System.Reflection.MethodInfo heard = System.Type.GetType("EtiVo.Service.TtgTracker, EtiVoSrvDll", true)
+				.GetMethod("GetMachinesSnapshot", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic);
+			ui.WaitFor(() => ((Array)heard.Invoke(null, null)).Length > 0, "the TiVo's beacon");
+			ui.Call(wait, "Exit");
+			ui.Press(ui.Window("System.Windows.Forms.MessageBox+MessageBoxForm"), "Yes");
+			ListView sources = (ListView)ui.Field(config, "sourcesList");
+			ui.WaitFor(() => ui.Get<int>(ui.Get<object>(sources, "Items"), "Count") == 2, "the detected TiVo");
+
+			Form mfs = AddSource(ui, config, "FTP", "MfsFtp Data Source", "EtiVo.Service.UI.MfsFtpConfigForm");
+			Enter(ui, mfs, "hostName", "127.0.0.1");
+			Enter(ui, mfs, "portTextbox", args[0]);
+			ui.On(() => ((CheckBox)ui.Field(mfs, "passiveCheckbox")).Checked = true);
+			ui.Click(mfs, "testButton_Click");
+			ListBox results = (ListBox)ui.Field(mfs, "testListbox");
+			ui.WaitFor(() => ((string[])ui.On(() => results.Items.Cast<string>().ToArray())).Contains("Tests ended."), "the MFS FTP test");
+			string[] lines = (string[])ui.On(() => results.Items.Cast<string>().ToArray());
+			Assert.True(lines.Contains("File downloaded successfully.") && !lines.Contains("Failed!"), string.Join("\n", lines));
+			ui.Press(mfs, "OK");
+
+			Form old = AddSource(ui, config, "Old", "Old MfsFtp Source", "EtiVo.Service.UI.MfsFtpConfigForm");
+			Enter(ui, old, "hostName", "127.0.0.1");
+			ui.Press(old, "OK");
+			Form ttg = AddSource(ui, config, "TTG", "TiVo To Go", "EtiVo.Service.UI.TiVoToGoStationConfigForm");
+			Enter(ui, ttg, "hostName", "127.0.0.1:" + args[1]);
+			ui.Press(ttg, "OK");
+			Form etivo = AddSource(ui, config, "Remote", "EtiVo Over EtiVo source", "EtiVo.Service.UI.EtiVoConfigForm");
+			Enter(ui, etivo, "hostTextbox", "127.0.0.1");
+			Enter(ui, etivo, "portTextbox", args[2]);
+			ui.Press(etivo, "OK");
+
+			ui.Select((ListViewItem)ui.On(() => sources.Items.Cast<ListViewItem>().Single(i => i.Text == "Old")));
+			ui.On(() => { ((Button)ui.Field(config, "removeSourceButton")).PerformClick(); return null; });
+			ui.Click(config, "applyButton_Click");
+			ui.Dispose(config);
+
+			ui.Start();
+			config = ui.Window("EtiVo.Service.UI.ConfigForm");
+			VideoSourcesTab(ui, config);
+			sources = (ListView)ui.Field(config, "sourcesList");
+			Assert.Equal(new[] { "Simulation", "Living Room", "FTP", "TTG", "Remote" },
+				(string[])ui.On(() => sources.Items.Cast<ListViewItem>().Select(i => i.Text).ToArray()));
+			ui.Select((ListViewItem)ui.On(() => sources.Items[2]));
+			ui.ClickModal(config, "sourcesList_DoubleClick");
+			mfs = ui.Window("EtiVo.Service.UI.MfsFtpConfigForm");
+			Assert.Equal(args[0], Ui.Text(mfs, "portTextbox"));
+			Assert.True(ui.Get<bool>(ui.Field(mfs, "passiveCheckbox"), "Checked"));
+			ui.Press(mfs, "Cancel");
+			ui.Select((ListViewItem)ui.On(() => sources.Items[3]));
+			ui.ClickModal(config, "configureVideoButton_Click");
+			ttg = ui.Window("EtiVo.Service.UI.TiVoToGoStationConfigForm");
+			Assert.Equal("127.0.0.1:" + args[1], Ui.Text(ttg, "hostName"));
+			ui.Press(ttg, "Cancel");
+			ui.ClickModal(config, "tivoToGoInfoButton_Click");
+			info = ui.Window("EtiVo.Service.UI.TiVoToGoInfoConfigForm");
+			Assert.Equal("1234567890", Ui.Text(info, "makTextbox"));
+			ui.Press(info, "Cancel");
+		}
+
+		/// <summary>Add New... with a name and a kind of source; returns the source's configuration dialog.</summary>
+		private static Form AddSource(Ui ui, Form config, string name, string kind, string dialog)
+		{
+			ui.ClickModal(config, "addSourceButton_Click");
+			Form add = ui.Window("EtiVo.Service.UI.AddNewSourceForm");
+			Enter(ui, add, "nameTextbox", name);
+			ComboBox types = (ComboBox)ui.Field(add, "typeCombo");
+			ui.On(() => types.SelectedItem = types.Items.Cast<object>().Single(t => t.ToString() == kind));
+			ui.Press(add, "OK");
+			return ui.Window(dialog);
+		}
+
+		private static void VideoSourcesTab(Ui ui, Form config)
+		{
+			ui.On(() => ((TabControl)ui.Field(config, "mainTab")).SelectedIndex = 2);
+		}
+
+		private static void Enter(Ui ui, Form form, string control, string text)
+		{
+			ui.On(() => ((Control)ui.Field(form, control)).Text = text);
+		}
+	}
+}
