@@ -119,6 +119,66 @@ namespace EtiVo.Tests
 			ui.Press(info, "Cancel");
 		}
 
+		[Fact]
+		public void TestEtiVoAndTheSourceEncodingTestPass()
+		{
+			using (ServiceHost host = new ServiceHost(""))
+			{
+				// the default encoder: no encoder element, as installed; the location by its full
+				// path, as Test EtiVo starts the service from this process's directory
+				host.WriteSettings(ServiceHost.SimulationSettings("").Replace("dir=\"Shows\"", "dir=\"" + host.ShowsDir + "\"")
+					.Replace("<encoder type=\"EtiVo.Service.NullEncoder\"><settings fail=\"0\" time=\"1\" /></encoder>\n", ""));
+				host.Start();
+				File.WriteAllText(Path.Combine(host.Dir, "Addins", "SimulationShowTest.cs"),
+					"// Addin\n// Import:System.Windows.Forms.dll\nusing System.IO;\nusing EtiVo.Service.Addin;\n" +
+					"[SourceEncoderTest(\"Simulation show\", \"The show of the simulation source.\")]\n" +
+					"public class SimulationShowTest : ISourceEncoderTest {\n  string m_file = Path.GetTempFileName() + \".mpg\";\n" +
+					"  public bool Test(System.Windows.Forms.IWin32Window parent, out string fileName) {\n" +
+					"    File.Copy(\"" + Path.Combine(host.Dir, "sample.mpg") + "\", m_file);\n    fileName = m_file;\n    return true;\n  }\n" +
+					"  public void CleanUp() { File.Delete(m_file); }\n}\n");
+				Run(host, "TestEtiVoAndSourceEncoding");
+				Assert.True(host.HasExited, "Test EtiVo stops the running service");
+			}
+		}
+
+		/// <summary>
+		/// Test... (source encoding) encodes the add-in's show with the default encoder and the
+		/// profile picked; Test EtiVo stops the running service, then runs EtiVo in console and
+		/// in service mode.
+		/// </summary>
+		public static void TestEtiVoAndSourceEncoding(Ui ui, string[] args)
+		{
+			ui.Start();
+			Form config = ui.Window("EtiVo.Service.UI.ConfigForm");
+			ui.ClickModal(config, "testSourceEncodingButton_Click");
+			Form test = ui.Window("EtiVo.Service.UI.SourceEncodingTestForm");
+			ListView tests = (ListView)ui.Field(test, "testListView");
+			ui.Select((ListViewItem)ui.On(() => tests.Items.Cast<ListViewItem>().Single(i => i.Text == "Simulation show")));
+			ui.ClickModal(test, "testButton_Click");
+			ui.Press(ui.Window("EtiVo.Service.UI.EncoderSettingPickerForm"), "OK");
+			Form result = ui.Window("EtiVo.Service.UI.EncoderTestFileResultForm");
+			string file = (string)ui.Field(result, "m_file");
+			Assert.Equal(".wmv", Path.GetExtension(file));
+			// an ASF file (its header object) with the show in it
+			Assert.Equal(new byte[] { 0x30, 0x26, 0xB2, 0x75 }, File.ReadAllBytes(file).Take(4).ToArray());
+			Assert.True(new FileInfo(file).Length > 10000, file);
+			File.Delete(file);
+			ui.Press(result, "OK");
+			ui.Close(test);
+
+			ui.ClickModal(config, "testEtiVoButton_Click");
+			Form box = ui.Window("System.Windows.Forms.MessageBox+MessageBoxForm");
+			Assert.StartsWith("There seem to still be EtiVo instances running.", (string)ui.Field(box, "msgbox_text"));
+			ui.Press(box, "OK");
+			ui.WaitFor(() => !ui.Get<bool>(box, "Visible"), "the question to close");
+			Form end = null;
+			ui.WaitFor(() => (end = (Form)ui.On(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && f != config &&
+				(f.GetType().Name == "ErrorReportForm" || f.GetType().Name == "MessageBoxForm")))) != null, "the test's end");
+			Assert.True(end.GetType().Name == "MessageBoxForm", string.Join("\n", (string[])ui.On(() => end.Controls.Cast<Control>().Select(c => c.Text).ToArray())));
+			Assert.Equal("Test was successful!", (string)ui.Field(end, "msgbox_text"));
+			ui.Press(end, "OK");
+		}
+
 		/// <summary>Add New... with a name and a kind of source; returns the source's configuration dialog.</summary>
 		private static Form AddSource(Ui ui, Form config, string name, string kind, string dialog)
 		{

@@ -63,7 +63,9 @@ namespace EtiVo.Service.Management
 		{
 			get
 			{
-				return m_xmlElement.GetAttribute("type");
+				// No type (the settings as installed have no encoder) is the default encoder.
+				string type = m_xmlElement.GetAttribute("type");
+				return Utils.IsNullOrEmpty(type) ? typeof(WM9Encoder).FullName : type;
 			}
 			set
 			{

@@ -538,7 +538,7 @@ namespace EtiVo.Service.UI
 		#region Kill the bastards!
 		#region EtiVo Process Stuff
 		private bool IsEtiVoProcessDown(out System.Diagnostics.Process[] list) {
-			list = System.Diagnostics.Process.GetProcessesByName("EtiVoSrv");
+			list = Processes.GetProcessesByName("EtiVoSrv");
 			return (list.Length == 0);
 		}
 		private bool KillEtiVos() {
