@@ -117,6 +117,7 @@ namespace EtiVo.Tests
 			info = ui.Window("EtiVo.Service.UI.TiVoToGoInfoConfigForm");
 			Assert.Equal("1234567890", Ui.Text(info, "makTextbox"));
 			ui.Press(info, "Cancel");
+			ui.Dispose(config);
 		}
 
 		[Fact]
@@ -177,6 +178,7 @@ namespace EtiVo.Tests
 			Assert.True(end.GetType().Name == "MessageBoxForm", string.Join("\n", (string[])ui.On(() => end.Controls.Cast<Control>().Select(c => c.Text).ToArray())));
 			Assert.Equal("Test was successful!", (string)ui.Field(end, "msgbox_text"));
 			ui.Press(end, "OK");
+			ui.Dispose(config);
 		}
 
 		/// <summary>Add New... with a name and a kind of source; returns the source's configuration dialog.</summary>
