@@ -367,11 +367,11 @@ namespace EtiVo.Service {
         if (m_encoderClass == null) {
           XmlElement encoderElement = (XmlElement)m_document.DocumentElement.SelectSingleNode(EncoderElement);
           if (encoderElement != null) {
-            // GetAttribute returns an empty string, not null, when the attribute is missing, so
-            // the WM9 fallback below applies only when no encoder element exists at all.
             m_encoderClass = encoderElement.GetAttribute(TypeAttribute);
           }
-          if (m_encoderClass == null) {
+          // No encoder element, or one without a type (as the configuration window writes it),
+          // is the WM9 encoder.
+          if (Utils.IsNullOrEmpty(m_encoderClass)) {
             m_encoderClass = typeof(WM9Encoder).FullName;
           }
         }

@@ -78,7 +78,8 @@ namespace EtiVo.Tests
 		[Fact]
 		public void QueueStatusPlaysAFinishedShowAndOpensItsFolder()
 		{
-			using (ServiceHost host = MediaTests.DefaultEncoderHost().Start())
+			// the encoder element without a type, as the configuration window leaves it: the default encoder
+			using (ServiceHost host = MediaTests.DefaultEncoderHost("<encoder />").Start())
 			{
 				string show, folder;
 				using (EtiVoServer server = host.Connect())
