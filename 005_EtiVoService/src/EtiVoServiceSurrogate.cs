@@ -1084,7 +1084,7 @@ namespace EtiVo.Service
 		/// <returns></returns>
 		private static bool IsEtiVoUp()
 		{
-			Process[] oProcesses = Process.GetProcessesByName("EtiVoSrv");
+			Process[] oProcesses = Processes.GetProcessesByName("EtiVoSrv");
 			return (oProcesses.Length>1);
 		}
 

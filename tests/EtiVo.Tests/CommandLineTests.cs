@@ -40,10 +40,14 @@ namespace EtiVo.Tests
 		[Fact]
 		public void MaintenanceFixesBareAmpersands()
 		{
-			using (ServiceHost host = Host())
+			using (ServiceHost host = Host().Start())
 			{
 				string folder = MakeShowFolder(host, "Broken", "EtiVoInfo.Xml", "<?xml version=\"1.0\"?><ShowInfo><Title>Tom & Jerry &amp; co</Title></ShowInfo>");
 				int exit;
+				// while the service runs, maintenance asks first, and "n" leaves the shows alone
+				Assert.Contains("EtiVo detected another copy running", host.Run("-m:a", "n", out exit));
+				Assert.Contains("Tom & Jerry &amp;", File.ReadAllText(Path.Combine(folder, "EtiVoInfo.Xml")));
+				host.Stop();
 				host.Run("-m:a", null, out exit);
 				XmlDocument doc = new XmlDocument();
 				doc.Load(Path.Combine(folder, "EtiVoInfo.Xml"));
