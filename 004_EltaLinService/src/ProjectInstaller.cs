@@ -136,7 +136,7 @@ namespace EtiVo.Service
                 {
                     // Failures are swallowed per name and per process so one process that has
                     // exited or refuses to die does not stop the uninstall.
-                    System.Diagnostics.Process[] procs = System.Diagnostics.Process.GetProcessesByName(pname);
+                    System.Diagnostics.Process[] procs = EtiVo.Processes.GetProcessesByName(pname);
                     foreach (System.Diagnostics.Process p in procs)
                     {
                         try

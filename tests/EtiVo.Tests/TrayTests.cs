@@ -114,7 +114,8 @@ namespace EtiVo.Tests
 
 		/// <summary>
 		/// Mono's installutil uninstalls EtiVoSrv.exe from a copy of the program folder, with a
-		/// registry of its own holding the Run key: the status program's Run value goes. (Its
+		/// registry of its own holding the Run key: the running status program is closed and its Run
+		/// value goes. (Its
 		/// install stops at OnBeforeInstall: Mono's installutil gives the installer no Context.)
 		/// </summary>
 		[Fact]
@@ -126,11 +127,14 @@ namespace EtiVo.Tests
 				string values = Path.Combine(registry, "LocalMachine", "software", "microsoft", "windows", "currentversion", "run", "values.xml");
 				Directory.CreateDirectory(Path.GetDirectoryName(values));
 				File.WriteAllText(values, "<values><value name=\"EtiVoSrv.exe\" type=\"string\">" + Path.Combine(host.Dir, "EtiVoControl.exe -status") + "</value></values>");
-				ProcessStartInfo info = new ProcessStartInfo("mono", "/usr/lib/mono/4.5/installutil.exe /u EtiVoSrv.exe");
+				ProcessStartInfo info = new ProcessStartInfo("mono", "EtiVoControl.exe -status");
 				info.WorkingDirectory = host.Dir;
 				info.UseShellExecute = false;
-				info.RedirectStandardOutput = true;
 				info.EnvironmentVariables["MONO_REGISTRY_PATH"] = registry;
+				Process status = Process.Start(info);
+				Thread.Sleep(3000);
+				info.Arguments = "/usr/lib/mono/4.5/installutil.exe /u EtiVoSrv.exe";
+				info.RedirectStandardOutput = true;
 				using (Process p = Process.Start(info))
 				{
 					string output = p.StandardOutput.ReadToEnd();
@@ -138,6 +142,8 @@ namespace EtiVo.Tests
 					Assert.Contains("M: OnAfterUninstall", output);
 					Assert.DoesNotContain("Can not", output);
 				}
+				// the status program of this folder was closed before the uninstall
+				Assert.True(status.WaitForExit(10000));
 				Assert.DoesNotContain("EtiVoSrv.exe", File.ReadAllText(values));
 			}
 		}
