@@ -36,7 +36,12 @@ namespace EtiVo.Tests
 			}
 			finally
 			{
-				AppDomain.Unload(domain);
+				// a thread of the domain may still wait on the service, which ends after this: the
+				// unload finishes then
+				Thread unload = new Thread(() => AppDomain.Unload(domain));
+				unload.IsBackground = true;
+				unload.Start();
+				unload.Join(10000);
 			}
 		}
 
