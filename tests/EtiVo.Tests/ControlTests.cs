@@ -49,12 +49,21 @@ namespace EtiVo.Tests
 		public void StatusTrayFollowsTheServiceAndStartsAndStopsIt()
 		{
 			using (ServiceHost host = new ServiceHost(ServiceHost.SimulationSettings("")))
+			{
+				// shows enough that reading them keeps the service starting up for some seconds
+				for (int i = 0; i < 1000; i++)
+				{
+					string folder = Path.Combine(host.ShowsDir, "Show " + i + ".show");
+					Directory.CreateDirectory(folder);
+					File.WriteAllText(Path.Combine(folder, "EtiVoInfo.Xml"), "<?xml version=\"1.0\"?><ShowInfo><Title>Show " + i + "</Title></ShowInfo>");
+				}
 				Run(host, "StatusStartsAndStops", host.Port.ToString());
+			}
 		}
 
 		/// <summary>
-		/// The tray with the service down, Start (the service runs under mono-service), running
-		/// with the service's figures, Stop.
+		/// The tray with the service down, Start (the service runs under mono-service), starting
+		/// up with the loading icons, running with the service's figures, Stop.
 		/// </summary>
 		public static void StatusStartsAndStops(Ui ui, string[] args)
 		{
@@ -65,6 +74,9 @@ namespace EtiVo.Tests
 			Assert.True(ui.Get<bool>(ui.Field(status, "startServiceButton"), "Enabled"));
 
 			ui.Click(status, "startServiceButton_Click");
+			ui.WaitFor(() => Ui.Text(status, "statusLabel") == "EtiVo is starting up", "the service to start up");
+			Assert.StartsWith("EtiVo is starting up", ui.Get<string>(ui.Field(status, "statusNotification"), "Text"));
+			Assert.Contains(ui.Get<object>(ui.Field(status, "statusNotification"), "Icon"), new[] { ui.TrayIcon("Loading1"), ui.TrayIcon("Loading2"), ui.TrayIcon("Loading3") });
 			ui.WaitFor(() => Ui.Text(status, "statusLabel") == "EtiVo is up and running", "the service to run");
 			Assert.StartsWith("EtiVo is up and running - Uptime is: 0 days, 00:", ui.Get<string>(ui.Field(status, "statusNotification"), "Text"));
 			Assert.Same(ui.TrayIcon("Running"), ui.Get<object>(ui.Field(status, "statusNotification"), "Icon"));
