@@ -50,7 +50,7 @@ namespace EtiVo.Tests
 			ui.Start();
 			Form config = ui.Window("EtiVo.Service.UI.ConfigForm");
 			ListView list = (ListView)ui.Field(config, "remoteEncodersList");
-			ui.On(() => ((TabControl)ui.Field(config, "mainTab")).SelectedIndex = 7);
+			Tab(ui, config, "Remote Encoders");
 			AddEncoder(ui, config, "Remote", args[0], "remote");
 			AddEncoder(ui, config, "Refused", args[0], "wrong");
 			AddEncoder(ui, config, "Gone", args[0], "");
@@ -77,7 +77,7 @@ namespace EtiVo.Tests
 			ui.Start();
 			config = ui.Window("EtiVo.Service.UI.ConfigForm");
 			list = (ListView)ui.Field(config, "remoteEncodersList");
-			ui.On(() => ((TabControl)ui.Field(config, "mainTab")).SelectedIndex = 7);
+			Tab(ui, config, "Remote Encoders");
 			Assert.Equal(new[] { "Refused", "Remote" }, Column(ui, list, 0));
 			table = TimeTable(ui, config, list);
 			Assert.Equal(new[] { "08:00 - 23:59" }, Column(ui, (ListView)ui.Field(table, "timeList"), 1));
@@ -113,11 +113,6 @@ namespace EtiVo.Tests
 			SetText(ui, config, "encoderHostTextbox", "127.0.0.1");
 			SetText(ui, config, "encoderPortTextbox", port);
 			SetText(ui, config, "encoderPasswordTextbox", password);
-		}
-
-		private static void SetText(Ui ui, Form form, string control, string text)
-		{
-			ui.On(() => ((Control)ui.Field(form, control)).Text = text);
 		}
 
 		private static string[] Column(Ui ui, ListView list, int column)
@@ -223,20 +218,7 @@ namespace EtiVo.Tests
 		/// <summary>Waits for the stand-in notepad.exe with that file and ends it.</summary>
 		private static void CloseNotepad(Ui ui, string file)
 		{
-			int pid = 0;
-			ui.WaitFor(delegate
-			{
-				foreach (string proc in Directory.GetDirectories("/proc"))
-				{
-					string cmdline;
-					try { cmdline = File.ReadAllText(Path.Combine(proc, "cmdline")).Replace('\0', ' '); }
-					catch (Exception) { continue; }
-					if (cmdline.Contains("notepad.exe") && cmdline.Contains(file) && int.TryParse(Path.GetFileName(proc), out pid))
-						return true;
-				}
-				return false;
-			}, "notepad with " + file);
-			Process.GetProcessById(pid).Kill();
+			Process.GetProcessById(WaitForProgram("notepad.exe", file)).Kill();
 		}
 
 		[Fact]

@@ -51,11 +51,11 @@ namespace EtiVo.Tests
 		{
 			ui.Start();
 			Form config = ui.Window("EtiVo.Service.UI.ConfigForm");
-			VideoSourcesTab(ui, config);
+			Tab(ui, config, "Video Sources");
 			ui.ClickModal(config, "tivoToGoInfoButton_Click");
 			Form info = ui.Window("EtiVo.Service.UI.TiVoToGoInfoConfigForm");
-			Enter(ui, info, "makTextbox", "1234567890");
-			Enter(ui, info, "passwordTextbox", "decoder");
+			SetText(ui, info, "makTextbox", "1234567890");
+			SetText(ui, info, "passwordTextbox", "decoder");
 			ui.Press(info, "OK");
 
 			ui.ClickModal(config, "autoDetectButton_Click");
@@ -70,8 +70,8 @@ namespace EtiVo.Tests
 			ui.WaitFor(() => ui.Get<int>(ui.Get<object>(sources, "Items"), "Count") == 2, "the detected TiVo");
 
 			Form mfs = AddSource(ui, config, "FTP", "MfsFtp Data Source", "EtiVo.Service.UI.MfsFtpConfigForm");
-			Enter(ui, mfs, "hostName", "127.0.0.1");
-			Enter(ui, mfs, "portTextbox", args[0]);
+			SetText(ui, mfs, "hostName", "127.0.0.1");
+			SetText(ui, mfs, "portTextbox", args[0]);
 			ui.On(() => ((CheckBox)ui.Field(mfs, "passiveCheckbox")).Checked = true);
 			ui.Click(mfs, "testButton_Click");
 			ListBox results = (ListBox)ui.Field(mfs, "testListbox");
@@ -81,14 +81,14 @@ namespace EtiVo.Tests
 			ui.Press(mfs, "OK");
 
 			Form old = AddSource(ui, config, "Old", "Old MfsFtp Source", "EtiVo.Service.UI.MfsFtpConfigForm");
-			Enter(ui, old, "hostName", "127.0.0.1");
+			SetText(ui, old, "hostName", "127.0.0.1");
 			ui.Press(old, "OK");
 			Form ttg = AddSource(ui, config, "TTG", "TiVo To Go", "EtiVo.Service.UI.TiVoToGoStationConfigForm");
-			Enter(ui, ttg, "hostName", "127.0.0.1:" + args[1]);
+			SetText(ui, ttg, "hostName", "127.0.0.1:" + args[1]);
 			ui.Press(ttg, "OK");
 			Form etivo = AddSource(ui, config, "Remote", "EtiVo Over EtiVo source", "EtiVo.Service.UI.EtiVoConfigForm");
-			Enter(ui, etivo, "hostTextbox", "127.0.0.1");
-			Enter(ui, etivo, "portTextbox", args[2]);
+			SetText(ui, etivo, "hostTextbox", "127.0.0.1");
+			SetText(ui, etivo, "portTextbox", args[2]);
 			ui.Press(etivo, "OK");
 
 			ui.Select((ListViewItem)ui.On(() => sources.Items.Cast<ListViewItem>().Single(i => i.Text == "Old")));
@@ -98,7 +98,7 @@ namespace EtiVo.Tests
 
 			ui.Start();
 			config = ui.Window("EtiVo.Service.UI.ConfigForm");
-			VideoSourcesTab(ui, config);
+			Tab(ui, config, "Video Sources");
 			sources = (ListView)ui.Field(config, "sourcesList");
 			Assert.Equal(new[] { "Simulation", "Living Room", "FTP", "TTG", "Remote" },
 				(string[])ui.On(() => sources.Items.Cast<ListViewItem>().Select(i => i.Text).ToArray()));
@@ -186,21 +186,11 @@ namespace EtiVo.Tests
 		{
 			ui.ClickModal(config, "addSourceButton_Click");
 			Form add = ui.Window("EtiVo.Service.UI.AddNewSourceForm");
-			Enter(ui, add, "nameTextbox", name);
+			SetText(ui, add, "nameTextbox", name);
 			ComboBox types = (ComboBox)ui.Field(add, "typeCombo");
 			ui.On(() => types.SelectedItem = types.Items.Cast<object>().Single(t => t.ToString() == kind));
 			ui.Press(add, "OK");
 			return ui.Window(dialog);
-		}
-
-		private static void VideoSourcesTab(Ui ui, Form config)
-		{
-			ui.On(() => ((TabControl)ui.Field(config, "mainTab")).SelectedIndex = 2);
-		}
-
-		private static void Enter(Ui ui, Form form, string control, string text)
-		{
-			ui.On(() => ((Control)ui.Field(form, control)).Text = text);
 		}
 	}
 }

@@ -53,8 +53,8 @@ namespace EtiVo.Tests
 			ListView locations = (ListView)ui.Field(config, "locationsList");
 			Tab(ui, config, "Locations");
 			ui.Click(config, "locationsAddNewButton_Click");
-			ui.On(() => ((Control)ui.Field(config, "locationDirTextbox")).Text = args[0]);
-			ui.On(() => ((Control)ui.Field(config, "locationHttpTextbox")).Text = args[1]);
+			SetText(ui, config, "locationDirTextbox", args[0]);
+			SetText(ui, config, "locationHttpTextbox", args[1]);
 			ui.ClickModal(config, "locationBrowseFolderButton_Click");
 			ui.Press(ui.Window("System.Windows.Forms.CommonDialog+DialogForm"), "OK");
 			ui.ClickModal(config, "locationsTestButton_Click");
@@ -66,10 +66,10 @@ namespace EtiVo.Tests
 
 			Tab(ui, config, "Signatures");
 			ui.Click(config, "signatureAddNewButton_Click");
-			ui.On(() => ((Control)ui.Field(config, "signatureTitleTextbox")).Text = "The Simpsons");
+			SetText(ui, config, "signatureTitleTextbox", "The Simpsons");
 			ui.On(() => ((RadioButton)ui.Field(config, "otherSignatureRadio")).Checked = true);
 			Assert.Equal("{Title}{AirDate}{Episode}{Channel}", Ui.Text(config, "otherSignatureTextbox"));
-			ui.On(() => ((Control)ui.Field(config, "otherSignatureTextbox")).Text = "{Title}-{Episode}");
+			SetText(ui, config, "otherSignatureTextbox", "{Title}-{Episode}");
 			Assert.Equal("{The Simpsons}-{Bart does something funny}", Ui.Text(config, "signatureExampleTextbox"));
 			ui.Click(config, "applyButton_Click");
 			ui.Dispose(config);
@@ -130,7 +130,7 @@ namespace EtiVo.Tests
 			ChooseFile(ui, config, "openEncoderProfileFileDialog", args[0]);
 			ui.Press(ui.Window("System.Windows.Forms.MessageBox+MessageBoxForm"), "Yes");
 			ui.WaitFor(() => Ui.Text(config, "encoderProfileFileNameTextbox") == "Fast.wme", "the profile to be copied");
-			ui.On(() => ((Control)ui.Field(config, "encoderProfileDescriptionTextBox")).Text = "Fast");
+			SetText(ui, config, "encoderProfileDescriptionTextBox", "Fast");
 			ui.Click(config, "profileMoveUpButton_Click");
 			ui.ClickModal(config, "encoderProfileTestButton_Click");
 			ui.Press(ui.Window("System.Windows.Forms.MessageBox+MessageBoxForm"), "OK");
@@ -142,8 +142,8 @@ namespace EtiVo.Tests
 
 			Tab(ui, config, "Formats");
 			ui.Click(config, "videoFormatAddButton_Click");
-			ui.On(() => ((Control)ui.Field(config, "videoFormatExtensionTextbox")).Text = "mpg");
-			ui.On(() => ((Control)ui.Field(config, "videoFormatNameTextbox")).Text = "MPEG");
+			SetText(ui, config, "videoFormatExtensionTextbox", "mpg");
+			SetText(ui, config, "videoFormatNameTextbox", "MPEG");
 			ui.On(() => ((CheckBox)ui.Field(config, "videoFormatAvoidPreviewCheckbox")).Checked = true);
 			ui.ClickModal(config, "testFormat_Click");
 			ui.Press(ui.Window("System.Windows.Forms.MessageBox+MessageBoxForm"), "OK");
@@ -170,7 +170,7 @@ namespace EtiVo.Tests
 		{
 			object files = ui.Field(config, dialog);
 			ui.Window("System.Windows.Forms.CommonDialog+DialogForm");
-			ui.On(() => ((Control)ui.Field(files, "fileNameComboBox")).Text = file);
+			SetText(ui, files, "fileNameComboBox", file);
 			ui.On(delegate { ((Button)ui.Field(files, "openSaveButton")).PerformClick(); return null; });
 		}
 

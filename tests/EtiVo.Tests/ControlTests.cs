@@ -167,9 +167,9 @@ namespace EtiVo.Tests
 			TabControl tabs = (TabControl)ui.Field(config, "mainTab");
 			Assert.Equal(new[] { "General", "Basic", "Video Sources", "Locations", "Signatures", "Encoding Profiles", "Formats", "Remote Encoders" },
 				(string[])ui.On(() => tabs.TabPages.Cast<TabPage>().Select(t => t.Text).ToArray()));
-			ui.On(() => ((Control)ui.Field(config, "listenTextbox")).Text = args[0]);
+			SetText(ui, config, "listenTextbox", args[0]);
 			ui.Click(config, "listenTextbox_Leave");
-			ui.On(() => ((Control)ui.Field(config, "passwordTextbox")).Text = "secret");
+			SetText(ui, config, "passwordTextbox", "secret");
 			ui.Click(config, "passwordTextbox_Leave");
 			ui.Click(config, "applyButton_Click");
 			XmlDocument doc = new XmlDocument();
@@ -311,15 +311,21 @@ namespace EtiVo.Tests
 		{
 			Form initial = ui.Open("EtiVo.Service.UI.InitialConfig, EtiVoSrvDll");
 			Assert.Equal("Default.wme", Ui.Text(initial, "profileCombo"));
-			ui.On(() => ((Control)ui.Field(initial, "directoryTextbox")).Text = args[0]);
+			SetText(ui, initial, "directoryTextbox", args[0]);
 			ui.ClickModal(initial, "tivoToGoButton_Click");
 			Form tivoToGo = ui.Window("EtiVo.Service.UI.TiVoToGoInfoConfigForm");
-			ui.On(() => ((Control)ui.Field(tivoToGo, "makTextbox")).Text = "0123456789");
+			SetText(ui, tivoToGo, "makTextbox", "0123456789");
 			ui.Click(tivoToGo, "okButton_Click");
 			ui.WaitFor(() => Ui.Text(initial, "makLabel") == "set", "the key to be set");
 			ui.On(() => ((CheckBox)ui.Field(initial, "startServiceCheckbox")).Checked = false);
 			ui.Click(initial, "okButton_Click");
 			Assert.Equal(DialogResult.OK, ui.Get<DialogResult>(initial, "DialogResult"));
+		}
+
+		/// <summary>Types the text into a control of the window, as a user does.</summary>
+		private static void SetText(Ui ui, object window, string control, string text)
+		{
+			ui.On(() => ((Control)ui.Field(window, control)).Text = text);
 		}
 
 		/// <summary>

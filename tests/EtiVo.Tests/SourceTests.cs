@@ -342,7 +342,6 @@ namespace EtiVo.Tests
 	internal sealed class StandIn : IDisposable
 	{
 		public const string DefaultMak = "0000000000";
-		private static readonly string RepoDir = Path.GetFullPath(Path.Combine(ServiceHost.ProgramDir, ".."));
 		private readonly System.Diagnostics.Process m_process = new System.Diagnostics.Process();
 		private readonly StringBuilder m_output = new StringBuilder();
 		private readonly ManualResetEvent m_ready = new ManualResetEvent(false);
@@ -361,7 +360,7 @@ namespace EtiVo.Tests
 
 		private StandIn(string exe, string arguments)
 		{
-			ProcessStartInfo info = new ProcessStartInfo("mono", "--debug \"" + Path.Combine(RepoDir, exe) + "\" " + arguments);
+			ProcessStartInfo info = new ProcessStartInfo("mono", "--debug \"" + Path.Combine(ServiceHost.RepoDir, exe) + "\" " + arguments);
 			info.UseShellExecute = false;
 			info.RedirectStandardOutput = true;
 			info.RedirectStandardError = true;

@@ -1,11 +1,7 @@
 using System;
-using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Text;
 using System.Threading;
 using System.Windows.Forms;
 using EtiVo.Service.Api;
@@ -19,14 +15,15 @@ namespace EtiVo.Tests
 		[Fact]
 		public void TrayOpensTheWebAndWarnsOfProblematicShows()
 		{
-			using (Pages pages = new Pages())
+			int port = ServiceHost.FreePort();
 			using (ServiceHost host = new ServiceHost(""))
+			using (StandIn web = StandIn.Web(host.Dir, port, "/etivoweb/"))
 			{
-				host.WriteSettings(ServiceHost.SimulationSettings("<etiVoWebUrl>http://127.0.0.1:" + pages.Port + "/etivoweb/</etiVoWebUrl>")
+				host.WriteSettings(ServiceHost.SimulationSettings("<etiVoWebUrl>http://127.0.0.1:" + port + "/etivoweb/</etiVoWebUrl>")
 					.Replace("dir=\"Shows\"", "dir=\"" + host.ShowsDir + "\""));
 				host.Start();
 				Run(host, "TrayShellJobs", host.ShowsDir);
-				Assert.Contains("/etivoweb/", pages.Paths);
+				Assert.Contains("GET /etivoweb/", web.Log);
 			}
 		}
 
@@ -181,51 +178,6 @@ namespace EtiVo.Tests
 			Process p = Process.GetProcessById(pid);
 			Assert.False(p.HasExited);
 			p.Kill();
-		}
-	}
-
-	/// <summary>Pages on a loopback port: answers every GET and keeps the paths asked for.</summary>
-	public sealed class Pages : IDisposable
-	{
-		private TcpListener m_listener = new TcpListener(IPAddress.Loopback, 0);
-		public readonly List<string> Paths = new List<string>();
-		public int Port { get { return ((IPEndPoint)m_listener.LocalEndpoint).Port; } }
-
-		public Pages()
-		{
-			m_listener.Start();
-			Thread thread = new Thread(delegate()
-			{
-				try
-				{
-					while (true)
-						using (TcpClient client = m_listener.AcceptTcpClient())
-						{
-							StreamReader reader = new StreamReader(client.GetStream());
-							string[] request = (reader.ReadLine() ?? "").Split(' ');
-							while (!string.IsNullOrEmpty(reader.ReadLine()))
-							{
-							}
-							lock (Paths)
-								Paths.Add(request.Length > 1 ? request[1] : "");
-							byte[] reply = Encoding.ASCII.GetBytes("HTTP/1.0 200 OK\r\nContent-Type: text/html\r\n\r\n<html>EtiVoWeb</html>");
-							client.GetStream().Write(reply, 0, reply.Length);
-						}
-				}
-				catch (SocketException)
-				{
-				}
-				catch (ObjectDisposedException)
-				{
-				}
-			});
-			thread.IsBackground = true;
-			thread.Start();
-		}
-
-		public void Dispose()
-		{
-			m_listener.Stop();
 		}
 	}
 }
