@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
@@ -212,13 +213,23 @@ namespace EtiVo.Tests
 		}
 
 		private static readonly Random m_random = new Random();
+		private static readonly HashSet<int> m_givenPorts = new HashSet<int>();
 
-		/// <summary>A free port that fits the service's short listenPort.</summary>
+		/// <summary>
+		/// A free port that fits the service's short listenPort, never one given before: tests run
+		/// side by side, and a port given but not yet bound still looks free.
+		/// </summary>
 		public static int FreePort()
 		{
 			while (true)
 			{
-				int port = m_random.Next(20000, 32000);
+				int port;
+				lock (m_givenPorts)
+				{
+					port = m_random.Next(20000, 32000);
+					if (!m_givenPorts.Add(port))
+						continue;
+				}
 				TcpListener listener = new TcpListener(IPAddress.Any, port);
 				try
 				{

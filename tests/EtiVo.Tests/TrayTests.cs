@@ -171,13 +171,16 @@ namespace EtiVo.Tests
 			return found;
 		}
 
-		/// <summary>Ends a program this test started, once it has run a little.</summary>
+		/// <summary>
+		/// Ends a program this test started, once it has run a little; the player may have ended
+		/// by itself with the three-second show.
+		/// </summary>
 		private static void End(int pid)
 		{
 			Thread.Sleep(3000);
-			Process p = Process.GetProcessById(pid);
-			Assert.False(p.HasExited);
-			p.Kill();
+			try { Process.GetProcessById(pid).Kill(); }
+			catch (ArgumentException) { }
+			catch (InvalidOperationException) { }
 		}
 	}
 }
