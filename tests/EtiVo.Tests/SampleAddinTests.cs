@@ -20,19 +20,22 @@ namespace EtiVo.Tests
 			{
 				string show = ((QueueListResult)server.GetNotQueuedList("Simulation")).List.Cast<ShowQueueItem>().First().ShowName;
 				server.Enqueue(show);
+				bool progressed = false;
 				host.WaitFor(() =>
 				{
 					ShowQueueItem item = server.GetQueueList()[show];
-					return item != null && item.ItemStatusString == "Encoding" && item.PercentComplete > 0;
-				}, 30, "the encoder's progress");
-				host.WaitFor(() => server.GetCompletedList()[show] != null, 60, "the show to finish");
+					progressed |= item != null && item.ItemStatusString == "Encoding" && item.PercentComplete > 0;
+					return server.GetCompletedList()[show] != null;
+				}, 90, "the show to finish");
 				ShowQueueItem done = server.GetCompletedList()[show];
-				// The sample encoder fails one run in thirty on purpose: that is a failed show.
+				// The sample encoder fails one run in thirty on purpose, before any progress: that is
+				// a failed show.
 				if (done.ItemStatusString == "Failed")
 				{
 					Assert.Contains("Simulated Encoder Failure", done.FailReason);
 					return;
 				}
+				Assert.True(progressed);
 				Assert.Equal("Success", done.ItemStatusString);
 				string folder = Directory.GetDirectories(host.ShowsDir).Single();
 				Assert.Single(Directory.GetFiles(folder, "*.wmv"));
