@@ -47,8 +47,7 @@ namespace EtiVo.Tests
 		/// </summary>
 		public static void RemoteEncodersEdited(Ui ui, string[] args)
 		{
-			ui.Start();
-			Form config = ui.Window("EtiVo.Service.UI.ConfigForm");
+			Form config = OpenConfig(ui);
 			ListView list = (ListView)ui.Field(config, "remoteEncodersList");
 			Tab(ui, config, "Remote Encoders");
 			AddEncoder(ui, config, "Remote", args[0], "remote");
@@ -74,8 +73,7 @@ namespace EtiVo.Tests
 			ui.Click(config, "applyButton_Click");
 			ui.Dispose(config);
 
-			ui.Start();
-			config = ui.Window("EtiVo.Service.UI.ConfigForm");
+			config = OpenConfig(ui);
 			list = (ListView)ui.Field(config, "remoteEncodersList");
 			Tab(ui, config, "Remote Encoders");
 			Assert.Equal(new[] { "Refused", "Remote" }, Column(ui, list, 0));
@@ -144,8 +142,7 @@ namespace EtiVo.Tests
 		{
 			string dir = AppDomain.CurrentDomain.BaseDirectory;
 			string settings = Path.Combine(dir, "Settings.Xml");
-			ui.Start();
-			Form config = ui.Window("EtiVo.Service.UI.ConfigForm");
+			Form config = OpenConfig(ui);
 			bool[] before = Options.Select(o => ui.Get<bool>(ui.Field(config, o), "Checked")).ToArray();
 			foreach (string option in Options)
 				ui.Call(ui.Field(config, option), "OnClick", EventArgs.Empty);
@@ -200,8 +197,7 @@ namespace EtiVo.Tests
 			ui.WaitFor(() => Ui.Text(config, "etivoWebAddress") == "http://localhost/Elsewhere", "the outside edit to be reloaded");
 			ui.Dispose(config);
 
-			ui.Start();
-			config = ui.Window("EtiVo.Service.UI.ConfigForm");
+			config = OpenConfig(ui);
 			Assert.Equal(before.Select(b => !b).ToArray(), Options.Select(o => ui.Get<bool>(ui.Field(config, o), "Checked")).ToArray());
 			Assert.Equal("7", Ui.Text(config, "previewImagesTextBox"));
 			Assert.Equal("Ready.txt", Ui.Text(config, "notificationEmailContents"));

@@ -49,8 +49,7 @@ namespace EtiVo.Tests
 		/// </summary>
 		public static void SourcesAddConfigureDetectRemove(Ui ui, string[] args)
 		{
-			ui.Start();
-			Form config = ui.Window("EtiVo.Service.UI.ConfigForm");
+			Form config = OpenConfig(ui);
 			Tab(ui, config, "Video Sources");
 			ui.ClickModal(config, "tivoToGoInfoButton_Click");
 			Form info = ui.Window("EtiVo.Service.UI.TiVoToGoInfoConfigForm");
@@ -96,8 +95,7 @@ namespace EtiVo.Tests
 			ui.Click(config, "applyButton_Click");
 			ui.Dispose(config);
 
-			ui.Start();
-			config = ui.Window("EtiVo.Service.UI.ConfigForm");
+			config = OpenConfig(ui);
 			Tab(ui, config, "Video Sources");
 			sources = (ListView)ui.Field(config, "sourcesList");
 			Assert.Equal(new[] { "Simulation", "Living Room", "FTP", "TTG", "Remote" },
@@ -149,8 +147,7 @@ namespace EtiVo.Tests
 		/// </summary>
 		public static void TestEtiVoAndSourceEncoding(Ui ui, string[] args)
 		{
-			ui.Start();
-			Form config = ui.Window("EtiVo.Service.UI.ConfigForm");
+			Form config = OpenConfig(ui);
 			ui.ClickModal(config, "testSourceEncodingButton_Click");
 			Form test = ui.Window("EtiVo.Service.UI.SourceEncodingTestForm");
 			ListView tests = (ListView)ui.Field(test, "testListView");

@@ -48,8 +48,7 @@ namespace EtiVo.Tests
 		/// </summary>
 		public static void LocationsAndSignatures(Ui ui, string[] args)
 		{
-			ui.Start();
-			Form config = ui.Window("EtiVo.Service.UI.ConfigForm");
+			Form config = OpenConfig(ui);
 			ListView locations = (ListView)ui.Field(config, "locationsList");
 			Tab(ui, config, "Locations");
 			ui.Click(config, "locationsAddNewButton_Click");
@@ -74,8 +73,7 @@ namespace EtiVo.Tests
 			ui.Click(config, "applyButton_Click");
 			ui.Dispose(config);
 
-			ui.Start();
-			config = ui.Window("EtiVo.Service.UI.ConfigForm");
+			config = OpenConfig(ui);
 			locations = (ListView)ui.Field(config, "locationsList");
 			Tab(ui, config, "Locations");
 			Assert.Equal(args[0], (string)ui.On(() => locations.Items.Cast<ListViewItem>().Single().Text));
@@ -122,8 +120,7 @@ namespace EtiVo.Tests
 		/// </summary>
 		public static void ProfilesAndFormats(Ui ui, string[] args)
 		{
-			ui.Start();
-			Form config = ui.Window("EtiVo.Service.UI.ConfigForm");
+			Form config = OpenConfig(ui);
 			ListView profiles = (ListView)ui.Field(config, "encoderProfileList");
 			Tab(ui, config, "Encoding Profiles");
 			ui.ClickModal(config, "encoderProfileAddNewButton_Click");
@@ -154,8 +151,7 @@ namespace EtiVo.Tests
 			ui.Click(config, "applyButton_Click");
 			ui.Dispose(config);
 
-			ui.Start();
-			config = ui.Window("EtiVo.Service.UI.ConfigForm");
+			config = OpenConfig(ui);
 			profiles = (ListView)ui.Field(config, "encoderProfileList");
 			Tab(ui, config, "Encoding Profiles");
 			Assert.Equal("Fast.wme", (string)ui.On(() => profiles.Items.Cast<ListViewItem>().Single().Text));
@@ -175,6 +171,13 @@ namespace EtiVo.Tests
 		}
 
 		/// <summary>Shows a tab of the configuration window, as a click on it does.</summary>
+		/// <summary>Starts the control program without arguments and returns its configuration window.</summary>
+		private static Form OpenConfig(Ui ui)
+		{
+			ui.Start();
+			return ui.Window("EtiVo.Service.UI.ConfigForm");
+		}
+
 		private static void Tab(Ui ui, Form config, string text)
 		{
 			TabControl tabs = (TabControl)ui.Field(config, "mainTab");

@@ -162,8 +162,7 @@ namespace EtiVo.Tests
 		/// <summary>EtiVoControl.exe without arguments: the configuration window with its tabs.</summary>
 		public static void ConfigurationSavesAndReadsBack(Ui ui, string[] args)
 		{
-			ui.Start();
-			Form config = ui.Window("EtiVo.Service.UI.ConfigForm");
+			Form config = OpenConfig(ui);
 			TabControl tabs = (TabControl)ui.Field(config, "mainTab");
 			Assert.Equal(new[] { "General", "Basic", "Video Sources", "Locations", "Signatures", "Encoding Profiles", "Formats", "Remote Encoders" },
 				(string[])ui.On(() => tabs.TabPages.Cast<TabPage>().Select(t => t.Text).ToArray()));
@@ -178,8 +177,7 @@ namespace EtiVo.Tests
 			Assert.Equal("secret", doc.SelectSingleNode("/settings/password").InnerText);
 			ui.Dispose(config);
 
-			ui.Start();
-			config = ui.Window("EtiVo.Service.UI.ConfigForm");
+			config = OpenConfig(ui);
 			Assert.Equal(args[0], Ui.Text(config, "listenTextbox"));
 			Assert.Equal("secret", Ui.Text(config, "passwordTextbox"));
 		}
