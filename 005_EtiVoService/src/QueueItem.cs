@@ -319,11 +319,12 @@ namespace EtiVo.Service
             // LocationInfo.Dir.
             this.SubDirectory = Path.GetFileName(fullDir);
 
-            // set the directories on the showinfo in one consolidated location
-            this.ShowInfo.SetDirectories(this.LocationInfo, this.SubDirectory);
-
             if (!Directory.Exists(FullDirectory))
                 Directory.CreateDirectory(FullDirectory);
+
+            // set the directories on the showinfo in one consolidated location, once the folder
+            // exists: a listing reads the show's files from there at any time
+            this.ShowInfo.SetDirectories(this.LocationInfo, this.SubDirectory);
         }
 
         internal bool Fetch()
