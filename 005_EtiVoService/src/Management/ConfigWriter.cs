@@ -140,13 +140,17 @@ namespace EtiVo.Service.Management
 			}
 			if (performWrite)
 			{
-				m_doc.Save(Config.SettingsFileName);
-				if (OnSave != null) OnSave(this, new EventArgs());
-				m_dirty = false;
-				// Records the new write time so that neither the next Save without overwrite nor the
-				// watcher takes our own write for an outside edit.
-				FileInfo inf = new FileInfo(Config.SettingsFileName);
-				m_fileTime = m_fileTimeForChange = inf.LastWriteTime;
+				// the watcher waits for the write time of the whole write before it compares
+				lock (this)
+				{
+					m_doc.Save(Config.SettingsFileName);
+					if (OnSave != null) OnSave(this, new EventArgs());
+					m_dirty = false;
+					// Records the new write time so that neither the next Save without overwrite nor the
+					// watcher takes our own write for an outside edit.
+					FileInfo inf = new FileInfo(Config.SettingsFileName);
+					m_fileTime = m_fileTimeForChange = inf.LastWriteTime;
+				}
 			}
 			return performWrite;
 		}
@@ -628,14 +632,16 @@ namespace EtiVo.Service.Management
 
         private void Watcher_Changed(object sender, FileSystemEventArgs e)
         {
-            FileInfo inf = new FileInfo(Config.SettingsFileName);
-            // The watcher can raise several Changed events for one write; only a new write time is
-            // passed on.
-            if (inf.LastWriteTime != m_fileTimeForChange)
+            lock (this)
             {
+                FileInfo inf = new FileInfo(Config.SettingsFileName);
+                // The watcher can raise several Changed events for one write; only a new write time is
+                // passed on.
+                if (inf.LastWriteTime == m_fileTimeForChange)
+                    return;
                 m_fileTimeForChange = inf.LastWriteTime;
-                if (OnChanged != null) OnChanged(this, EventArgs.Empty); ;
             }
+            if (OnChanged != null) OnChanged(this, EventArgs.Empty); ;
 		}
 	}
 	#endregion
