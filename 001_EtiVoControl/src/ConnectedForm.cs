@@ -88,10 +88,8 @@ namespace EtiVo.Control
 		protected override void OnLoad(EventArgs e)
 		{
 			base.OnLoad(e);
-			if (StatusBar != null)
-			{
-				StatusBar.ShowState(false, false);
-			}
+			// The window gets the initial state (down) as it gets each change.
+			OnConnectioInfoChanged(this, EventArgs.Empty);
 			m_worker = new Thread(new ThreadStart(Work));
 			m_worker.IsBackground = true;
 			m_worker.Name = GetType().Name;
@@ -127,10 +125,6 @@ namespace EtiVo.Control
 						Invoke(new EventHandler(OnConnectioInfoChanged), this, EventArgs.Empty);
 						// A new state is worked on at once.
 						continue;
-					}
-					if (StatusBar != null && connected && !m_closing)
-					{
-						BeginInvoke(new ThreadStart(StatusBar.ShowRefreshed));
 					}
 					m_runNow.WaitOne(connected ? IntervalOnConnected : IntervalOnDisconnected, false);
 				}

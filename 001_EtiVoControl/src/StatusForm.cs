@@ -104,6 +104,9 @@ namespace EtiVo.Control
 
         private void StatusForm_Load(object sender, EventArgs e)
         {
+            // Mono raises Load again when ShowForm recreates the window; the work is done once.
+            if (this.m_connection != null)
+                return;
             EtiVo.Service.UI.UIUtils.TurnFlat(this);
 
             this.m_connection = new Connection();
@@ -598,16 +601,16 @@ namespace EtiVo.Control
             using (ConfigWriter writer = new ConfigWriter())
             {
                 writer.Load();
-                // The password comes from the password attribute of tivoToGo in the config (see
-                // TiVoToGoInfo). If it is missing or empty, the daemon is not started.
+                // The password comes from tivoToGo/password in the config. If it is missing or
+                // empty, the daemon is not started.
                 XmlElement element = writer.GetElement("tivoToGo", false);
                 string pw = String.Empty;
                 if (element != null)
                 {
-                    XmlNode password = element.SelectSingleNode("@password");
-                    if (password != null)
+                    element = (XmlElement)element.SelectSingleNode("password");
+                    if (element != null)
                     {
-                        pw = password.InnerText;
+                        pw = element.InnerText;
                     }
                 }
 

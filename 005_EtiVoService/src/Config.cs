@@ -665,7 +665,7 @@ namespace EtiVo.Service {
     /// created or has the wrong type aborts the whole set.
     /// </summary>
     internal static VideoSourceCollection CreateVideoSources() {
-      Addin.VideoSource[] sources = null;
+      Addin.VideoSource[] sources = new Addin.VideoSource[0];
       XmlNodeList sourceNodes = GetConfigurationList(SourcesElement, SourceElement);
       if(sourceNodes != null && sourceNodes.Count > 0) {
         sources = new Addin.VideoSource[sourceNodes.Count];
@@ -695,8 +695,6 @@ namespace EtiVo.Service {
         }
       }
 
-      // Sources stay null when none are configured; the collection is built from null in that
-      // case.
       return new VideoSourceCollection(sources);
     }
 

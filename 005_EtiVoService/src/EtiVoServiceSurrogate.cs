@@ -428,7 +428,9 @@ namespace EtiVo.Service
 
 		internal static void SetStartupFailure(Exception e)
 		{
-			if (m_test)
+			// The first startup failure stays in the log; one raised by the quit it started
+			// (such as an aborted thread) does not write over it.
+			if (m_test && !QuitEvent.WaitOne(0, false))
 			{
 				Utils.WriteTestErrorLog(e);
 			}
@@ -589,7 +591,7 @@ namespace EtiVo.Service
 			{
 				RegeneratePreviewImages(false);
 			}
-			
+			LoggerService.Wait();
 		}
 
 		/// <summary>

@@ -555,9 +555,9 @@ namespace EtiVo.Service
 					
 						// determine if it is already in the queue
 						bool alreadyInQueue = m_hashItems.Contains(item.Signature);
-						// An item counts as banned when it is already queued or when either its
-						// signature or its full signature is on the ban list.
-						bool banned = alreadyInQueue || BanList.Contains(item.Signature) || BanList.Contains(item.FullSignature);
+						// An item counts as banned when its queued item has finished (Success) or
+						// when either its signature or its full signature is on the ban list.
+						bool banned = (alreadyInQueue && ((QueueItem)m_hashItems[item.Signature]).Status == Lib.Status.Success) || BanList.Contains(item.Signature) || BanList.Contains(item.FullSignature);
 
 						// delete shows that are banned too if they are marked as temporarily deleted and 
 						// are to be deleted after they have been encoded.

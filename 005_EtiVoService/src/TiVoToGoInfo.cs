@@ -3,18 +3,18 @@ using System.Xml;
 namespace EtiVo.Service
 {
 	/// <summary>
-	/// The TiVo To Go settings of Settings.Xml, <c>&lt;tivoToGo mak="" password="" transcode=""
-	/// turnToMP2=""/&gt;</c>: the media access key (the TiVo's login), the password of the TiVo
+	/// The TiVo To Go settings of Settings.Xml, the children mak, password, transcode and turnToMP2
+	/// of <c>&lt;tivoToGo&gt;</c>: the media access key (the TiVo's login), the password of the TiVo
 	/// desktop decoder, whether the shows are transcoded and whether they are turned into MPEG-2.
 	/// The service's copy (cached) is read once; the configuration UI's copy reads its element
 	/// afresh, so edits to the element show through. A missing element gives the defaults.
 	/// </summary>
 	internal class TiVoToGoInfo
 	{
-		internal const string MakAttribute = "mak";
-		internal const string PasswordAttribute = "password";
-		internal const string TranscodeAttribute = "transcode";
-		internal const string TurnToMP2Attribute = "turnToMP2";
+		internal const string MakElement = "mak";
+		internal const string PasswordElement = "password";
+		internal const string TranscodeElement = "transcode";
+		internal const string TurnToMP2Element = "turnToMP2";
 
 		private XmlElement m_element;
 		private bool m_cached;
@@ -38,10 +38,10 @@ namespace EtiVo.Service
 		{
 			if (m_element == null)
 				return;
-			m_mak = m_element.GetAttribute(MakAttribute);
-			m_password = m_element.GetAttribute(PasswordAttribute);
-			m_transcode = m_element.GetAttribute(TranscodeAttribute) != bool.FalseString;
-			m_turnToMP2 = m_element.GetAttribute(TurnToMP2Attribute) == bool.TrueString;
+			m_mak = Utils.Xml.ReadElement(m_element, MakElement);
+			m_password = Utils.Xml.ReadElement(m_element, PasswordElement);
+			m_transcode = Utils.Xml.ReadElement(m_element, TranscodeElement) != bool.FalseString;
+			m_turnToMP2 = Utils.Xml.ReadElement(m_element, TurnToMP2Element) == bool.TrueString;
 		}
 
 		private TiVoToGoInfo Current

@@ -1,10 +1,9 @@
 // Stand-in for the COM runtime (ole32.dll) and the C++ runtime's operator new/delete that 002's
-// native half called: interface pointers to managed objects, task memory, and class creation
-// through HKCR\CLSID, for the stand-in COM servers in stubs/WMFormatSDK and stubs/DirectShow.
+// native half called: interface pointers to managed objects (the stand-in COM server in
+// stubs/WMFormatSDK) and task memory. No COM class is registered here: CoCreateInstance finds none.
 using System;
 using System.Runtime.InteropServices;
 using System.Threading;
-using Microsoft.Win32;
 
 /// <summary>A GUID as the Windows headers lay it out: the same 16 bytes as System.Guid.</summary>
 [StructLayout(LayoutKind.Sequential)]
@@ -22,13 +21,9 @@ internal unsafe struct _GUID
 /// layout, so a pointer of one interface may be cast to another after QueryInterface.
 /// </summary>
 [Guid("6cd3fd4c-f95e-4f57-a7ad-ef81ce8f58ea")]
-internal unsafe struct IUnknown
+internal struct IUnknown
 {
 	private IntPtr m_object;
-
-	internal int QueryInterface(_GUID* riid, void** ppv) { return ComObject.From(m_object).QueryInterface(riid, ppv); }
-	internal uint AddRef() { return ComObject.From(m_object).AddRef(); }
-	internal uint Release() { return ComObject.From(m_object).Release(); }
 }
 
 /// <summary>
@@ -38,7 +33,6 @@ internal unsafe struct IUnknown
 internal abstract unsafe class ComObject
 {
 	internal const int S_OK = 0;
-	internal const int S_FALSE = 1;
 	internal const int E_NOINTERFACE = unchecked((int)0x80004002);
 	internal const int E_POINTER = unchecked((int)0x80004003);
 	internal const int E_FAIL = unchecked((int)0x80004005);
@@ -135,33 +129,13 @@ internal static unsafe class Ole32
 		Marshal.FreeCoTaskMem((IntPtr)pv);
 	}
 
-	/// <summary>
-	/// Creates the class registered under HKCR\CLSID\{clsid}\InprocServer32, whose "Class" value
-	/// names the managed type of a stand-in server (see Quartz.DllRegisterServer), and asks it for
-	/// riid. Aggregation is not supported.
-	/// </summary>
+	/// <summary>No COM class is registered on this machine.</summary>
 	internal static int CoCreateInstance(_GUID* rclsid, IUnknown* pUnkOuter, uint dwClsContext, _GUID* riid, void** ppv)
 	{
 		if (ppv == null)
 			return ComObject.E_POINTER;
 		*ppv = null;
-		Guid clsid = *(Guid*)rclsid;
-		string className = null;
-		using (RegistryKey key = Registry.ClassesRoot.OpenSubKey("CLSID\\" + clsid.ToString("B") + "\\InprocServer32"))
-		{
-			if (key != null)
-				className = key.GetValue("Class", null) as string;
-		}
-		Type type = className == null ? null : Type.GetType(className);
-		if (type == null)
-			return ComObject.REGDB_E_CLASSNOTREG;
-		if (pUnkOuter != null)
-			return unchecked((int)0x80040110); // CLASS_E_NOAGGREGATION
-		ComObject server = (ComObject)Activator.CreateInstance(type, true);
-		IUnknown* unknown = (IUnknown*)server.Interface();
-		int hr = unknown->QueryInterface(riid, ppv);
-		unknown->Release();
-		return hr;
+		return ComObject.REGDB_E_CLASSNOTREG;
 	}
 }
 

@@ -48,7 +48,7 @@ namespace EtiVo.Tests
 				Assert.Contains("EtiVo detected another copy running", host.Run("-m:a", "n", out exit));
 				Assert.Contains("Tom & Jerry &amp;", File.ReadAllText(Path.Combine(folder, "EtiVoInfo.Xml")));
 				host.Stop();
-				host.Run("-m:a", null, out exit);
+				Assert.Contains("Invalid file was found and fixed", host.Run("-m:a", null, out exit));
 				XmlDocument doc = new XmlDocument();
 				doc.Load(Path.Combine(folder, "EtiVoInfo.Xml"));
 				Assert.Equal("Tom & Jerry & co", doc.DocumentElement.InnerText);
@@ -119,6 +119,14 @@ namespace EtiVo.Tests
 				host.Run("-c -test", null, out exit);
 				string log = File.ReadAllText(Path.Combine(host.Dir, "EtiVoError.log"));
 				Assert.Contains("Could not copy file to Shows", log);
+
+				// the port taken: its failure, the first, stays in the log
+				Directory.CreateDirectory(host.ShowsDir);
+				System.Net.Sockets.TcpListener taken = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Any, host.Port);
+				taken.Start();
+				try { host.Run("-c -test", null, out exit); }
+				finally { taken.Stop(); }
+				Assert.Contains("The port seems to be in use", File.ReadAllText(Path.Combine(host.Dir, "EtiVoError.log")));
 			}
 		}
 
@@ -128,8 +136,17 @@ namespace EtiVo.Tests
 			using (ServiceHost host = Host())
 			{
 				string lockFile = Path.Combine(host.Dir, "EtiVoServer.lock");
+				// started as README says, in the program folder
+				ProcessStartInfo readme = new ProcessStartInfo("mono-service", "-l:EtiVoServer.lock EtiVoSrv.exe");
+				readme.WorkingDirectory = host.Dir;
+				readme.UseShellExecute = false;
+				Process.Start(readme).WaitForExit();
+				host.WaitFor(() => ((StatusResult)host.Connect().GetStatus()).IsReady, 60, "the service");
+				string first = File.ReadAllText(lockFile).Trim();
 				int exit;
 				Assert.Contains("Service restarted successfuly", host.Run("-restart", null, out exit));
+				// the first one ends (a process that ended and is not yet reaped has no command line)
+				host.WaitFor(() => !Directory.Exists("/proc/" + first) || File.ReadAllText("/proc/" + first + "/cmdline") == "", 30, "the first service to end");
 				host.WaitFor(() => ((StatusResult)host.Connect().GetStatus()).IsReady, 60, "the service");
 				Assert.Contains("Code=\"407\"", host.Raw("SHUTDOWN"));
 				string pid = File.ReadAllText(lockFile);

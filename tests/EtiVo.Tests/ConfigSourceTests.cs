@@ -28,8 +28,8 @@ namespace EtiVo.Tests
 
 				XmlDocument doc = new XmlDocument();
 				doc.Load(Path.Combine(host.Dir, "Settings.Xml"));
-				Assert.Equal("1234567890", doc.SelectSingleNode("/settings/tivoToGo/@mak").Value);
-				Assert.Equal("decoder", doc.SelectSingleNode("/settings/tivoToGo/@password").Value);
+				Assert.Equal("1234567890", doc.SelectSingleNode("/settings/tivoToGo/mak").InnerText);
+				Assert.Equal("decoder", doc.SelectSingleNode("/settings/tivoToGo/password").InnerText);
 				Assert.Equal(new[] { "Simulation", "Living Room", "FTP", "TTG", "Remote" },
 					doc.SelectNodes("/settings/sources/source/@name").Cast<XmlNode>().Select(n => n.Value).ToArray());
 				XmlElement mfs = (XmlElement)doc.SelectSingleNode("/settings/sources/source[@name='FTP']");

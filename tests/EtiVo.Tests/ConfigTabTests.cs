@@ -170,7 +170,6 @@ namespace EtiVo.Tests
 			ui.On(delegate { ((Button)ui.Field(files, "openSaveButton")).PerformClick(); return null; });
 		}
 
-		/// <summary>Shows a tab of the configuration window, as a click on it does.</summary>
 		/// <summary>Starts the control program without arguments and returns its configuration window.</summary>
 		private static Form OpenConfig(Ui ui)
 		{
@@ -178,6 +177,7 @@ namespace EtiVo.Tests
 			return ui.Window("EtiVo.Service.UI.ConfigForm");
 		}
 
+		/// <summary>Shows a tab of the configuration window, as a click on it does.</summary>
 		private static void Tab(Ui ui, Form config, string text)
 		{
 			TabControl tabs = (TabControl)ui.Field(config, "mainTab");

@@ -72,6 +72,17 @@ namespace EtiVo.Tests
 			Assert.Equal("EtiVo is currently down", ui.Get<string>(ui.Field(status, "statusNotification"), "Text"));
 			Assert.Same(ui.TrayIcon("Stopped"), ui.Get<object>(ui.Field(status, "statusNotification"), "Icon"));
 			Assert.True(ui.Get<bool>(ui.Field(status, "startServiceButton"), "Enabled"));
+			// Show Status shows the window and it stays shown, the second time too
+			for (int i = 0; i < 2; i++)
+			{
+				ui.Click(status, "trayShowStatus_Click");
+				Thread.Sleep(500);
+				Assert.True(ui.Get<bool>(status, "Visible"));
+			}
+			// Queue Status with the service down offers nothing until the service is up
+			ui.Click(status, "queueStatusMenuItem_Click");
+			Form queue = ui.Window("EtiVo.Control.QueuedShowsForm");
+			Assert.False(ui.Get<bool>(ui.Field(queue, "clearFailedButton"), "Enabled"));
 
 			ui.Click(status, "startServiceButton_Click");
 			ui.WaitFor(() => Ui.Text(status, "statusLabel") == "EtiVo is starting up", "the service to start up");
@@ -87,6 +98,7 @@ namespace EtiVo.Tests
 				Assert.Equal(figures.SuccessfulEncodings.ToString(), Ui.Text(status, "processedShowsTextbox"));
 			}
 			ui.WaitFor(() => ui.Get<bool>(ui.Field(status, "stopServiceButton"), "Enabled"), "Stop to be offered");
+			ui.WaitFor(() => ui.Get<bool>(ui.Field(queue, "clearFailedButton"), "Enabled"), "Queue Status to be offered");
 
 			ui.Click(status, "stopServiceButton_Click");
 			ui.WaitFor(() => Ui.Text(status, "statusLabel") == "EtiVo is currently down", "the service to stop");
@@ -192,7 +204,7 @@ namespace EtiVo.Tests
 				using (ServiceHost host = new ServiceHost(""))
 				{
 					// the location by its full path: the windows run in this process, elsewhere
-					host.WriteSettings(ServiceHost.SimulationSettings("<tivoToGo mak=\"0123456789\" password=\"decoder\" />")
+					host.WriteSettings(ServiceHost.SimulationSettings("<tivoToGo><mak>0123456789</mak><password>decoder</password></tivoToGo>")
 						.Replace("<checkVersion>false</checkVersion>", "<checkVersion>true</checkVersion><infoWebService>http://127.0.0.1:" + port + "/Info.asmx</infoWebService>")
 						.Replace("dir=\"Shows\"", "dir=\"" + host.ShowsDir + "\""));
 					host.Start();
@@ -273,7 +285,7 @@ namespace EtiVo.Tests
 
 				doc.Load(settings);
 				Assert.Equal(shows, doc.SelectSingleNode("/settings/locations/location/@dir").Value);
-				Assert.Equal("0123456789", doc.SelectSingleNode("/settings/tivoToGo/@mak").Value);
+				Assert.Equal("0123456789", doc.SelectSingleNode("/settings/tivoToGo/mak").InnerText);
 				Assert.True(Directory.Exists(shows));
 				host.Start();
 				using (EtiVoServer server = host.Connect())
@@ -282,23 +294,45 @@ namespace EtiVo.Tests
 					Assert.Equal(shows, ((EtiVo.Service.Api.WebService.LocationInfo)Assert.Single(status.LocationList)).LocationDir);
 				}
 
-				// no settings at all: the window makes the file before reading it
+				// no settings at all: the window makes the file before reading it; Find TiVos finds none
+				host.Stop();
 				File.Delete(settings);
-				Run(host, "InitialConfigSaves", shows);
+				Run(host, "InitialConfigSaves", shows, "find");
 				doc.Load(settings);
 				Assert.Equal("Default.wme", doc.SelectSingleNode("/settings/encoderSettings/encoderSetting/@file").Value);
 				Assert.Equal(shows, doc.SelectSingleNode("/settings/locations/location/@dir").Value);
+				Assert.Empty(doc.SelectNodes("/settings/sources/source"));
+				(doc.SelectSingleNode("/settings/listenPort") ?? doc.DocumentElement.AppendChild(doc.CreateElement("listenPort"))).InnerText = host.Port.ToString();
+				doc.Save(settings);
+				host.Start();
+				using (EtiVoServer server = host.Connect())
+					Assert.Equal(0, ((VideoSourceListResult)server.GetVideoSourceList()).Count);
 			}
 		}
 
-		/// <summary>The encoding method is the add-in's, and Configure... opens its dialog.</summary>
+		/// <summary>
+		/// Change... chooses the add-in's encoder, Configure... opens its dialog, OK saves.
+		/// </summary>
 		public static void SampleEncoderIsConfigured(Ui ui, string[] args)
 		{
-			Form config = ui.Open("EtiVo.Service.UI.ConfigForm, EtiVoSrvDll");
-			Assert.Equal("Sample Encoder", Ui.Text(config, "encoderShortNameLabel"));
+			Form config = OpenConfig(ui);
+			ui.ClickModal(config, "changeEncoderButton_Click");
+			Form change = ui.Window("EtiVo.Service.UI.ChangeEncoderForm");
+			ComboBox classes = (ComboBox)ui.Field(change, "classNameCombo");
+			ui.On(() => classes.SelectedItem = classes.Items.Cast<object>().Single(i => i.ToString() == "SampleAddin.SampleEncoder, SampleAddin.dll"));
+			ui.Press(change, "OK");
+			ui.WaitFor(() => Ui.Text(config, "encoderShortNameLabel") == "Sample Encoder", "the sample encoder");
 			ui.ClickModal(config, "configureEncoderButton_Click");
 			Form dialog = ui.Window("SampleAddin.ConfigEncoder");
 			ui.On(() => dialog.DialogResult = DialogResult.OK);
+			// OK: no going back to define remote encoders, then the change is to be saved
+			ui.ClickModal(config, "okayButton_Click");
+			Form verify = ui.Window("System.Windows.Forms.MessageBox+MessageBoxForm");
+			ui.Press(verify, "No");
+			Form save = null;
+			ui.WaitFor(() => (save = (Form)ui.On(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && f != verify && f.GetType().Name == "MessageBoxForm"))) != null, "the question to save");
+			ui.Press(save, "Yes");
+			ui.WaitFor(() => !ui.Get<bool>(config, "Visible"), "the window to close");
 		}
 
 		/// <summary>
@@ -315,6 +349,13 @@ namespace EtiVo.Tests
 			SetText(ui, tivoToGo, "makTextbox", "0123456789");
 			ui.Click(tivoToGo, "okButton_Click");
 			ui.WaitFor(() => Ui.Text(initial, "makLabel") == "set", "the key to be set");
+			if (args.Length > 1)
+			{
+				ui.ClickModal(initial, "findTiVosButton_Click");
+				ui.Call(ui.Window("EtiVo.Service.UI.CancelForm"), "Exit");
+				ui.Press(ui.Window("System.Windows.Forms.MessageBox+MessageBoxForm"), "OK");
+				ui.WaitFor(() => Ui.Text(initial, "sourcesLabel") == "none", "no TiVo to be found");
+			}
 			ui.On(() => ((CheckBox)ui.Field(initial, "startServiceCheckbox")).Checked = false);
 			ui.Click(initial, "okButton_Click");
 			Assert.Equal(DialogResult.OK, ui.Get<DialogResult>(initial, "DialogResult"));
@@ -355,11 +396,13 @@ namespace EtiVo.Tests
 		[Fact]
 		public void ConfigFormShowsAndConfiguresTheSampleEncoder()
 		{
-			string settings = ServiceHost.SimulationSettings("").Replace("<simulate>true</simulate>", "")
-				.Replace("<encoder type=\"EtiVo.Service.NullEncoder\"><settings fail=\"0\" time=\"1\" /></encoder>",
-					"<encoder type=\"SampleAddin.SampleEncoder, SampleAddin.dll\" />");
-			using (ServiceHost host = new ServiceHost(settings))
+			using (ServiceHost host = new ServiceHost(ServiceHost.SimulationSettings("")))
+			{
 				ControlTests.Run(host, "SampleEncoderIsConfigured");
+				XmlDocument doc = new XmlDocument();
+				doc.Load(Path.Combine(host.Dir, "Settings.Xml"));
+				Assert.Equal("SampleAddin.SampleEncoder, SampleAddin.dll", doc.SelectSingleNode("/settings/encoder/@type").Value);
+			}
 		}
 	}
 

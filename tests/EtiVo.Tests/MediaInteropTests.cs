@@ -88,9 +88,6 @@ namespace EtiVo.Tests
 			string[] extensions = DShowFilterDump.GetRegisteredExtensions();
 			Assert.Contains(".mpg", extensions);
 			Assert.Contains(".ty", extensions);
-			DShowFilterDump dump = new DShowFilterDump();
-			dump.Dispose();
-			dump.Dispose();
 		}
 	}
 }

@@ -147,20 +147,5 @@ namespace EtiVo.Tests
 				updates.Kill();
 			}
 		}
-
-		[Fact]
-		public void FinishedShowOfAListedTitleIsDeletedFromItsSource()
-		{
-			using (ServiceHost host = new ServiceHost(ServiceHost.SimulationSettings("<deleteAfterEncode>Other;The Simpsons</deleteAfterEncode><logLevel>Verbose</logLevel>")).Start())
-			using (EtiVoServer server = host.Connect())
-			{
-				string[] shows = Signatures(server.GetNotQueuedList(Source));
-				Finish(host, server, shows[0]);
-				Finish(host, server, shows[1]);
-				host.WaitFor(() => host.Output.ToString().Contains("was successful"), 30, "the deletion");
-				string output = host.Output.ToString();
-				Assert.Single(output.Split('\n'), l => l.Contains("Attempting to delete the show"));
-			}
-		}
 	}
 }

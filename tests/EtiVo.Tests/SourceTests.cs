@@ -109,7 +109,7 @@ namespace EtiVo.Tests
 			using (StandIn tivo = StandIn.TiVo(shows, "--mak " + Mak + " --web " + ServiceHost.FreePort() + " --beacon " + beacon))
 			using (ServiceHost host = new ServiceHost(Settings(
 				"<source name=\"TTG\" type=\"EtiVo.Service.TiVoToGoSource\" host=\"" + TiVoName + "\" />",
-				"<tivoToGo mak=\"" + Mak + "\" />\n<ttgTrackerPort>" + beacon + "</ttgTrackerPort>")).Start())
+				"<tivoToGo><mak>" + Mak + "</mak></tivoToGo>\n<ttgTrackerPort>" + beacon + "</ttgTrackerPort>")).Start())
 			using (EtiVoServer server = host.Connect())
 			{
 				// the host is the TiVo's name, found through its discovery beacon
@@ -192,7 +192,7 @@ namespace EtiVo.Tests
 				"<source name=\"Unreachable\" type=\"EtiVo.Service.TiVoToGoSource\" host=\"127.0.0.1:" + ServiceHost.FreePort() + "\" />" +
 				"<source name=\"Unknown\" type=\"EtiVo.Service.TiVoToGoSource\" host=\"Kitchen\" />" +
 				MfsSource("MfsFtp", ftp),
-				"<tivoToGo mak=\"" + Mak + "\" />\n<ttgTrackerPort>" + ServiceHost.FreePort() + "</ttgTrackerPort>")).Start())
+				"<tivoToGo><mak>" + Mak + "</mak></tivoToGo>\n<ttgTrackerPort>" + ServiceHost.FreePort() + "</ttgTrackerPort>")).Start())
 			using (EtiVoServer server = host.Connect())
 			{
 				// a show too small is fetched again a few times before it fails; meanwhile the list errors
@@ -225,10 +225,23 @@ namespace EtiVo.Tests
 				"<deleteAfterEncode>The Simpsons;Other Show</deleteAfterEncode>")).Start())
 			using (EtiVoServer server = host.Connect())
 			{
-				List(host, server, "MfsFtp", 3);
-				Finish(host, server, "MfsFtp", Simpsons);
-				host.WaitFor(() => !File.Exists(Path.Combine(shows, "simpsons.mpg")), 30, "the show to be deleted from the TiVo");
-				Assert.Contains("DELE /ty/{The Simpsons}{Bart Gets Famous}", tivo.Log);
+				// two shows of the title queued back to back: the listing of the second UENQ leaves
+				// the first, still queued, on the TiVo
+				MakeShow(shows, "simpsons2", 1200000, "title: The Simpsons\nepisode: Lisa's Pony\nchannel: 5\ncallsign: KQPC\nairDate: 2004-11-16\n");
+				string second = "{The Simpsons}{11-16-2004}{Lisa's Pony}{KQPC}";
+				List(host, server, "MfsFtp", 4);
+				Assert.Equal(100, ((CodeResult)server.UEnqueue(Simpsons, "Default.wme", "MfsFtp")).ResultNumber);
+				Assert.Equal(100, ((CodeResult)server.UEnqueue(second, "Default.wme", "MfsFtp")).ResultNumber);
+				foreach (string show in new[] { Simpsons, second })
+				{
+					ShowQueueItem done = Done(host, server, show);
+					Assert.True(done.ItemStatusString == "Success", done.FailReason);
+				}
+				host.WaitFor(() => !File.Exists(Path.Combine(shows, "simpsons.mpg")) && !File.Exists(Path.Combine(shows, "simpsons2.mpg")), 30, "the shows to be deleted from the TiVo");
+				// each once, by its own cleanup after it was fetched
+				string log = tivo.Log;
+				Assert.Single(log.Split('\n'), l => l.Contains("DELE /ty/{The Simpsons}{Bart Gets Famous}"));
+				Assert.True(log.IndexOf("RETR /ty/{The Simpsons}{Bart Gets Famous}") < log.IndexOf("DELE /ty/{The Simpsons}{Bart Gets Famous}"), log);
 				Assert.True(File.Exists(Path.Combine(shows, "news.mpg")));
 			}
 		}
@@ -240,7 +253,7 @@ namespace EtiVo.Tests
 			int beacon = ServiceHost.FreePort();
 			using (StandIn tivo = StandIn.TiVo(shows, "--web " + ServiceHost.FreePort() + " --beacon " + beacon))
 			using (ServiceHost host = new ServiceHost(Settings("",
-				"<tivoToGo mak=\"" + StandIn.DefaultMak + "\" />\n<ttgTrackerPort>" + beacon + "</ttgTrackerPort>")))
+				"<tivoToGo><mak>" + StandIn.DefaultMak + "</mak></tivoToGo>\n<ttgTrackerPort>" + beacon + "</ttgTrackerPort>")))
 			{
 				// The configuration program's part, here in this process: the program folder's
 				// EtiVoSrvDll with its Settings.Xml; a user waits for the TiVos and answers Yes.

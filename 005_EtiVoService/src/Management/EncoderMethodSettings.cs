@@ -83,9 +83,8 @@ namespace EtiVo.Service.Management
 					// valid.
 					m_xmlElement.RemoveChild(settingsNode);
 				}
-				// Setting the type does not mark the writer dirty, so Save(bool) skips it unless
-				// something else changed.
 				m_xmlElement.SetAttribute("type", value);
+				m_writer.SetDirty();
 			}
 		}
 

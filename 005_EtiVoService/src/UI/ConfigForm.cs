@@ -3134,7 +3134,9 @@ namespace EtiVo.Service.UI
 		private void NoneEmptyString_Validating(object sender, System.ComponentModel.CancelEventArgs e)
 		{
 			Control c = sender as Control;
-			if (Utils.IsNullOrEmpty(c.Text))
+			// A disabled field (no signature selected) needs none: Mono validates every field
+			// when the window closes.
+			if (c.Enabled && Utils.IsNullOrEmpty(c.Text))
 			{
 				this.ShowMessageBox("This field needs to have a value.", MessageBoxIcon.Error);
 				e.Cancel = true;

@@ -59,7 +59,7 @@ namespace EtiVo.Service.UI {
 		}
 
 		protected override System.Windows.Forms.Control[] GetControls() {
-			return new Control[6]{m_frm.titleDefaultSignature, m_frm.titleEpisodeSignatureRadio, m_frm.titleRecordDateSignature, m_frm.otherSignatureTextbox, m_frm.otherSignatureRadio, m_frm.signatureExampleTextbox};
+			return new Control[7]{m_frm.signatureTitleTextbox, m_frm.titleDefaultSignature, m_frm.titleEpisodeSignatureRadio, m_frm.titleRecordDateSignature, m_frm.otherSignatureTextbox, m_frm.otherSignatureRadio, m_frm.signatureExampleTextbox};
 		}
 		protected override void ItemChanged() {
 			base.ItemChanged ();

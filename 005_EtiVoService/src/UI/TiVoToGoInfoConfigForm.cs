@@ -202,11 +202,11 @@ namespace EtiVo.Service.UI
 		private void okButton_Click(object sender, System.EventArgs e)
 		{
 			XmlElement el = m_writer.GetElement("tivoToGo", true);
-			el.SetAttribute(TiVoToGoInfo.MakAttribute, this.makTextbox.Text.Trim());
-			el.SetAttribute(TiVoToGoInfo.PasswordAttribute, this.passwordTextbox.Text);
+			Utils.Xml.CreateChildIfMissing(el, TiVoToGoInfo.MakElement, this.makTextbox.Text.Trim());
+			Utils.Xml.CreateChildIfMissing(el, TiVoToGoInfo.PasswordElement, this.passwordTextbox.Text);
 			// "True" or "False", the strings TiVoToGoInfo compares against.
-			el.SetAttribute(TiVoToGoInfo.TranscodeAttribute, this.transcodeCheckbox.Checked.ToString());
-			el.SetAttribute(TiVoToGoInfo.TurnToMP2Attribute, this.turnToMP2Checkbox.Checked.ToString());
+			Utils.Xml.CreateChildIfMissing(el, TiVoToGoInfo.TranscodeElement, this.transcodeCheckbox.Checked.ToString());
+			Utils.Xml.CreateChildIfMissing(el, TiVoToGoInfo.TurnToMP2Element, this.turnToMP2Checkbox.Checked.ToString());
 			m_writer.SetDirty();
 			this.DialogResult = DialogResult.OK;
 		}
