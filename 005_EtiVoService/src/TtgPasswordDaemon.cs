@@ -1,3 +1,6 @@
+using System;
+using System.Collections;
+using System.Runtime.InteropServices;
 using System.Threading;
 
 namespace EtiVo.Service
@@ -6,8 +9,7 @@ namespace EtiVo.Service
 	/// Answers the password dialogs that the TiVo desktop decoder pops up when a TiVo To Go show is
 	/// decoded, with the password of the <c>&lt;tivoToGo&gt;</c> settings. It watches for them on
 	/// a background thread until the service quits or Stop is called. The control program's tray
-	/// menu starts and stops one with the password it read. The decoder and its dialogs exist only
-	/// on Windows; on this machine the watch finds none.
+	/// menu starts and stops one with the password it read.
 	/// </summary>
 	public class TtgPasswordDaemon
 	{
@@ -16,6 +18,17 @@ namespace EtiVo.Service
 		private static Logger m_logger = new Logger(LogMod.TiVoToGo);
 		private static ManualResetEvent m_stop = new ManualResetEvent(false);
 		private static string m_password = null;
+
+		/// <summary>The title of the decoder's password dialog.</summary>
+		private const string DialogTitle = "TiVo Password";
+		private const int WM_SETTEXT = 0x000C;
+		private const int BM_CLICK = 0x00F5;
+
+		[DllImport("user32.dll", CharSet = CharSet.Auto)]
+		private static extern IntPtr FindWindowEx(IntPtr parent, IntPtr childAfter, string className, string windowName);
+
+		[DllImport("user32.dll", CharSet = CharSet.Auto)]
+		private static extern IntPtr SendMessage(IntPtr window, int message, IntPtr wParam, string lParam);
 
 		private TtgPasswordDaemon() {}
 
@@ -92,10 +105,27 @@ namespace EtiVo.Service
 		}
 
 		/// <summary>
-		/// Finds the decoder's open password dialogs and answers each one. No such dialog exists here.
+		/// Finds the decoder's open password dialogs, the top-level windows of that title, and
+		/// answers each one: the password into its edit box, then a click on OK.
 		/// </summary>
 		private static void AnswerPasswordDialogs(string password)
 		{
+			ArrayList dialogs = new ArrayList();
+			for (IntPtr dialog = FindWindowEx(IntPtr.Zero, IntPtr.Zero, null, DialogTitle); dialog != IntPtr.Zero;
+				dialog = FindWindowEx(IntPtr.Zero, dialog, null, DialogTitle))
+			{
+				dialogs.Add(dialog);
+			}
+			foreach (IntPtr dialog in dialogs)
+			{
+				IntPtr edit = FindWindowEx(dialog, IntPtr.Zero, "Edit", null);
+				IntPtr ok = FindWindowEx(dialog, IntPtr.Zero, "Button", "OK");
+				if (edit == IntPtr.Zero || ok == IntPtr.Zero)
+					continue;
+				SendMessage(edit, WM_SETTEXT, IntPtr.Zero, password);
+				SendMessage(ok, BM_CLICK, IntPtr.Zero, null);
+				m_logger.Log("Answered a TTG password dialog.");
+			}
 		}
 	}
 }

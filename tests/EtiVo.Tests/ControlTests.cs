@@ -249,11 +249,16 @@ namespace EtiVo.Tests
 			ui.Click(status, "regenMetaDataMenuItem_Click");
 			ui.Close(ui.Window("EtiVo.Service.UI.RedoMetadataForm"));
 
+			// AutoPassword answers the decoder's prompt with the settings' password; off, it does not
 			MenuItem autoPassword = (MenuItem)ui.Field(status, "autoPasswordMenu");
 			ui.Click(status, "autoPasswordMenu_Click");
 			Assert.True(ui.Get<bool>(autoPassword, "Checked"));
+			using (StandIn prompt = StandIn.Prompt("decoder", null))
+				Assert.True(prompt.WaitForExit(30) && prompt.Log.Contains("right"), prompt.Log);
 			ui.Click(status, "autoPasswordMenu_Click");
 			Assert.False(ui.Get<bool>(autoPassword, "Checked"));
+			using (StandIn prompt = StandIn.Prompt("decoder", null))
+				Assert.False(prompt.WaitForExit(3));
 
 			string broken = Path.Combine(args[0], "Broken.show");
 			Directory.CreateDirectory(broken);

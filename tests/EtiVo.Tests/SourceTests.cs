@@ -329,23 +329,29 @@ namespace EtiVo.Tests
 		}
 
 		[Fact]
-		public void TtgPasswordStartsTheDaemonAndWaits()
+		public void TtgPasswordAnswersTheDecodersPasswordPrompts()
 		{
-			using (ServiceHost host = new ServiceHost(ServiceHost.SimulationSettings("")))
-			using (System.Diagnostics.Process daemon = System.Diagnostics.Process.Start(ServiceHost.Mono(host.Dir, "-ttgpassword")))
+			// a desktop of this test's own (the temporary folder): no other daemon of the run answers here
+			string tmp = Path.Combine(Path.GetTempPath(), "desktop-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(tmp);
+			using (ServiceHost host = new ServiceHost(ServiceHost.SimulationSettings("<tivoToGo><password>decoder</password></tivoToGo>")))
 			{
-				StringBuilder output = new StringBuilder();
-				daemon.OutputDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };
-				daemon.BeginOutputReadLine();
-				try
+				ProcessStartInfo info = ServiceHost.Mono(host.Dir, "-ttgpassword");
+				info.EnvironmentVariables["TMPDIR"] = tmp;
+				using (Process daemon = Process.Start(info))
 				{
-					host.WaitFor(() => { lock (output) return output.ToString().Contains("TTG password daemon started."); }, 30, "the daemon");
-					Assert.False(daemon.WaitForExit(2000), "-ttgpassword ended: " + output);
-				}
-				finally
-				{
-					if (!daemon.HasExited)
+					try
+					{
+						using (StandIn prompt = StandIn.Prompt("decoder", tmp))
+							Assert.True(prompt.WaitForExit(30) && prompt.Log.Contains("right"), prompt.Log);
+						using (StandIn prompt = StandIn.Prompt("another", tmp))
+							Assert.True(prompt.WaitForExit(30) && prompt.Log.Contains("wrong"), prompt.Log);
+						Assert.False(daemon.HasExited);
+					}
+					finally
+					{
 						daemon.Kill();
+					}
 				}
 			}
 		}
@@ -371,9 +377,20 @@ namespace EtiVo.Tests
 			return new StandIn("stubs/WebServer/bin/StaticWebServer.exe", "--dir \"" + dir + "\" --port " + port + " --prefix " + prefix);
 		}
 
-		private StandIn(string exe, string arguments)
+		/// <summary>
+		/// The TiVo decoder's password prompt (stubs/Desktop) expecting the password, on the desktop
+		/// of that temporary folder (null: this process's).
+		/// </summary>
+		public static StandIn Prompt(string password, string tmp)
+		{
+			return new StandIn("stubs/Desktop/bin/PasswordPrompt.exe", password, tmp);
+		}
+
+		private StandIn(string exe, string arguments, string tmp = null)
 		{
 			ProcessStartInfo info = new ProcessStartInfo("mono", "--debug \"" + Path.Combine(ServiceHost.RepoDir, exe) + "\" " + arguments);
+			if (tmp != null)
+				info.EnvironmentVariables["TMPDIR"] = tmp;
 			info.UseShellExecute = false;
 			info.RedirectStandardOutput = true;
 			info.RedirectStandardError = true;
@@ -402,6 +419,15 @@ namespace EtiVo.Tests
 		public string Log
 		{
 			get { lock (m_output) return m_output.ToString(); }
+		}
+
+		/// <summary>Whether it ended within the seconds; then its last output is in Log too.</summary>
+		public bool WaitForExit(int seconds)
+		{
+			if (!m_process.WaitForExit(seconds * 1000))
+				return false;
+			m_process.WaitForExit();
+			return true;
 		}
 
 		public void Dispose()
