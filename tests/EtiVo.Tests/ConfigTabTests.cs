@@ -82,6 +82,11 @@ namespace EtiVo.Tests
 			ui.Select((ListViewItem)ui.On(() => signatures.Items.Cast<ListViewItem>().Single(i => i.Text == "The Simpsons")));
 			Assert.True(ui.Get<bool>(ui.Field(config, "otherSignatureRadio"), "Checked"));
 			Assert.Equal("{The Simpsons}-{Bart does something funny}", Ui.Text(config, "signatureExampleTextbox"));
+			// with no signature selected the title is not asked for: Cancel closes the window
+			ui.On(() => { signatures.SelectedItems.Clear(); return null; });
+			Assert.False(ui.Get<bool>(ui.Field(config, "signatureTitleTextbox"), "Enabled"));
+			ui.Click(config, "cancelButton_Click");
+			Assert.False(ui.Get<bool>(config, "Visible"));
 		}
 
 		[Fact]
