@@ -62,6 +62,8 @@ namespace EtiVo.Tests
 			ui.Select((ListViewItem)ui.On(() => locations.Items[0]));
 			ui.ClickModal(config, "removeLocationButton_Click");
 			ui.Press(ui.Window("System.Windows.Forms.MessageBox+MessageBoxForm"), "Yes");
+			// the handler removes it once the question has closed
+			ui.WaitFor(() => ui.Get<int>(ui.Get<object>(locations, "Items"), "Count") == 1, "the old location to go");
 
 			Tab(ui, config, "Signatures");
 			ui.Click(config, "signatureAddNewButton_Click");
@@ -141,6 +143,7 @@ namespace EtiVo.Tests
 			ui.Select((ListViewItem)ui.On(() => profiles.Items[1]));
 			ui.ClickModal(config, "encoderProfileRemoveButton_Click");
 			ui.Press(ui.Window("System.Windows.Forms.MessageBox+MessageBoxForm"), "Yes");
+			ui.WaitFor(() => ui.Get<int>(ui.Get<object>(profiles, "Items"), "Count") == 1, "the old profile to go");
 
 			Tab(ui, config, "Formats");
 			ui.Click(config, "videoFormatAddButton_Click");
