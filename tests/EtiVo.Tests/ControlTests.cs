@@ -157,7 +157,7 @@ namespace EtiVo.Tests
 
 			string aborted = Queue(ui, manual, 1);
 			ui.Select(ui.WaitForItem(queued, aborted, "the second show"));
-			ui.WaitFor(() => ((ShowQueueItem)ui.Find(queued, aborted).Tag).Abortable, "the second show to fetch");
+			ui.WaitFor(() => ui.Get<bool>(ui.Find(queued, aborted).Tag, "Abortable"), "the second show to fetch");
 			ui.Click(queue, "queuedContextMenu_Popup");
 			Assert.True(ui.Get<bool>(ui.Field(queue, "abortQueuedMenuItem"), "Enabled"));
 			ui.Click(queue, "abortQueuedMenuItem_Click");
@@ -391,7 +391,7 @@ namespace EtiVo.Tests
 				return ((Button)ui.Field(manual, "processButton")).Enabled;
 			}), "Process to be offered");
 			ui.Click(manual, "processButton_Click");
-			return ((ShowQueueItem)item.Tag).ShowName;
+			return ui.Get<string>(item.Tag, "ShowName");
 		}
 	}
 
@@ -587,10 +587,14 @@ namespace EtiVo.Tests
 			On(() => item.Selected = true);
 		}
 
-		/// <summary>The row of a show list whose ShowQueueItem has that name, or null.</summary>
+		/// <summary>
+		/// The row of a show list whose ShowQueueItem has that name, or null. The rows' items are
+		/// read by name, here and in the scenarios: Mono shares a library among the domains, so the
+		/// windows' client library may be another domain's copy than this code's.
+		/// </summary>
 		public ListViewItem Find(ListView list, string showName)
 		{
-			return (ListViewItem)On(() => list.Items.Cast<ListViewItem>().FirstOrDefault(i => ((ShowQueueItem)i.Tag).ShowName == showName));
+			return (ListViewItem)On(() => list.Items.Cast<ListViewItem>().FirstOrDefault(i => Get<string>(i.Tag, "ShowName") == showName));
 		}
 
 		public ListViewItem WaitForItem(ListView list, string showName, string what)
