@@ -26,18 +26,18 @@ static int window_line(long id, int n, char *line, size_t size)
 {
 	char path[4096], name[32];
 	int found = 0;
+	if (kill((pid_t)id, 0) != 0)
+		return 0;
 	snprintf(name, sizeof name, "%ld", id);
 	desktop_file(path, sizeof path, name);
 	FILE *file = fopen(path, "r");
-	if (!file || kill((pid_t)id, 0) != 0) {
-		if (file)
-			fclose(file);
+	if (!file)
 		return 0;
-	}
 	for (int i = 0; i <= n && (found = fgets(line, size, file) != NULL); i++)
 		;
 	fclose(file);
-	line[strcspn(line, "\n")] = 0;
+	if (found)
+		line[strcspn(line, "\n")] = 0;
 	return found;
 }
 
