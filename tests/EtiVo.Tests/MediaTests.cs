@@ -123,6 +123,9 @@ namespace EtiVo.Tests
 				host.Start();
 				using (EtiVoServer server = host.Connect())
 				{
+					// the profiles, also written without whitespace between them
+					Assert.Equal(new[] { "Default.wme", "Small.wme" }, ((EncoderSettingListResult)ServiceHost.Parse(ServiceHost.Compact(host.Raw("LE"))))
+						.Cast<EncoderSettingItem>().Select(p => p.Name).ToArray());
 					string show;
 					string encoded = Directory.GetFiles(EncodeShow(host, server, out show), "*.wmv").Single();
 					// an older encode with the other profile, named as the encoder names its files

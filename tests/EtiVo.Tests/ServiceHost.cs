@@ -212,6 +212,12 @@ namespace EtiVo.Tests
 			return Result.CreateResult(new XmlTextReader(reply, XmlNodeType.Element, null));
 		}
 
+		/// <summary>A reply as it reads written without whitespace between its elements.</summary>
+		public static string Compact(string reply)
+		{
+			return System.Text.RegularExpressions.Regex.Replace(reply, @">\s+<", "><");
+		}
+
 		private static readonly Random m_random = new Random();
 		private static readonly HashSet<int> m_givenPorts = new HashSet<int>();
 

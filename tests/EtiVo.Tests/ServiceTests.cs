@@ -111,6 +111,12 @@ namespace EtiVo.Tests
 				Assert.Equal(2, ((QueueListResult)ServiceHost.Parse(host.Raw("ULR"))).TotalCount);
 				Assert.Contains(shows[1], Signatures(ServiceHost.Parse(host.Raw("LR simpsons"))));
 				Assert.Contains(">The Simpsons</Title>", host.Raw("LT"));
+				// written without whitespace between the elements, the replies read the same
+				Assert.Equal(2, ((TitleListResult)ServiceHost.Parse(ServiceHost.Compact(host.Raw("LT")))).Count);
+				QueueListResult compact = (QueueListResult)ServiceHost.Parse(ServiceHost.Compact(host.Raw("LR")));
+				Assert.Equal(Signatures(server.GetFinishedList()), Signatures(compact));
+				Assert.All(compact.List.Cast<ShowQueueItem>(), i => Assert.Equal(
+					Find(server.GetFinishedList(), i.ShowName).VideoFileCollection[0].ShowUriCollection.Count, i.VideoFileCollection[0].ShowUriCollection.Count));
 				Assert.DoesNotContain(shows[0], Signatures(server.GetNotQueuedList(Source)));
 
 				string folder = Directory.GetDirectories(host.ShowsDir).Single(d => d.Contains("Demo"));

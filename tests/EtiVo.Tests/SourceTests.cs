@@ -191,13 +191,13 @@ namespace EtiVo.Tests
 				"<source name=\"WrongKey\" type=\"EtiVo.Service.TiVoToGoSource\" host=\"127.0.0.1:" + web + "\" />" +
 				"<source name=\"Unreachable\" type=\"EtiVo.Service.TiVoToGoSource\" host=\"127.0.0.1:" + ServiceHost.FreePort() + "\" />" +
 				"<source name=\"Unknown\" type=\"EtiVo.Service.TiVoToGoSource\" host=\"Kitchen\" />" +
-				MfsSource("MfsFtp", ftp),
+				MfsSource("MfsFtp", ftp).Replace("name=\"MfsFtp\"", "name=\"Küche\""),
 				"<tivoToGo><mak>" + Mak + "</mak></tivoToGo>\n<ttgTrackerPort>" + ServiceHost.FreePort() + "</ttgTrackerPort>")).Start())
 			using (EtiVoServer server = host.Connect())
 			{
 				// a show too small is fetched again a few times before it fails; meanwhile the list errors
-				List(host, server, "MfsFtp", 3);
-				Assert.Equal(100, ((CodeResult)server.UEnqueue(Tiny, "Default.wme", "MfsFtp")).ResultNumber);
+				List(host, server, "Küche", 3);
+				Assert.Equal(100, ((CodeResult)server.UEnqueue(Tiny, "Default.wme", "Küche")).ResultNumber);
 
 				string[] failing = { "WrongKey", "Unreachable", "Unknown" };
 				foreach (string source in failing)

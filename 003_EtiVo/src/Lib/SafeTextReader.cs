@@ -144,11 +144,11 @@ namespace EtiVo.Lib
         /// <summary> Read the next from the base</summary>
         public override int Read()
         {
-            // Returns only buffered bytes, filled by Peek; it returns -1 without reading the
-            // stream.
+            // Returns a byte buffered by Peek first, else waits for the next one from the stream.
             if (UsedSpace > 0) return UnsafeReadByte();
 
-            return -1;
+            char[] c = new char[1];
+            return Read(c, 0, 1) > 0 ? c[0] : -1;
         }
         /// <summary> wait for timeout or pipe break </summary>
         public override int Read(char[] buffer, int index, int count)
@@ -200,8 +200,11 @@ namespace EtiVo.Lib
         /// <summary> SAE</summary>
         public override int ReadBlock(char[] buffer, int index, int count)
         {
-            // Returns at most one char; callers must loop for more.
-            return Read(buffer, index, count);
+            // Read returns at most one char, so it is called until count chars or the end.
+            int read = 0, n;
+            while (read < count && (n = Read(buffer, index + read, count - read)) > 0)
+                read += n;
+            return read;
         }
         /// <summary> Not Supported</summary>
         public override String ReadLine()

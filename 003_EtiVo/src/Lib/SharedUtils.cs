@@ -214,10 +214,9 @@ namespace EtiVo.Lib
             /// <summary> Removes an option if present</summary>
             public static void RemoveOption(string subKey, string id)
             {
-                // Unlike the other methods, this key is never disposed.
-                RegistryKey key = GetKey(subKey);
                 // false means a missing value is ignored rather than thrown.
-                key.DeleteValue(id, false);
+                using (RegistryKey key = GetKey(subKey))
+                    key.DeleteValue(id, false);
             }
             /// <summary> Creates or replaces an option</summary>
             public static void AddOption(string subKey, string id, object o)

@@ -352,9 +352,9 @@ namespace EtiVo.Service.Api
 					case XmlNodeType.Element:
 						if(Reader.Name == "EncoderSetting")
 						{
-							// ReadElementString moves past the end tag, so the loop continues with
-							// the next sibling.
-							string name = Reader.ReadElementString();
+							// ReadString stops on the end tag, so the loop's Read moves to the next
+							// sibling.
+							string name = Reader.ReadString();
 							EncoderSettingItem setting = new EncoderSettingItem();
 							setting.Name = name;
 							m_list.Add(setting);
@@ -398,13 +398,13 @@ namespace EtiVo.Service.Api
 		}
 
 		/// <summary>
-		/// Returning true tells data binding that the list holds collections.
+		/// Returning false tells data binding that the list holds the settings themselves.
 		/// </summary>
 		public bool ContainsListCollection
 		{
 			get
 			{
-				return true;
+				return false;
 			}
 		}
 		#endregion

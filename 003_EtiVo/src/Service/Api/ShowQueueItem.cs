@@ -503,7 +503,7 @@ namespace EtiVo.Service.Api
             string rootName = Reader.Name;
             bool done = false;
 
-            while ( Reader.Read() && !done )
+            while ( !done && Reader.Read() )
             {
                 switch ( Reader.NodeType )
                 {

@@ -36,9 +36,9 @@ namespace EtiVo.Service.Api
 
                                 string totalCount = Reader.GetAttribute("TotalCount");
                                 string showType = Reader.GetAttribute("ShowType");
-                                // ReadElementString moves past the end tag, so the next Read in
-                                // the loop starts at the following node.
-                                string title = Reader.ReadElementString();
+                                // ReadString stops on the end tag, so the next Read in the loop
+                                // starts at the following node.
+                                string title = Reader.ReadString();
                                 TitleItem titleItem = new TitleItem();
                                 titleItem.Title = title;
                                 if (!Utils.IsNullOrEmpty(showType))

@@ -100,8 +100,6 @@ namespace EtiVo.Service.Api
             {
                 char ch = (char)bytes[offset + i];
 
-                // IsSafe returns true for a space, and that test runs first in the second loop, so
-                // a space is copied as is rather than turned into "+".
                 if (ch == ' ')
                     cSpaces++;
                 else if (!IsSafe(ch))
@@ -148,18 +146,21 @@ namespace EtiVo.Service.Api
                 return true;
             }
 
-            // Only these four characters are escaped, along with the non-ASCII bytes that fall
-            // through to true. Every other character counts as safe.
+            // Besides letters and digits only these characters are safe; every other byte, those of
+            // non-ASCII characters too, is escaped, and a space becomes '+'.
             switch ( ch )
             {
-                case '&':
-                case '+':
-                case ',':
+                case '-':
                 case '_':
-                    return false;
+                case '.':
+                case '!':
+                case '*':
+                case '(':
+                case ')':
+                    return true;
             }
 
-            return true;
+            return false;
         }
 
         private static char IntToHex( int n )

@@ -55,8 +55,8 @@ namespace EtiVo.Service.Api
 						{
 							uri = new ShowUri();
 							uri.Protocol = reader.GetAttribute( "Protocol" );
-							// ReadElementString moves past the end tag of the Uri element.
-							uri.Uri = reader.ReadElementString();
+							// ReadString stops on the end tag of the Uri element.
+							uri.Uri = reader.ReadString();
 							this.ShowUriCollection.Add( uri );
 							uri = null;
 						}
