@@ -40,9 +40,9 @@ namespace SampleAddin
             }
             else
             {
-                // Only the empty file is created in this branch; m_outputFile keeps its earlier
-                // value, empty on a fresh instance.
-                using (StreamWriter f = File.CreateText(Path.Combine(WorkDir, LocalResultPrefix + ".wmv"))) { }
+                // Without the sample movie, an empty file is the output.
+                m_outputFile = Path.Combine(WorkDir, LocalResultPrefix + ".wmv");
+                using (StreamWriter f = File.CreateText(m_outputFile)) { }
             }
         }
 

@@ -17,9 +17,16 @@ namespace EtiVo.Tests
 					"<encoder type=\"SampleAddin.SampleEncoder, SampleAddin.dll\" />");
 			using (ServiceHost host = new ServiceHost(settings).Start())
 			using (EtiVoServer server = host.Connect())
+			using (EtiVoServer remote = host.Connect())
 			{
 				string show = ((QueueListResult)server.GetNotQueuedList("Simulation")).List.Cast<ShowQueueItem>().First().ShowName;
 				server.Enqueue(show);
+				// meanwhile the encoder runs for a remote encoding session too, with no sample movie
+				string work = Directory.CreateDirectory(Path.Combine(host.Dir, "work")).FullName;
+				remote.SetEncoderDetail("SRC", Path.Combine(host.Dir, "sample.mpg"));
+				remote.SetEncoderDetail("WORK", work);
+				remote.SetEncoderDetail("RESULT", "remote");
+				remote.RunEncoder();
 				bool progressed = false;
 				host.WaitFor(() =>
 				{
@@ -27,6 +34,12 @@ namespace EtiVo.Tests
 					progressed |= item != null && item.ItemStatusString == "Encoding" && item.PercentComplete > 0;
 					return server.GetCompletedList()[show] != null;
 				}, 90, "the show to finish");
+				EncoderStatusResult encoded = null;
+				host.WaitFor(() => (encoded = (EncoderStatusResult)remote.GetEncoderStatus()).EncoderStatus != EtiVo.Lib.EncoderStatus.Running, 60, "the remote encoding");
+				if (encoded.EncoderStatus == EtiVo.Lib.EncoderStatus.Failed)
+					Assert.Contains("Simulated Encoder Failure", encoded.FailureString);
+				else
+					Assert.Equal(Path.Combine(work, "remote.wmv"), encoded.OutputFileName);
 				ShowQueueItem done = server.GetCompletedList()[show];
 				// The sample encoder fails one run in thirty on purpose, before any progress: that is
 				// a failed show.
