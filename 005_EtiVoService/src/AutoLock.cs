@@ -19,10 +19,11 @@ namespace EtiVo.Service {
 
 		/// <summary>
 		/// The finalizer runs on the finalizer thread, which does not own the monitor, so it cannot
-		/// release a lock that was never disposed.
+		/// release a lock that was never disposed: it exits only a monitor that thread holds.
 		/// </summary>
 		~AutoLock() {
-		  System.Threading.Monitor.Exit(m_lock);
+		  if (System.Threading.Monitor.IsEntered(m_lock))
+			System.Threading.Monitor.Exit(m_lock);
 		}
 
 		#region IDisposable Members

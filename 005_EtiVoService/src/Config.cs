@@ -171,8 +171,7 @@ namespace EtiVo.Service {
               // Command-line encoding does not need the preset files in the locations, so only the
               // list is built.
               if (!EtiVoServiceSurrogate.CommandLineEncoder) {
-                // LocationInfo is null when no locations are configured, and enumerating it would
-                // then throw NullReferenceException.
+                // With no locations configured LocationInfo is empty and nothing is copied.
                 foreach (LocationInfo locInfo in LocationInfo) {
                   string dirName = locInfo.Dir;
                   string sourceFileName = Path.Combine(EtiVoServerDirectory, eSetting.FileName);
@@ -622,7 +621,7 @@ namespace EtiVo.Service {
     internal static LocationInfo[] LocationInfo {
       get {
         if (m_locationInfo == null) {
-          LocationInfo[] info = null;
+          LocationInfo[] info = new LocationInfo[0];
           XmlNodeList locations = GetConfigurationList(LocationsElement, LocationElement);
           if (locations != null && locations.Count > 0) {
             info = new LocationInfo[locations.Count];

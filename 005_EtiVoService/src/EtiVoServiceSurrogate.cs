@@ -570,6 +570,8 @@ namespace EtiVo.Service
 				{
 					return;
 				}
+				// the rest of the answer's line, so that the next question reads a new one
+				Console.ReadLine();
 				Console.WriteLine();
 			}
 

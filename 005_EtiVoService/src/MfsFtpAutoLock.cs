@@ -18,9 +18,10 @@ namespace EtiVo.Service
 
         ~MfsFtpAutoLock()
         {
-            // Monitor.Exit from the finalizer thread does not own the lock and throws; this path
-            // is harmless only when Dispose has already run.
-            Dispose();
+            // The finalizer thread does not own the lock, and Monitor.Exit would throw there, so
+            // only a monitor that thread holds is released.
+            if (m_o != null && System.Threading.Monitor.IsEntered(m_o))
+                Dispose();
         }
 
         #region IDisposable Members

@@ -20,8 +20,7 @@ namespace  EtiVo.Service {
 		}
 
 		public void CopyShowInfo (string showDirectory, ShowInfo si) {
-			OriginalFileName (showDirectory);
-			CreateShowInfo (showDirectory, si);
+			CreateShowInfo (OriginalFileName (showDirectory), si);
 		}
 
 		#endregion

@@ -261,8 +261,7 @@ namespace EtiVo.Service
 			catch (Exception e)
 			{
 				Logger.Log(LogType.Error, "Attempt to send an email message got the following error:{0}", e.ToString());
-				// The error is logged and then rethrown, so the caller's loop stops at the first
-				// failed send.
+				// The error is logged and then rethrown, so the caller knows the send failed.
 				throw;
 			}
 		}

@@ -106,7 +106,16 @@ namespace EtiVo.Service
 					// Notify all the clients who want to be notified.
 					if (trigger.Fits(item))
 					{
-						trigger.Notify(item);
+						// A failed send (Notify logged it) leaves the request in place and goes on
+						// with the others.
+						try
+						{
+							trigger.Notify(item);
+						}
+						catch (Exception)
+						{
+							continue;
+						}
 						// A one-time request is removed only after Notify returns, so a failed
 						// send leaves it in place.
 						if (trigger.NotificationOptions == NotificationOptions.Once)

@@ -156,6 +156,7 @@ namespace EtiVo.Service
                                 LoggerService.Log(LogType.Verbose, LogMod.Default, "Failed to get information about {0} from server. Ignoring it..", fileName);
                                 client.Close();
                                 client = null;
+                                System.IO.File.Delete(tempFile);
                             }
 
                             // If Ftp client is closed, it means that we failed
@@ -176,7 +177,8 @@ namespace EtiVo.Service
                                     catch (Exception ex)
                                     {
                                         LoggerService.Log(LogType.Verbose, LogMod.FtpFetcher, "Failed to load EtiVoInfo.xml file for {0}. Error was: {1}", fileName, ex.ToString());
-                                        // Skips the entry and leaves the temp file in place.
+                                        // Skips the entry, without its temp file.
+                                        System.IO.File.Delete(tempFile);
                                         continue;
                                     }
 

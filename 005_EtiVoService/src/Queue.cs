@@ -298,7 +298,7 @@ namespace EtiVo.Service
 		/// Returns a copy of list of items current in queue
 		/// </summary>
 		internal QueueItem[] GetList() {
-			lock (m_queue) {
+			lock (m_lock) {
 				QueueItem[] newArray = new QueueItem[m_queue.Count];
 				m_queue.CopyTo(newArray);
 				return newArray;

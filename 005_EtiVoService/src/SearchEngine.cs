@@ -132,6 +132,7 @@ namespace EtiVo.Service {
 					}
 				} else if (c == '"') {
 					if (inside) {
+						inside = false;
 						commit = true;
 						flag = false;
 						last = ' ';

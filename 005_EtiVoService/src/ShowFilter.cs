@@ -224,10 +224,8 @@ namespace EtiVo.Service
 			Title = Utils.Xml.GetSelectedElementValue(elTop, "Title", String.Empty);
 			Channel = Utils.Xml.GetSelectedElementValue(elTop, "Channel", String.Empty);
 			Episode = Utils.Xml.GetSelectedElementValue(elTop, "Episode", String.Empty);
-			// Only the exact text "True" sets this, because Boolean.TrueString is compared
-			// case-sensitively; "true", which is also the default when the element is missing,
-			// reads as false.
-			m_filterIn = (Utils.Xml.GetSelectedElementValue(elTop, "FilterIn", "true") == Boolean.TrueString);
+			// "True" in any case, or a missing element, sets this.
+			m_filterIn = (string.Compare(Utils.Xml.GetSelectedElementValue(elTop, "FilterIn", Boolean.TrueString), Boolean.TrueString, true) == 0);
 			SourceName = Utils.Xml.GetSelectedElementValue(elTop, "SourceName", String.Empty);
 
 			// A missing element leaves the range as it was, by default unbounded.

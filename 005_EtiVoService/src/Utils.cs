@@ -658,9 +658,9 @@ namespace EtiVo.Service {
 
 		internal static string EncryptToBase64(string st) {
 
-			// A new provider with no key given creates its own key pair, so the data can only be
-			// decrypted with that same key.
-			RSACryptoServiceProvider rsa = new RSACryptoServiceProvider();
+			// The key pair is kept in the named key container, where DecryptFromBase64 finds the
+			// same key.
+			RSACryptoServiceProvider rsa = new RSACryptoServiceProvider(new CspParameters { KeyContainerName = "EtiVo" });
 			RSACryptoServiceProvider encryptoServiceProvider = new RSACryptoServiceProvider();
 
 			// Import the RSA Key information. This only needs toinclude the public key information.
@@ -680,9 +680,8 @@ namespace EtiVo.Service {
 	}
 		internal static string DecryptFromBase64(string st) {
 			//now decrypt the same string
-			RSACryptoServiceProvider rsa = new RSACryptoServiceProvider();
-			// The private key is exported from a freshly created provider as well, so it is a
-			// separate key pair from the one used in EncryptToBase64.
+			// The private key comes from the key container that EncryptToBase64 used.
+			RSACryptoServiceProvider rsa = new RSACryptoServiceProvider(new CspParameters { KeyContainerName = "EtiVo" });
 			RSACryptoServiceProvider rsaw = new RSACryptoServiceProvider();
 
 			// Import the RSA Key information. This needs to include the private key information.

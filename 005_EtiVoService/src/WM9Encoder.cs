@@ -42,10 +42,9 @@ namespace EtiVo.Service {
 
 		private void OnEncoderError(int errorCode) {
 			Logger.Log("Encoder has encountered a while-encoding-error:{0}", errorCode.ToString(CultureInfo.InvariantCulture));
-			// The event is set before the error code is stored, so a thread woken by it may still
-			// read the previous code.
-			m_event.Set();
+			// The error code is stored before the event is set, so a thread woken by it reads it.
 			m_encoderError = errorCode;
+			m_event.Set();
 		}
 		#endregion
 

@@ -67,6 +67,12 @@ namespace EtiVo.Tests
 				Assert.True(Directory.Exists(folder));
 				host.Run("-m:i", "y", out exit);
 				Assert.False(Directory.Exists(folder));
+
+				// with the service running: yes to go on, then yes to delete
+				host.Start();
+				folder = MakeShowFolder(host, "{Lost}{Show}", "{Lost}{Show}.ty", "");
+				Assert.Contains("Do you wish to delete these 1 directories?", host.Run("-m:i", "y\ny\n", out exit));
+				Assert.False(Directory.Exists(folder));
 			}
 		}
 

@@ -155,7 +155,7 @@ namespace EtiVo.Tests
 			Press(ui, ui.Window(MessageBoxForm), "Yes");
 			ui.WaitFor(() => Ui.Text(config, "notificationEmailContents") == "Ready.txt", "the template to be copied");
 			ui.On(() => ((CheckBox)ui.Field(config, "runStatusOnStartupCheckbox")).Checked = true);
-			Assert.Equal(Path.Combine(dir, "EtiVoControl.exe -status"), RunValue());
+			Assert.Equal("\"" + Path.Combine(dir, "EtiVoControl.exe") + "\" -status", RunValue());
 
 			// the stand-in notepad.exe is found in the working directory, the program folder
 			string cwd = Environment.CurrentDirectory;

@@ -77,6 +77,10 @@ namespace EtiVo.Tests
 			ui.WaitFor(() => ((string[])ui.On(() => results.Items.Cast<string>().ToArray())).Contains("Tests ended."), "the MFS FTP test");
 			string[] lines = (string[])ui.On(() => results.Items.Cast<string>().ToArray());
 			Assert.True(lines.Contains("File downloaded successfully.") && !lines.Contains("Failed!"), string.Join("\n", lines));
+			// a click on the dialog's background starts no test
+			ui.Call(mfs, "OnClick", EventArgs.Empty);
+			Assert.True(ui.Get<bool>(ui.Field(mfs, "testButton"), "Enabled"));
+			Assert.Contains("Tests ended.", (string[])ui.On(() => results.Items.Cast<string>().ToArray()));
 			ui.Press(mfs, "OK");
 
 			Form old = AddSource(ui, config, "Old", "Old MfsFtp Source", "EtiVo.Service.UI.MfsFtpConfigForm");

@@ -34,6 +34,9 @@ namespace EtiVo.Tests
 					"<readyMailFile>ReadyMail.txt</readyMailFile><sendUsing>127.0.0.1</sendUsing><notificationFrom>etivo@localhost</notificationFrom>")).Start())
 				using (EtiVoServer server = host.Connect())
 				{
+					// the first one's mail can't be sent: the others are mailed all the same
+					string bad = ((NotificationCodeResult)ServiceHost.Parse(host.Raw("CN"))).Id;
+					host.Raw("SN " + bad + " TITLE The Simpsons", "SN " + bad + " EMAIL not an address", "SN " + bad + " ACTIVE True");
 					string once = ((NotificationCodeResult)ServiceHost.Parse(host.Raw("CN"))).Id;
 					string other = ((NotificationCodeResult)ServiceHost.Parse(host.Raw("CN"))).Id;
 					string dropped = ((NotificationCodeResult)ServiceHost.Parse(host.Raw("CN"))).Id;
@@ -55,6 +58,7 @@ namespace EtiVo.Tests
 					Assert.Contains("DisplayShowInfo.aspx?ShowName=", mail);
 					host.WaitFor(() => !host.Raw("LN").Contains(once), 10, "the Once notification to go");
 					Assert.Contains(other, host.Raw("LN"));
+					Assert.Contains(bad, host.Raw("LN"));
 				}
 			}
 			finally
@@ -86,6 +90,18 @@ namespace EtiVo.Tests
 				Assert.Empty(((AutoTiVoListResult)ServiceHost.Parse(host.Raw("LAT"))).List);
 				host.Raw("AUTOTIVO OFF");
 				Assert.Contains("<AutoTivo>Off</AutoTivo>", host.Raw("AUTOTIVO"));
+
+				// a rule written without FilterIn takes its shows in
+				host.Stop();
+				File.WriteAllText(Path.Combine(host.Dir, "AutoTiVoSettings.xml"), "<AutoTiVoSettings><AutoTiVoEntryCollection><AutoTiVoEntry Id=\"demo\" Active=\"True\">" +
+					"<Filter><Title>Demo*</Title><Episode>Episode 0</Episode></Filter></AutoTiVoEntry></AutoTiVoEntryCollection></AutoTiVoSettings>");
+				host.Start();
+				using (EtiVoServer restarted = host.Connect())
+				{
+					host.Raw("AUTOTIVO ON");
+					host.Raw("RESAUTOTIVO");
+					host.WaitFor(() => Signatures(restarted.GetFinishedList()).Any(s => s.StartsWith("{Demo")), 60, "the rule's show to finish");
+				}
 			}
 		}
 
@@ -120,6 +136,7 @@ namespace EtiVo.Tests
 				Assert.Equal(new[] { shows[0] }, Signatures(ServiceHost.Parse(host.Raw("ULR SEARCH=episode -simpsons"))));
 				Assert.Equal(new[] { shows[1] }, Signatures(ServiceHost.Parse(host.Raw("ULR SEARCH=%22the simpsons%22"))));
 				Assert.Empty(Signatures(ServiceHost.Parse(host.Raw("ULR SEARCH=%22simpsons the%22"))));
+				Assert.Equal(new[] { shows[1] }, Signatures(ServiceHost.Parse(host.Raw("ULR SEARCH=%22the simpsons%22 -demo"))));
 			}
 		}
 

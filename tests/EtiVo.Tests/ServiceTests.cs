@@ -55,6 +55,13 @@ namespace EtiVo.Tests
 				Assert.StartsWith("<Result Code=\"100\">", host.Raw("PROMPT", "NOOP"));
 				Assert.StartsWith("*<Result Code=\"100\">", host.Raw("PROMPT *", "NOOP"));
 				Assert.Contains("Code=\"999\"", host.Raw("QUIT"));
+
+				// with no locations the service starts all the same
+				host.Stop();
+				host.WriteSettings(ServiceHost.SimulationSettings("").Replace("<locations><location dir=\"Shows\" http=\"http://localhost/Shows/\" /></locations>", ""));
+				host.Start();
+				using (EtiVoServer bare = host.Connect())
+					Assert.Empty(((StatusResult)bare.GetStatus()).LocationList);
 			}
 		}
 

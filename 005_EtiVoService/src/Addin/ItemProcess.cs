@@ -148,7 +148,7 @@ namespace EtiVo.Service
                     
 			item.ShowInfo.WriteRuntimeSetting ("OriginalVideoFile", resultFile);
 
-			return false;
+			return true;
 		}
 
 

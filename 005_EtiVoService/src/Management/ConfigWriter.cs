@@ -130,13 +130,13 @@ namespace EtiVo.Service.Management
 			VerifySettings();
 
 			// Without overwrite the file is written only if its write time still matches the one
-			// seen at load or last save, so edits made elsewhere in the meantime are kept and
-			// false is returned.
+			// seen at load or last save, or if it is still missing as at a load that found none, so
+			// edits made elsewhere in the meantime are kept and false is returned.
 			bool performWrite = overwrite;
 			if (!performWrite)
 			{
 				FileInfo inf = new FileInfo(Config.SettingsFileName);
-				performWrite = inf.LastWriteTime == m_fileTime;
+				performWrite = inf.Exists ? inf.LastWriteTime == m_fileTime : m_fileTime == DateTime.MinValue;
 			}
 			if (performWrite)
 			{

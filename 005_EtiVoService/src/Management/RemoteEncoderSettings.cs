@@ -132,13 +132,13 @@ namespace EtiVo.Service.Management
 				}
 				return m_timeTable;
 			}
-			// The new collection's element replaces the current "timeTable" element, and unlike
-			// other setters the writer is not marked dirty.
+			// The new collection's element replaces the current "timeTable" element.
 			set
 			{
 				m_timeTable = value;
 				XmlElement el = Utils.Xml.ForceMoveToElement(XmlElement, "timeTable");
 				XmlElement.ReplaceChild(value.XmlElement, el);
+				m_writer.SetDirty();
 			}
 		}
 	}

@@ -222,7 +222,6 @@ namespace EtiVo.Service.UI
 			SizeGripStyle = System.Windows.Forms.SizeGripStyle.Hide;
 			StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
 			Text = "MfsFtp Configuration";
-			Click += new System.EventHandler(this.testButton_Click);
 			Load += new System.EventHandler(this.MfsFtpConfigForm_Load);
 			ResumeLayout(false);
 

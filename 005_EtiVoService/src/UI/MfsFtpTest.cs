@@ -76,17 +76,14 @@ namespace EtiVo.Service.UI
 						m_form.AddText( "Success!" );
 
 						m_form.AddText( "Checking if TYShow is installed." );
-						// CreateSubKey creates the key when absent, so zero subkeys is taken to
-						// mean it was just created; it is deleted again in that case.
-						Microsoft.Win32.RegistryKey tykey = Microsoft.Win32.Registry.ClassesRoot.CreateSubKey( "CLSID\\{B7CC1E18-9090-4532-8BA1-8098F2DCDB0C}" );
+						// The key is only read: a missing key, or one without subkeys, means no
+						// TYShow.
+						Microsoft.Win32.RegistryKey tykey = Microsoft.Win32.Registry.ClassesRoot.OpenSubKey( "CLSID\\{B7CC1E18-9090-4532-8BA1-8098F2DCDB0C}" );
 						try
 						{
-							if( tykey.SubKeyCount == 0 )
+							if( tykey == null || tykey.SubKeyCount == 0 )
 							{
 								m_form.AddText( "Could not find TYShow - this may not mean that EtiVo will not work - you may have a different version of TYShow." );
-								tykey.Close();
-								tykey = null;
-								Microsoft.Win32.Registry.ClassesRoot.DeleteSubKey( "CLSID\\{B7CC1E18-9090-4532-8BA1-8098F2DCDB0C}" );
 							}
 							else
 							{

@@ -64,12 +64,13 @@ namespace EtiVo.Service.UI
 			System.Diagnostics.Process p = null;
 			try
 			{
-				//---Create Temporary Folder---
+				//---Create Temporary Folder---, emptied of an earlier run's images
 				string localPath = Path.Combine(Path.GetTempPath(), "EtiVoTest");
-				if (!Directory.Exists(localPath))
+				if (Directory.Exists(localPath))
 				{
-					Directory.CreateDirectory(localPath);
+					Directory.Delete(localPath, true);
 				}
+				Directory.CreateDirectory(localPath);
 			
 				//---Process Start Info---
 				string fullPath = Path.Combine(Config.EtiVoServerDirectory, "EtiVoSrv.exe");

@@ -92,14 +92,14 @@ namespace EtiVo.Service.UI
 		
 
 		/// <summary>
-		/// The stored value is a command line: the control program followed by the -status
-		/// argument.
+		/// The stored value is a command line: the control program, quoted, followed by the
+		/// -status argument.
 		/// </summary>
 		public static void AddStartupProgram()
 		{
 			using (RegistryKey rk = Registry.LocalMachine.OpenSubKey(UIUtils.RunKey, true))
 			{
-				rk.SetValue(UIUtils.EtiVoValueName, Path.Combine(Config.EtiVoServerDirectory, "EtiVoControl.exe -status"));
+				rk.SetValue(UIUtils.EtiVoValueName, "\"" + Path.Combine(Config.EtiVoServerDirectory, "EtiVoControl.exe") + "\" -status");
 			}
 		}
 
