@@ -432,10 +432,12 @@ namespace EtiVo.Control
 			
             if (videoSourceResult != null)
             {
-                // Rows are rebuilt only when the count changes; a source replaced by another under
-                // the same count keeps its old row and gets no status update, because the lookup
-                // by name below misses.
-                if (videoSourceResult.Count != sourceList.Items.Count)
+                // Rows are rebuilt when the count changes or a row's source is gone, as when a
+                // source was replaced by another under the same count.
+                bool changed = videoSourceResult.Count != sourceList.Items.Count;
+                foreach (ListViewItem item in sourceList.Items)
+                    changed |= videoSourceResult[((VideoSourceItem)item.Tag).Name] == null;
+                if (changed)
                 {
                     sourceList.Items.Clear();
                     foreach (VideoSourceItem videoSourceItem in videoSourceResult)

@@ -591,9 +591,9 @@ namespace EtiVo.Control
 				return;
 
 			Uri		lanUri = new Uri( showItem.VideoFileCollection[0].ShowUriCollection["FILE"].Uri );
-			string	dir = System.IO.Path.GetDirectoryName(lanUri.LocalPath);
 
-			EtiVo.Lib.SharedUtils.OpenDirectoryAndSelect(dir);
+			// the folder of the show's file, with the file selected
+			EtiVo.Lib.SharedUtils.OpenDirectoryAndSelect(lanUri.LocalPath);
 		}
 
 		private void failureInfoMenuItem_Click(object sender, System.EventArgs e)
@@ -695,12 +695,13 @@ namespace EtiVo.Control
 				// failed downloads have a highlite
 				if ( EtiVo.Lib.SharedUtils.IsNullOrEmpty(show.FailReason) )
 				{
+					// an item reused for the same ShowName loses an earlier failure's highlight
+					item.BackColor = Color.Empty;
+					item.ForeColor = Color.Empty;
 					EnsureSubItem( item, m_frm.completedShowsCompleteColumn, show.FinishDate.ToString() );
 				}
 				else
 				{
-					// Colours are set but never reset, so an item reused for the same ShowName
-					// keeps this highlight afterwards.
 					item.BackColor = Color.IndianRed;
 					item.ForeColor = Color.White;
 					EnsureSubItem( item, m_frm.completedShowsCompleteColumn, show.FailReason );

@@ -460,9 +460,11 @@ namespace EtiVo.Control
             }
             else
             {
-                // This reads the latest status snapshot. A click reaches here only after a running
-                // status that carried a new version.
+                // This reads the latest status snapshot, which is gone when the server went down
+                // since the new version was shown; then there is nothing to show.
                 StatusResult sr = this.m_statusResult;
+                if (sr == null)
+                    return;
                 this.m_newVersionForm = new NewVersionForm(sr.NewVersionHtml, sr.NewVersion);
                 this.m_newVersionForm.Show();
             }
@@ -500,20 +502,28 @@ namespace EtiVo.Control
         private void StartStopService(bool start)
         {
             ServiceController controller = new ServiceController("EtiVoServer");
-            if (start)
+            try
             {
-                controller.Start();
-                // Record the pending state at once, so the next UpdateUI keeps the buttons
-                // disabled until a refresh reads the real service status. Start and Stop throw if
-                // the service cannot make that change.
-                m_serviceStatus = ServiceControllerStatus.StartPending;
-                this.EnableStartService(false);
+                if (start)
+                {
+                    controller.Start();
+                    // Record the pending state at once, so the next UpdateUI keeps the buttons
+                    // disabled until a refresh reads the real service status. Start and Stop throw
+                    // if the service cannot make that change, and the user is told why.
+                    m_serviceStatus = ServiceControllerStatus.StartPending;
+                    this.EnableStartService(false);
+                }
+                else
+                {
+                    controller.Stop();
+                    m_serviceStatus = ServiceControllerStatus.StopPending;
+                    this.EnableStopService(false);
+                }
             }
-            else
+            catch (Exception e)
             {
-                controller.Stop();
-                m_serviceStatus = ServiceControllerStatus.StopPending;
-                this.EnableStopService(false);
+                ShowMessageBox(e.Message, MessageBoxIcon.Error);
+                return;
             }
             this.stopServiceButton.Enabled = this.startServiceButton.Enabled = false;
         }
@@ -810,11 +820,21 @@ namespace EtiVo.Control
 
         private void ProcessBaloonsTimer(Object o)
         {
-            // kill whatever balloon might be there right now
-            m_currentBaloon = null;
+            // The timer runs on a pool thread: the queue and the tray are handled on the UI
+            // thread, as when a balloon is queued. A closed window shows no more balloons.
+            try
+            {
+                this.Invoke(new MethodInvoker(delegate
+                {
+                    // kill whatever balloon might be there right now
+                    m_currentBaloon = null;
 
-
-            ProcessBaloons();
+                    ProcessBaloons();
+                }));
+            }
+            catch (InvalidOperationException)
+            {
+            }
         }
 
         /// <summary>

@@ -102,6 +102,15 @@ namespace EtiVo.Tests
 
 			ui.Click(status, "stopServiceButton_Click");
 			ui.WaitFor(() => Ui.Text(status, "statusLabel") == "EtiVo is currently down", "the service to stop");
+
+			// started elsewhere meanwhile: Start tells why it can't start it
+			string dir = AppDomain.CurrentDomain.BaseDirectory, lockFile = Path.Combine(dir, "EtiVoServer.lock");
+			ServiceHost.Exec("mono-service", "-l:" + lockFile + " -d:" + dir + " -n:EtiVoServer EtiVoSrv.exe");
+			ui.WaitFor(() => File.Exists(lockFile), "the service started elsewhere");
+			ui.ClickModal(status, "startServiceButton_Click");
+			Form box = ui.Window("System.Windows.Forms.MessageBox+MessageBoxForm");
+			Assert.Contains("already running", (string)ui.Field(box, "msgbox_text"));
+			ui.Press(box, "OK");
 			ui.Click(status, "exitMenuItem_Click");
 			ui.WaitFor(() => status.IsDisposed, "Exit to close the tray");
 		}
