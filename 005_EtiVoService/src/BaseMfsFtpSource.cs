@@ -59,7 +59,7 @@ namespace EtiVo.Service
 			base.InitializeFromConfiguration(el);
 
 			String attr;
-			if ((attr = el.GetAttribute(_TiVoAddress)) != null)
+			if (!Utils.IsNullOrEmpty(attr = el.GetAttribute(_TiVoAddress)))
 				m_tivoAddress = attr;
 
 			// Passive is on only when the text equals bool.ToString(), that is "True" exactly.

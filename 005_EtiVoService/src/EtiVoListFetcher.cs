@@ -51,7 +51,7 @@ namespace EtiVo.Service
 					double count = 0;
 					foreach (ShowQueueItem showQueue in queueListResult.List) {
 						count ++;
-						if (count >= Source.MaxCount) {
+						if (count > Source.MaxCount) {
 							break;
 						}
 						string message = string.Format (CultureInfo.InvariantCulture, "{0}% complete", (int)((count/queueListResult.List.Count)*100));

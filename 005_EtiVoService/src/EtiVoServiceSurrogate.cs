@@ -1397,7 +1397,8 @@ namespace EtiVo.Service
 				}
 				catch (Exception e)
 				{
-					Console.WriteLine("Unable to stop service. Error message is: {0}",e.Message);
+					Console.WriteLine("Unable to start service. Error message is: {0}",e.Message);
+					return false;
 				}
 
 				Console.WriteLine("Service restarted successfuly.");

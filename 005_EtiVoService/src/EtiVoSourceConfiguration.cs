@@ -14,8 +14,8 @@ namespace EtiVo.Service
         DialogResult IConfigureUI.ConfigureUI(IWin32Window owner, object settings)
         {
             // The settings must be VideoSourceSettings, or the cast throws.
-            EtiVoConfigForm ctf = new EtiVoConfigForm((VideoSourceSettings)settings);
-            return  ctf.ShowDialog(owner);
+            using (EtiVoConfigForm ctf = new EtiVoConfigForm((VideoSourceSettings)settings))
+                return  ctf.ShowDialog(owner);
 
         }
 

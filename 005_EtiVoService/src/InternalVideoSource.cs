@@ -39,7 +39,7 @@ namespace EtiVo.Service {
 	  base.InitializeFromConfiguration(el);
 
 	  // Determine if our temp directory has any possible cached files (shouldnt be). This would only happen if the server crashed.... gah we all know how that goes.
-	  string[] files = Directory.GetFiles(Path.GetTempPath(), "*." + GetTempUniqueExtension());
+	  string[] files = Directory.GetFiles(Path.GetTempPath(), "*" + GetTempUniqueExtension());
 
 	  if (files.Length > 0) {
 		// Found our cached files. Delete them.

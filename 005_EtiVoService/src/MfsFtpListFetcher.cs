@@ -110,7 +110,9 @@ namespace EtiVo.Service {
 
 								string videoKey = file.Name.Trim();
 								
-								// Remove trailing ".ty" from the name
+								// Remove trailing ".ty" from the name; an entry without one is no show
+								if (!videoKey.EndsWith(".ty", StringComparison.OrdinalIgnoreCase))
+									continue;
 								videoKey = videoKey.Substring(0, videoKey.Length - 3);
 								string fileName = videoKey + ".xml";
 								
@@ -158,6 +160,7 @@ namespace EtiVo.Service {
 												// A failed detail fetch drops the connection and
 												// skips the file; the next file reconnects.
 												ftp = null;
+												File.Delete (tempName);
 											}
 											// Timing is only added when the connection survived
 											// the fetch.
@@ -177,7 +180,8 @@ namespace EtiVo.Service {
 															"Failed to get information about {0} from server. Ignoring it.. Error was: {1}",
 															file.Name, ex.ToString ());
 														// A file whose details cannot be parsed is left out
-														// of the new list.
+														// of the new list, its temp file deleted.
+														File.Delete (tempName);
 														continue;
 													}
 

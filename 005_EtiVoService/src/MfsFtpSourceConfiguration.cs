@@ -20,8 +20,8 @@ namespace EtiVo.Service
 		DialogResult Addin.IConfigureUI.ConfigureUI(IWin32Window owner, object settings)
 		{
 			VideoSourceSettings s = (VideoSourceSettings)settings;
-			Form f = new MfsFtpConfigForm(s, true);
-			return f.ShowDialog(owner);
+			using (Form f = new MfsFtpConfigForm(s, true))
+				return f.ShowDialog(owner);
 		}
 	}
 }

@@ -48,9 +48,9 @@ namespace EtiVo.Service
 			}
 			else
 			{
-				// Without a sample movie, an empty .wmv is created. OutputFileName stays empty in
-				// that case.
-				StreamWriter sfile = File.CreateText(Path.Combine(WorkDir, LocalResultPrefix + ".wmv"));
+				// Without a sample movie, an empty .wmv is created and is the output.
+				m_outputFile = Path.Combine(WorkDir, LocalResultPrefix + ".wmv");
+				StreamWriter sfile = File.CreateText(m_outputFile);
 				sfile.Dispose();
 			}
 		}

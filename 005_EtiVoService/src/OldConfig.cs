@@ -94,9 +94,8 @@ namespace EtiVo.Service
             if (wmeFiles == null)
             {
                 string files = (string)GetValue("wmeFile", typeof(string), "WmvLow.wme");
-                // A trailing or doubled ';' yields an empty name. Path.Combine then returns the
-                // bare directory, and File.Copy on that throws.
-                string[] listOfFiles = files.Split(';');
+                // A trailing or doubled ';' yields no empty name.
+                string[] listOfFiles = files.Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
 
                 StringCollection collection = new StringCollection();
                 foreach (string file in listOfFiles)

@@ -17,8 +17,8 @@ namespace EtiVo.Service
 		{
 			// The false argument is passed through to MfsFtpConfigForm, which shares its dialog
 			// with other MfsFtp sources.
-			Form dlg = new MfsFtpConfigForm((VideoSourceSettings)settings, false);
-			return dlg.ShowDialog(owner);
+			using (Form dlg = new MfsFtpConfigForm((VideoSourceSettings)settings, false))
+				return dlg.ShowDialog(owner);
 		}
 
 		#endregion

@@ -111,10 +111,10 @@ namespace EtiVo.Service
 
                         string fileName = Utils.FileNameFromFtpLine(line);
                         string unTrimFileName = fileName.Trim();
-                        // Removes the last three characters of the trimmed name (the "ty" after
-                        // the dot, for example), leaving "name." for the key and for the
-                        // ".xml"/".ty" suffixes. Throws if the name is shorter than 3 characters,
-                        // and the whole listing then fails.
+                        // Removes the trailing ".ty", leaving the key, to which ".xml" and ".ty"
+                        // are added. A name without ".ty" is no show and is passed over.
+                        if (!unTrimFileName.EndsWith(".ty", StringComparison.OrdinalIgnoreCase))
+                            continue;
                         unTrimFileName = unTrimFileName.Substring(0, unTrimFileName.Length - 3);
                         fileName = unTrimFileName + ".xml";
 

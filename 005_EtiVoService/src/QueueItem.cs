@@ -329,8 +329,10 @@ namespace EtiVo.Service
 
         internal bool Fetch()
         {
-            // The directory is prepared before the state check. An item that is not Pending still
-            // gets a new location and folder before the exception is thrown.
+            // An item that is not Pending keeps its folder: the state is checked before the
+            // directory is prepared, and again under the lock.
+            if (Status != EtiVo.Lib.Status.Pending)
+                throw new System.InvalidOperationException();
             PrepareDirecotry();
             
             lock (m_lock)

@@ -706,13 +706,15 @@ namespace EtiVo.Service
 		}
 
 		/// <summary>
-		/// These are plain adds with no lock, unlike the counters above, so concurrent callers can
-		/// lose updates.
+		/// The two adds are made under a lock, so concurrent callers lose no update.
 		/// </summary>
 		internal void AddFetchedStat(long size, TimeSpan span)
 		{
-			m_fetchedData += size;
-			m_fetchedTime += span;
+			lock (this)
+			{
+				m_fetchedData += size;
+				m_fetchedTime += span;
+			}
 		}
 
 		internal TimeSpan UpTime

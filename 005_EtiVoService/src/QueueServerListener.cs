@@ -109,8 +109,10 @@ namespace EtiVo.Service
 			}
 			finally
 			{
-				// Every session is killed however the loop ends, including on a bind failure.
+				// Every session is killed however the loop ends, including on a bind failure, and
+				// the port is given back.
 				SessionCollection.KillSessions();
+				sck.Close();
 			}
 
 		}

@@ -399,7 +399,14 @@ namespace EtiVo.Service
 
 			AutoTiVoItem item = Listener.QueueManager.AutoTiVoList[id];
 
-			SetFilterFromCollection(coll, item.ShowFilter);
+			try
+			{
+				SetFilterFromCollection(coll, item.ShowFilter);
+			}
+			catch (FormatException)
+			{
+				return ReturnCode.CustomFormattingError;
+			}
 			value = coll["ACTIVE"];
 			if (value != null)
 				item.Active = (value == bool.TrueString);

@@ -356,8 +356,9 @@ namespace EtiVo.Service
 		}
 		internal void Save(XmlElement el)
 		{
-			el.SetAttribute("start", m_start.ToString(CultureInfo.InvariantCulture));
-			el.SetAttribute("End", m_end.ToString(CultureInfo.InvariantCulture));
+			// The round-trip form keeps the fractions of a second, so MaxValue reads back as itself.
+			el.SetAttribute("start", m_start.ToString("o", CultureInfo.InvariantCulture));
+			el.SetAttribute("End", m_end.ToString("o", CultureInfo.InvariantCulture));
 		}
 	}
 }

@@ -218,9 +218,11 @@ namespace EtiVo.Service
 			
 			// FileShare.ReadWrite allows the file to be opened while another writer, including
 			// this object's Save, has it open.
-			Stream s = new FileStream(fileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
-			bool ret = ReadExtendedInfo(s, true);
-			return ret;
+			using (Stream s = new FileStream(fileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+			{
+				bool ret = ReadExtendedInfo(s, true);
+				return ret;
+			}
 		}
 
 		internal bool ReadExtendedInfo(Stream stream)
@@ -762,9 +764,9 @@ namespace EtiVo.Service
 			{
 				return;
 			}
-			// Only the document node is removed: nothing is saved, and the cached element stays
-			// set, so later reads still see the old values.
 			ShowInfoDocument.DocumentElement.RemoveChild(RuntimeElement);
+			m_runtimeElement = null;
+			SetDirty();
 		}
 
 

@@ -161,8 +161,9 @@ namespace EtiVo.Service {
          response.Headers["Set-Cookie"];
 
       // Only the part before the first ';' is kept, i.e. the name=value pair without the cookie
-      // attributes. If the response has no Set-Cookie header, the indexer returns null and Split
-      // throws.
+      // attributes. A response without a Set-Cookie header keeps the session id as it was.
+      if (sessionID == null)
+        return;
       string[] parts = sessionID.Split(new char[] { ';' });
       m_sessionId = parts[0];
     }

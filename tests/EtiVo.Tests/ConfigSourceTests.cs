@@ -129,8 +129,9 @@ namespace EtiVo.Tests
 			{
 				// the default encoder: no encoder element, as installed; the location by its full
 				// path, as Test EtiVo starts the service from this process's directory
-				host.WriteSettings(ServiceHost.SimulationSettings("").Replace("dir=\"Shows\"", "dir=\"" + host.ShowsDir + "\"")
+				host.WriteSettings(ServiceHost.SimulationSettings("<password>secret</password>").Replace("dir=\"Shows\"", "dir=\"" + host.ShowsDir + "\"")
 					.Replace("<encoder type=\"EtiVo.Service.NullEncoder\"><settings fail=\"0\" time=\"1\" /></encoder>\n", ""));
+				host.Password = "secret";
 				host.Start();
 				File.WriteAllText(Path.Combine(host.Dir, "Addins", "SimulationShowTest.cs"),
 					"// Addin\n// Import:System.Windows.Forms.dll\nusing System.IO;\nusing EtiVo.Service.Addin;\n" +
@@ -141,7 +142,18 @@ namespace EtiVo.Tests
 					"  public void CleanUp() { File.Delete(m_file); }\n}\n");
 				Run(host, "TestEtiVoAndSourceEncoding");
 				Assert.True(host.HasExited, "Test EtiVo stops the running service");
+				// the EtiVo the failed test started is ended too
+				Func<bool> runs = () => Directory.GetDirectories("/proc").Any(p => ReadProc(p).Contains(Path.Combine(host.Dir, "EtiVoSrv.exe")));
+				for (int i = 0; i < 20 && runs(); i++)
+					System.Threading.Thread.Sleep(500);
+				Assert.False(runs(), "the EtiVo of the failed test still runs");
 			}
+		}
+
+		private static string ReadProc(string process)
+		{
+			try { return File.ReadAllText(Path.Combine(process, "cmdline")); }
+			catch (Exception) { return ""; }
 		}
 
 		/// <summary>
@@ -179,6 +191,20 @@ namespace EtiVo.Tests
 			Assert.True(end.GetType().Name == "MessageBoxForm", string.Join("\n", (string[])ui.On(() => end.Controls.Cast<Control>().Select(c => c.Text).ToArray())));
 			Assert.Equal("Test was successful!", (string)ui.Field(end, "msgbox_text"));
 			ui.Press(end, "OK");
+			ui.WaitFor(() => !ui.Get<bool>(end, "Visible"), "the test to end");
+
+			// a password not saved: EtiVo can't be reached, and the user stops trying
+			SetText(ui, config, "passwordTextbox", "unsaved");
+			ui.Click(config, "passwordTextbox_Leave");
+			ui.ClickModal(config, "testEtiVoButton_Click");
+			box = ui.Window("System.Windows.Forms.MessageBox+MessageBoxForm");
+			Assert.StartsWith("Your settings have not been saved.", (string)ui.Field(box, "msgbox_text"));
+			ui.Press(box, "No");
+			ui.WaitFor(() => !ui.Get<bool>(box, "Visible"), "the question to close");
+			box = ui.Window("System.Windows.Forms.MessageBox+MessageBoxForm");
+			Assert.StartsWith("Unable to connect to EtiVo", (string)ui.Field(box, "msgbox_text"));
+			ui.Press(box, "No");
+			ui.Press(ui.Window("EtiVo.Service.UI.ErrorReportForm"), "OK");
 			ui.Dispose(config);
 		}
 

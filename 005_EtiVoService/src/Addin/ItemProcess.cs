@@ -129,7 +129,7 @@ namespace EtiVo.Service
 								while ((i = responseStream.Read (buffer, 0, buffer.Length)) > 0) {
 									localFile.Write (buffer, 0, i);
 									sumRead += i;
-									if (remoteLength == 0) {
+									if (remoteLength <= 0) {
 										SetPercentComplete (-1);
 									} else {
 										SetPercentComplete (((double) sumRead)/((double) remoteLength));

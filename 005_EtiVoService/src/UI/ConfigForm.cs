@@ -2162,7 +2162,8 @@ namespace EtiVo.Service.UI
 			string onlyName = Path.GetFileName(name);
 			string fileName = Path.Combine(Config.EtiVoServerDirectory, onlyName);
 
-			if (!File.Exists(name))
+			// A bare name is looked for in the server directory, not the working directory.
+			if (!File.Exists(Path.Combine(dir, onlyName)))
 			{
 				final = "";
 				return false;
@@ -2293,6 +2294,11 @@ namespace EtiVo.Service.UI
 				this.m_closing = true;
 				this.DialogResult = DialogResult.Cancel;
 				this.Close();
+			}
+			else
+			{
+				// the button's own DialogResult would close the window, asking again
+				this.DialogResult = DialogResult.None;
 			}
 		}
 

@@ -252,7 +252,7 @@ namespace EtiVo.Service.UI
 
 
 		/// <summary>
-		/// Any unparsable or out-of-range port, such as "abc" or "70000", becomes 3105 and is
+		/// Any unparsable or out-of-range port, such as "abc", "0" or "70000", becomes 3105 and is
 		/// written back so the box shows the value that will be used.
 		/// </summary>
 		private void ReadInfo()
@@ -261,7 +261,9 @@ namespace EtiVo.Service.UI
 			this.m_port = 3105;
 			try
 			{
-				this.m_port = Int16.Parse( portTextbox.Text );
+				short port = Int16.Parse( portTextbox.Text );
+				if( port > 0 )
+					this.m_port = port;
 			}
 			catch 
 			{

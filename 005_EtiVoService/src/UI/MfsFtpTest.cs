@@ -120,20 +120,21 @@ namespace EtiVo.Service.UI
 				catch
 				{
 					// FinalizeTest is called only after the last attempt, so the Test button stays
-					// disabled between retries.
+					// disabled between retries. The form is read once: Dispose may clear it meanwhile.
+					MfsFtpConfigForm form = m_form;
 					if( tries == 0 )
 					{
-						if( m_form != null )
+						if( form != null )
 						{
-							m_form.AddText( "Failed!" );
-							m_form.ShowGenericMessage();
-							m_form.FinalizeTest();
+							form.AddText( "Failed!" );
+							form.ShowGenericMessage();
+							form.FinalizeTest();
 						}
 					}
 					else
 					{
-						if( m_form != null )
-							m_form.AddText( "Retrying connection..." );
+						if( form != null )
+							form.AddText( "Retrying connection..." );
 					}
 				}
 			}

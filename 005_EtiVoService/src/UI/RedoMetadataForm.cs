@@ -175,7 +175,7 @@ namespace EtiVo.Service.UI
 						StatusResult sr = (StatusResult) server.GetStatus();
 						if( !sr.IsReady )
 							throw new RegenException( "EtiVo is still starting up. Wait for it to finish loading and then try again." );
-						DateTime from = this.fromDatePicker.Value;
+						DateTime from = this.fromDatePicker.Value.Date;
 						if( this.regenAllShowsCheckbox.Checked )
 							from = DateTime.MinValue;
 						RunShows run = new RunShows( server, from );
@@ -276,8 +276,8 @@ namespace EtiVo.Service.UI
 					catch
 					{
 					}
-					// Integer math: for 3 items this reports 0, 33 and 66, never 100.
-					this.SetItem( i * 100 / qlr.List.Count );
+					// Integer math: for 3 items this reports 33, 66 and 100.
+					this.SetItem( (i + 1) * 100 / qlr.List.Count );
 				}
 			}
 

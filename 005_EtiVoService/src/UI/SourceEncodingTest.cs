@@ -206,6 +206,7 @@ namespace EtiVo.Service.UI
 			// figure out encoder settings...
 			EncoderSettingPickerForm form = new EncoderSettingPickerForm(m_writer);
 			if (form.ShowDialog(this) == DialogResult.Cancel) {
+				test.CleanUp();
 				return;
 			}
 			// now you have all the parameters to encode
@@ -429,6 +430,7 @@ namespace EtiVo.Service.UI
 					System.Diagnostics.ProcessStartInfo psi = new System.Diagnostics.ProcessStartInfo(srvExe, "-c -test");
 					psi.WindowStyle = System.Diagnostics.ProcessWindowStyle.Minimized;
 					process = System.Diagnostics.Process.Start(psi);
+					etivosup = true;
 				}
 				catch (Exception e)
 				{
@@ -546,7 +548,9 @@ namespace EtiVo.Service.UI
 			if (IsEtiVoProcessDown(out procList)) return true;
 			foreach(System.Diagnostics.Process p in procList) {
 				try {
+					// Kill only starts the end of the process; the check below waits for it.
 					p.Kill();
+					p.WaitForExit(10000);
 				}catch{}
 			}
 			return IsEtiVoProcessDown(out procList);

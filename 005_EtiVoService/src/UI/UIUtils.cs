@@ -277,7 +277,7 @@ namespace EtiVo.Service.UI
 		}
 
 		/// <summary>
-		/// A constructor exception here is not caught, unlike in GetConfigureUI. A null
+		/// A constructor exception disables the configure button, as in GetConfigureUI. A null
 		/// ConfigurationClass leaves the configure button as it was.
 		/// </summary>
 		protected override void SetEditValues(object settings)
@@ -287,9 +287,7 @@ namespace EtiVo.Service.UI
 			m_frm.videoSourceNameTextbox.Text = s.Name;
 			if (s.ConfigurationClass != null)
 			{
-				object obj = Activator.CreateInstance(s.ConfigurationClass, true);
-
-				IConfigureUI cui = obj as IConfigureUI;
+				IConfigureUI cui = UIUtils.GetConfigureUI(s);
 				m_frm.configureVideoButton.Enabled = cui != null;
 			}
 		}
