@@ -106,7 +106,8 @@ namespace EtiVo.Tests
 			// started elsewhere meanwhile: Start tells why it can't start it
 			string dir = AppDomain.CurrentDomain.BaseDirectory, lockFile = Path.Combine(dir, "EtiVoServer.lock");
 			ServiceHost.Exec("mono-service", "-l:" + lockFile + " -d:" + dir + " -n:EtiVoServer EtiVoSrv.exe");
-			ui.WaitFor(() => File.Exists(lockFile), "the service started elsewhere");
+			int pid = 0;
+			ui.WaitFor(() => File.Exists(lockFile) && int.TryParse(File.ReadAllText(lockFile).Trim(), out pid) && Directory.Exists("/proc/" + pid), "the service started elsewhere");
 			ui.ClickModal(status, "startServiceButton_Click");
 			Form box = ui.Window("System.Windows.Forms.MessageBox+MessageBoxForm");
 			Assert.Contains("already running", (string)ui.Field(box, "msgbox_text"));
