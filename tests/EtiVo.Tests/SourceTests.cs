@@ -195,7 +195,8 @@ namespace EtiVo.Tests
 				"<tivoToGo><mak>" + Mak + "</mak></tivoToGo>\n<ttgTrackerPort>" + ServiceHost.FreePort() + "</ttgTrackerPort>")).Start())
 			using (EtiVoServer server = host.Connect())
 			{
-				// a show too small is fetched again a few times before it fails; meanwhile the list errors
+				// the MFS FTP source, named with a non-ASCII letter, lists; a show too small is fetched
+				// again a few times before it fails; meanwhile the list errors
 				List(host, server, "Küche", 3);
 				Assert.Equal(100, ((CodeResult)server.UEnqueue(Tiny, "Default.wme", "Küche")).ResultNumber);
 
