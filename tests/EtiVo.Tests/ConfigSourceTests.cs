@@ -143,17 +143,11 @@ namespace EtiVo.Tests
 				Run(host, "TestEtiVoAndSourceEncoding");
 				Assert.True(host.HasExited, "Test EtiVo stops the running service");
 				// the EtiVo the failed test started is ended too
-				Func<bool> runs = () => Directory.GetDirectories("/proc").Any(p => ReadProc(p).Contains(Path.Combine(host.Dir, "EtiVoSrv.exe")));
-				for (int i = 0; i < 20 && runs(); i++)
+				string program = Path.Combine(host.Dir, "EtiVoSrv.exe");
+				for (int i = 0; i < 20 && FindProgram(program, "") != 0; i++)
 					System.Threading.Thread.Sleep(500);
-				Assert.False(runs(), "the EtiVo of the failed test still runs");
+				Assert.Equal(0, FindProgram(program, ""));
 			}
-		}
-
-		private static string ReadProc(string process)
-		{
-			try { return File.ReadAllText(Path.Combine(process, "cmdline")); }
-			catch (Exception) { return ""; }
 		}
 
 		/// <summary>

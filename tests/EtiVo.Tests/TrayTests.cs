@@ -149,26 +149,26 @@ namespace EtiVo.Tests
 		private static int WaitForProgram(string program, string words)
 		{
 			int found = 0;
-			new Ui().WaitFor(delegate
-			{
-				foreach (string dir in Directory.GetDirectories("/proc"))
-				{
-					int pid;
-					if (!int.TryParse(Path.GetFileName(dir), out pid))
-						continue;
-					string line;
-					try { line = File.ReadAllText(Path.Combine(dir, "cmdline")).Replace('\0', ' '); }
-					catch (IOException) { continue; }
-					catch (UnauthorizedAccessException) { continue; }
-					if (line.Contains(program) && line.Contains(words))
-					{
-						found = pid;
-						return true;
-					}
-				}
-				return false;
-			}, program + " " + words);
+			new Ui().WaitFor(() => (found = FindProgram(program, words)) != 0, program + " " + words);
 			return found;
+		}
+
+		/// <summary>The id of a running program whose command line holds these words, else 0.</summary>
+		private static int FindProgram(string program, string words)
+		{
+			foreach (string dir in Directory.GetDirectories("/proc"))
+			{
+				int pid;
+				if (!int.TryParse(Path.GetFileName(dir), out pid))
+					continue;
+				string line;
+				try { line = File.ReadAllText(Path.Combine(dir, "cmdline")).Replace('\0', ' '); }
+				catch (IOException) { continue; }
+				catch (UnauthorizedAccessException) { continue; }
+				if (line.Contains(program) && line.Contains(words))
+					return pid;
+			}
+			return 0;
 		}
 
 		/// <summary>
