@@ -19,7 +19,7 @@ namespace EtiVo.Service
 		#endregion
 
 		private string m_hostName = string.Empty;
-		private short m_port = 0;
+		private int m_port = 0;
 		private int m_stress = 0;
 		private bool m_valid = false;
 		private string m_password = string.Empty;
@@ -53,7 +53,7 @@ namespace EtiVo.Service
 			set { m_hostName = value;}
 		}
 
-		internal short Port
+		internal int Port
 		{
 			get { return m_port;}
 			set { m_port = value;}
@@ -89,9 +89,8 @@ namespace EtiVo.Service
 		internal void ReadFromNode(XmlElement element)
 		{
 			HostName = element.GetAttribute(HostAttribute);
-			// The port falls back to the service's own listen port and is narrowed to short, so
-			// values above 32767 wrap around.
-			Port = (short) Utils.Xml.ReadAttribute(element, PortAttribute, Config.ListenPort);
+			// The port falls back to the service's own listen port.
+			Port = Utils.Xml.ReadAttribute(element, PortAttribute, Config.ListenPort);
 			Stress = Utils.Xml.ReadAttribute(element, StressAttribute, 0);
 			Password = element.GetAttribute(PasswordAttribute);
 			FriendlyName = element.GetAttribute(FriendlyNameAttribute);
