@@ -109,10 +109,8 @@ namespace EtiVo.Service
 			}
 			finally
 			{
-				// Every session is killed however the loop ends, including on a bind failure, and
-				// the port is given back.
+				// Every session is killed however the loop ends, including on a bind failure.
 				SessionCollection.KillSessions();
-				sck.Close();
 			}
 
 		}
