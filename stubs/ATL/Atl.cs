@@ -1,4 +1,4 @@
-// Stand-in for the ATL smart pointers (atlbase.h) that 002's native half was compiled with, under
+// Stand-in for the ATL smart pointers (atlbase.h) that EtiVoInterop's native half was compiled with, under
 // the names Module.cs gives their instantiations: PointerBase_X = CComPtrBase<X>, Pointer_X =
 // CComPtr<X> (both one interface pointer), __UnknownConstPtr_X = _NoAddRefReleaseOnCComPtr<X> (the
 // interface as operator-> returns it). Pointer_Guid holds the DirectShow source filter.

@@ -1,4 +1,4 @@
-// Stand-in for the COM runtime (ole32.dll) and the C++ runtime's operator new/delete that 002's
+// Stand-in for the COM runtime (ole32.dll) and the C++ runtime's operator new/delete that EtiVoInterop's
 // native half called: interface pointers to managed objects (the stand-in COM server in
 // stubs/WMFormatSDK) and task memory. No COM class is registered here: CoCreateInstance finds none.
 using System;

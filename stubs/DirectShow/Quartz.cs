@@ -1,4 +1,4 @@
-// Stand-in for DirectShow (quartz.dll) as 002's DShowFilterDump uses it: the source filter
+// Stand-in for DirectShow (quartz.dll) as EtiVoInterop's DShowFilterDump uses it: the source filter
 // registered for a file extension under HKCR\Media Type\Extensions, which GetRegisteredExtensions
 // lists. Linux has no DirectShow: the entries are Mono's registry's, written by DllRegisterServer
 // (DirectShow.targets runs it after the build). The interfaces are there as the types that Info

@@ -405,7 +405,7 @@ namespace EtiVo.Tests
 		}
 	}
 
-	/// <summary>The sample add-in (006) as the configuration window shows it.</summary>
+	/// <summary>The sample add-in (SampleAddin) as the configuration window shows it.</summary>
 	public class SampleAddinConfigTests
 	{
 		[Fact]

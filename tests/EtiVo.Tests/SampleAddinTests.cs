@@ -5,7 +5,7 @@ using Xunit;
 
 namespace EtiVo.Tests
 {
-	/// <summary>The sample encoder add-in (006), loaded from Addins/ by the service.</summary>
+	/// <summary>The sample encoder add-in (SampleAddin), loaded from Addins/ by the service.</summary>
 	public class SampleAddinTests
 	{
 		[Fact]

@@ -111,7 +111,7 @@ namespace EtiVo.Lib
         // Ready to use
         Ready,
 
-        // The names the sources (005) and the queue window (001) use
+        // The names the sources (EtiVoSrvDll) and the queue window (EtiVoControl) use
         None, Initializing, Initialized, Ok, NotOk, Bad, Completed, Error, Fatal, Paused,
         Offline, Waiting, Running, Idle
     }
