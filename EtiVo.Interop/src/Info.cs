@@ -3,11 +3,12 @@ namespace EtiVo.Interop
     /// <summary>
     /// The native state of a DShowFilterDump: the DirectShow source filter made for the file's
     /// extension, its file-source interface, its output pin and that pin's reader, each held by an
-    /// ATL CComPtr. Module.er constructs it in the block from Module.@new, Module.ex destroys it.
+    /// ATL CComPtr. Module.InitInfo constructs it in the block from Module.@new, Module.ReleaseInfo
+    /// destroys it.
     /// </summary>
     internal struct Info
     {
-        internal Pointer_Guid m_filter;
+        internal Pointer_IBaseFilter m_filter;
         internal Pointer_IFileSourceFilter m_fileSource;
         internal Pointer_IPin m_outputPin;
         internal Pointer_IAsyncReader m_reader;
@@ -19,20 +20,20 @@ internal partial class Module
     /// <summary>
     /// Info's constructor: every pointer starts out null. Returns the same block.
     /// </summary>
-    public static unsafe EtiVo.Interop.Info* er(EtiVo.Interop.Info* info)
+    public static unsafe EtiVo.Interop.Info* InitInfo(EtiVo.Interop.Info* info)
     {
-        Module.InitGuidPointer(&info->m_filter);
+        Module.InitBaseFilterPointer(&info->m_filter);
         Module.InitFileSourceFilterPointer(&info->m_fileSource);
         Module.InitPinPointer(&info->m_outputPin);
         Module.InitAsyncReaderPointer(&info->m_reader);
         return info;
-    }//end of er
+    }//end of InitInfo
 
     /// <summary>
     /// Info's destructor: releases what the pointers hold, in the reverse order of construction.
     /// The storage itself is left to delete.
     /// </summary>
-    public static unsafe void ex(EtiVo.Interop.Info* info)
+    public static unsafe void ReleaseInfo(EtiVo.Interop.Info* info)
     {
         IAsyncReader* reader = *Module.AsyncReaderPointerAddress(&info->m_reader);
         if (reader != null)
@@ -58,5 +59,5 @@ internal partial class Module
             info->m_filter.p = null;
             filter->Release();
         }//end of if
-    }//end of ex
+    }//end of ReleaseInfo
 }//end of Module

@@ -59,7 +59,7 @@ namespace EtiVo.Interop
             Info* memory = ((EtiVo.Interop.Info*)(Module.@new(88u)));
             if (memory != null)
             {
-                pimpl = Module.er(memory);
+                pimpl = Module.InitInfo(memory);
             }
             else
             {
@@ -80,7 +80,7 @@ namespace EtiVo.Interop
                 Info* pimpl = m_pimpl;
                 if (pimpl != null)
                 {
-                    Module.ex(pimpl);
+                    Module.ReleaseInfo(pimpl);
                     Module.delete((void*)pimpl);
                 }//end of if
                 m_pimpl = null;

@@ -59,13 +59,13 @@ internal partial class Module  // global functions
     #region Native Method Helpers
 
     /// <summary>
-    /// Module.ex always runs first. The storage is freed only when bit 0 of flags is set, so flags
-    /// 0 keeps the memory and flags 1 frees it. The original address is returned in both cases,
+    /// Module.ReleaseInfo always runs first. The storage is freed only when bit 0 of flags is set,
+    /// so flags 0 keeps the memory and flags 1 frees it. The original address is returned in both cases,
     /// even when it now dangles.
     /// </summary>
     public static unsafe void* DestroyInfo(EtiVo.Interop.Info* info, uint flags)
     {
-        Module.ex(info);
+        Module.ReleaseInfo(info);
         if ((flags & 1) != 0)
         {
             Module.delete((void*)info);
@@ -77,20 +77,20 @@ internal partial class Module  // global functions
     /// A zeroed pointer slot makes the wrapped pointer start out null. Every Init* helper below
     /// follows the same pattern.
     /// </summary>
-    public static unsafe PointerBase_Guid* InitGuidPointerBase(PointerBase_Guid* ptr)
+    public static unsafe PointerBase_IBaseFilter* InitBaseFilterPointerBase(PointerBase_IBaseFilter* ptr)
     {
         *(IntPtr*)ptr = IntPtr.Zero;
         return ptr;
-    }//end of InitGuidPointerBase
+    }//end of InitBaseFilterPointerBase
 
     /// <summary>
     /// Returns the stored pointer with no null check and no AddRef, so the caller must know it is
     /// set before calling through it.
     /// </summary>
-    public static unsafe __UnknownConstPtr_Guid* GuidPointerArrow(Pointer_Guid* ptr)
+    public static unsafe __UnknownConstPtr_IBaseFilter* BaseFilterPointerArrow(Pointer_IBaseFilter* ptr)
     {
-        return *(__UnknownConstPtr_Guid**)ptr;
-    }//end of GuidPointerArrow
+        return *(__UnknownConstPtr_IBaseFilter**)ptr;
+    }//end of BaseFilterPointerArrow
 
     public static unsafe PointerBase_IPin* InitPinPointerBase(PointerBase_IPin* ptr)
     {
@@ -170,11 +170,11 @@ internal partial class Module  // global functions
         return *(__UnknownConstPtr_IEnumPins**)ptr;
     }//end of EnumPinsPointerArrow
 
-    public static unsafe Pointer_Guid* InitGuidPointer(Pointer_Guid* ptr)
+    public static unsafe Pointer_IBaseFilter* InitBaseFilterPointer(Pointer_IBaseFilter* ptr)
     {
         *(IntPtr*)ptr = IntPtr.Zero;
         return ptr;
-    }//end of InitGuidPointer
+    }//end of InitBaseFilterPointer
 
     public static unsafe Pointer_IPin* InitPinPointer(Pointer_IPin* ptr)
     {

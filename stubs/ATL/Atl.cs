@@ -1,11 +1,11 @@
 // Stand-in for the ATL smart pointers (atlbase.h) that EtiVoInterop's native half was compiled with, under
 // the names Module.cs gives their instantiations: PointerBase_X = CComPtrBase<X>, Pointer_X =
 // CComPtr<X> (both one interface pointer), __UnknownConstPtr_X = _NoAddRefReleaseOnCComPtr<X> (the
-// interface as operator-> returns it). Pointer_Guid holds the DirectShow source filter.
+// interface as operator-> returns it).
 
-internal unsafe struct PointerBase_Guid { internal IBaseFilter* p; }
-internal unsafe struct Pointer_Guid { internal IBaseFilter* p; }
-internal struct __UnknownConstPtr_Guid { private System.IntPtr m_object; }
+internal unsafe struct PointerBase_IBaseFilter { internal IBaseFilter* p; }
+internal unsafe struct Pointer_IBaseFilter { internal IBaseFilter* p; }
+internal struct __UnknownConstPtr_IBaseFilter { private System.IntPtr m_object; }
 
 internal unsafe struct PointerBase_IPin { internal IPin* p; }
 internal unsafe struct Pointer_IPin { internal IPin* p; }
