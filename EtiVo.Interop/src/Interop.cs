@@ -29,7 +29,7 @@ namespace EtiVo.Interop
         /// </summary>
         private Guid GuidFromExtension(string extension)
         {
-            if (!(m_filterGuid == Guid.Empty))
+            if (m_filterGuid != Guid.Empty)
                 return m_filterGuid;
             // The extension is appended verbatim to form the key name.
             string subKey = "Media Type\\Extensions\\" + extension;
@@ -48,24 +48,22 @@ namespace EtiVo.Interop
             finally
             {
                 if (key != null)
-                    ((IDisposable)key).Dispose();
+                    key.Dispose();
             }//end of try-finally
         }
 
         public unsafe DShowFilterDump()
         {
-            Info* pimpl;
             // If the allocation returns null, m_pimpl stays null, and Dispose then does nothing.
-            Info* memory = ((EtiVo.Interop.Info*)(Module.@new(88u)));
+            Info* memory = (Info*)Module.@new(88u);
             if (memory != null)
             {
-                pimpl = Module.InitInfo(memory);
+                m_pimpl = Module.InitInfo(memory);
             }
             else
             {
-                pimpl = null;
+                m_pimpl = null;
             }
-            m_pimpl = pimpl;
             m_filterGuid = Guid.Empty;
         }//end of DShowFilterDump
 
@@ -77,12 +75,8 @@ namespace EtiVo.Interop
         {
             if (m_pimpl != null)
             {
-                Info* pimpl = m_pimpl;
-                if (pimpl != null)
-                {
-                    Module.ReleaseInfo(pimpl);
-                    Module.delete((void*)pimpl);
-                }//end of if
+                Module.ReleaseInfo(m_pimpl);
+                Module.delete(m_pimpl);
                 m_pimpl = null;
             }//end of if
         }//end of Dispose
@@ -101,12 +95,12 @@ namespace EtiVo.Interop
                 string[] subkeys = key.GetSubKeyNames();
                 for (int i = 0; i < subkeys.Length; ++i)
                 {
-                    RegistryKey subKey1 = key.OpenSubKey(subkeys[i]);
-                    if (subKey1 != null)
+                    RegistryKey extensionKey = key.OpenSubKey(subkeys[i]);
+                    if (extensionKey != null)
                     {
                         try
                         {
-                            if (subKey1.GetValue("Source Filter", null) == null)
+                            if (extensionKey.GetValue("Source Filter", null) == null)
                                 continue;
                             // Inserting at the front leaves the result in reverse registry
                             // enumeration order.
@@ -114,8 +108,8 @@ namespace EtiVo.Interop
                         }
                         finally
                         {
-                            if (subKey1 != null)
-                                ((IDisposable)subKey1).Dispose();
+                            if (extensionKey != null)
+                                extensionKey.Dispose();
                         }//end of try-finally
                     }
                 }//end of for
@@ -123,7 +117,7 @@ namespace EtiVo.Interop
             finally
             {
                 if (key != null)
-                    ((IDisposable)key).Dispose();
+                    key.Dispose();
             }//end of try-finally
             string[] array = new string[list.Count];
             list.CopyTo(array);
@@ -203,15 +197,15 @@ namespace EtiVo.Interop
                 throw new OutOfMemoryException();
             try
             {
-                IntPtr bufferPtr = new IntPtr((void*)buffer);
-                Marshal.Copy((Byte[])(data), (Int32)(0), bufferPtr, (Int32)(data.Length));
+                IntPtr bufferPtr = new IntPtr(buffer);
+                Marshal.Copy(data, 0, bufferPtr, data.Length);
                 AddOrModifyAttribute(name, WMT_ATTR_DATATYPE.WMT_TYPE_BINARY, buffer, (uint)(data.Length));
             }
             finally
             {
                 if (buffer != null)
                 {
-                    Module.CoTaskMemFree((void*)buffer);
+                    Module.CoTaskMemFree(buffer);
                 }//end of if
             }//end of try-finally
         }//end of SetAttribute

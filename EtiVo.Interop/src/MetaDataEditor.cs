@@ -58,7 +58,7 @@ namespace EtiVo.Interop
             }
             finally
             {
-                Module.CoTaskMemFree((void*)buffer);
+                Module.CoTaskMemFree(buffer);
             }//end of try-finally
         }//end of SetAttribute
 

@@ -20,25 +20,25 @@ internal partial class Module  // global functions
     /// </summary>
     [MethodImpl(MethodImplOptions.PreserveSig)]
     [System.Security.SuppressUnmanagedCodeSecurity]
-    public static unsafe int CoCreateInstance(_GUID* p0, IUnknown* p1, uint p2, _GUID* p3, void** p4) { return Ole32.CoCreateInstance(p0, p1, p2, p3, p4); }
+    public static unsafe int CoCreateInstance(_GUID* rclsid, IUnknown* outer, uint context, _GUID* riid, void** ppv) { return Ole32.CoCreateInstance(rclsid, outer, context, riid, ppv); }
 
     [MethodImpl(MethodImplOptions.PreserveSig)]
     [System.Security.SuppressUnmanagedCodeSecurity]
-    public static unsafe void delete(void* p0) { Msvcrt.Delete(p0); }
+    public static unsafe void delete(void* memory) { Msvcrt.Delete(memory); }
 
     /// <summary>
     /// Pairs with CoTaskMemAlloc below; the two allocators must not be mixed.
     /// </summary>
     [MethodImpl(MethodImplOptions.PreserveSig)]
     [System.Security.SuppressUnmanagedCodeSecurity]
-    public static unsafe void CoTaskMemFree(void* p0) { Ole32.CoTaskMemFree(p0); }
+    public static unsafe void CoTaskMemFree(void* memory) { Ole32.CoTaskMemFree(memory); }
 
     /// <summary>
     /// Returns null when the allocation fails, and callers treat that as out of memory.
     /// </summary>
     [MethodImpl(MethodImplOptions.PreserveSig)]
     [System.Security.SuppressUnmanagedCodeSecurity]
-    public static unsafe void* CoTaskMemAlloc(uint p0) { return Ole32.CoTaskMemAlloc(p0); }
+    public static unsafe void* CoTaskMemAlloc(uint size) { return Ole32.CoTaskMemAlloc(size); }
 
     /// <summary>
     /// Used to allocate the Info block in the DShowFilterDump constructor, and that block is
@@ -46,13 +46,13 @@ internal partial class Module  // global functions
     /// </summary>
     [MethodImpl(MethodImplOptions.PreserveSig)]
     [System.Security.SuppressUnmanagedCodeSecurity]
-    public static unsafe void* @new(uint p0) { return Msvcrt.New(p0); }
+    public static unsafe void* @new(uint size) { return Msvcrt.New(size); }
     /// <summary>
-    /// The editor is written through p0 and the HRESULT is returned unchanged.
+    /// The new editor is written through the editor pointer and the HRESULT is returned unchanged.
     /// </summary>
     [MethodImpl(MethodImplOptions.PreserveSig)]
     [System.Security.SuppressUnmanagedCodeSecurity]
-    public static unsafe int WMCreateEditor(IWMMetadataEditor** p0) { return WMVCore.WMCreateEditor(p0); }
+    public static unsafe int WMCreateEditor(IWMMetadataEditor** editor) { return WMVCore.WMCreateEditor(editor); }
 
     #endregion
 
@@ -68,9 +68,9 @@ internal partial class Module  // global functions
         Module.ReleaseInfo(info);
         if ((flags & 1) != 0)
         {
-            Module.delete((void*)info);
+            Module.delete(info);
         }//end of if
-        return (void*)info;
+        return info;
     }//end of DestroyInfo
 
     /// <summary>
@@ -119,7 +119,7 @@ internal partial class Module  // global functions
     [return: MarshalAs(UnmanagedType.U1)]
     public static unsafe bool PinPointerEquals(Pointer_IPin* ptr, IPin* pT)
     {
-        return *(IPin**)ptr == pT ? true : false;
+        return *(IPin**)ptr == pT;
     }//end of PinPointerEquals
 
     public static unsafe PointerBase_IFileSourceFilter* InitFileSourceFilterPointerBase(PointerBase_IFileSourceFilter* ptr)
@@ -219,12 +219,12 @@ internal partial class Module  // global functions
     /// </summary>
     public static unsafe IWMHeaderInfo3* HeaderInfoPointerGet(Pointer_IWMHeaderInfo3* ptr)
     {
-        return (IWMHeaderInfo3*)(*(IWMHeaderInfo3**)ptr);
+        return *(IWMHeaderInfo3**)ptr;
     }//end of HeaderInfoPointerGet
 
     public static unsafe IWMHeaderInfo3** HeaderInfoPointerAddress(Pointer_IWMHeaderInfo3* ptr)
     {
-        return (IWMHeaderInfo3**)((IWMHeaderInfo3**)ptr);
+        return (IWMHeaderInfo3**)ptr;
     }//end of HeaderInfoPointerAddress
 
     public static unsafe __UnknownConstPtr_IWMHeaderInfo3* HeaderInfoPointerArrow(Pointer_IWMHeaderInfo3* ptr)
