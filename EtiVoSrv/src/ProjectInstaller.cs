@@ -103,7 +103,6 @@ namespace EtiVo.Service
             System.Reflection.Assembly currentAssembly = System.Reflection.Assembly.GetExecutingAssembly();
             string strDirName = System.IO.Path.GetDirectoryName(currentAssembly.Location);
             string fileName = System.IO.Path.Combine(strDirName, "EtiVoControl.exe");
-            System.Diagnostics.Process thisProcess = System.Diagnostics.Process.GetCurrentProcess();
 
             // The control program is looked up beside the installed assembly, not in the
             // installer's working directory.
