@@ -29,7 +29,7 @@ namespace SampleAddin
             {
                 Thread.Sleep(1000);
                 // Progress runs from 0.0 to 0.95 in steps of 0.05 and never reports 1.0 here.
-                SetComplete((double)i / 20.0);
+                SetComplete(i / 20.0);
             }
 
             const string movieFile = @"c:\movie.wmv";
