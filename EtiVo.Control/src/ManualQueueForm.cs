@@ -59,11 +59,11 @@ namespace EtiVo.Control
 		/// </summary>
 		private void InitializeComponent()
 		{
-			this.components = (new System.ComponentModel.Container());
-			System.Resources.ResourceManager resources = (new System.Resources.ResourceManager(typeof(ManualQueueForm)));
-			this.showList = (new ListView());
-			this.titleColumn = (new ColumnHeader());
-			this.episodeColumn = (new ColumnHeader());
+			this.components = new System.ComponentModel.Container();
+			System.Resources.ResourceManager resources = new System.Resources.ResourceManager(typeof(ManualQueueForm));
+			this.showList = new ListView();
+			this.titleColumn = new ColumnHeader();
+			this.episodeColumn = new ColumnHeader();
 			this.panel1 = new Panel();
 			this.label1 = new Label();
 			this.profileCombo = new ComboBox();
@@ -71,9 +71,9 @@ namespace EtiVo.Control
 			this.closeButton = new Button();
 			this.statusBar = new EtiVoStatusBar();
 			this.timer = new System.Windows.Forms.Timer(this.components);
-			this.sourceList = (new ListView());
-			this.sourceNameColumn = (new ColumnHeader());
-			this.sourceStatusColumn = (new ColumnHeader());
+			this.sourceList = new ListView();
+			this.sourceNameColumn = new ColumnHeader();
+			this.sourceStatusColumn = new ColumnHeader();
 			this.progressColumn = new ColumnHeader();
 			this.splitter1 = new Splitter();
 			this.panel1.SuspendLayout();
@@ -81,31 +81,31 @@ namespace EtiVo.Control
 			// 
 			// showList
 			// 
-			this.showList.CheckBoxes = (true);
+			this.showList.CheckBoxes = true;
 			this.showList.Columns.AddRange(new ColumnHeader[] {
 																  this.titleColumn,
 																  this.episodeColumn});
 			this.showList.Dock = DockStyle.Fill;
-			this.showList.FullRowSelect = (true);
-			this.showList.GridLines = (true);
+			this.showList.FullRowSelect = true;
+			this.showList.GridLines = true;
 			this.showList.HeaderStyle = ColumnHeaderStyle.Nonclickable;
-			this.showList.Location = (new System.Drawing.Point(0, 59));
-			this.showList.Name = ("showList");
-			this.showList.Size = (new System.Drawing.Size(784, 331));
-			this.showList.TabIndex = (1);
-			this.showList.View = (View.Details);
+			this.showList.Location = new System.Drawing.Point(0, 59);
+			this.showList.Name = "showList";
+			this.showList.Size = new System.Drawing.Size(784, 331);
+			this.showList.TabIndex = 1;
+			this.showList.View = View.Details;
 			this.showList.Click += new EventHandler(this.showList_Click);
 			this.showList.ItemCheck += new ItemCheckEventHandler(this.showList_ItemCheck);
 			// 
 			// titleColumn
 			// 
-			this.titleColumn.Text = ("Title");
-			this.titleColumn.Width = (180);
+			this.titleColumn.Text = "Title";
+			this.titleColumn.Width = 180;
 			// 
 			// episodeColumn
 			// 
-			this.episodeColumn.Text = ("Episode");
-			this.episodeColumn.Width = (566);
+			this.episodeColumn.Text = "Episode";
+			this.episodeColumn.Width = 566;
 			// 
 			// panel1
 			// 
@@ -114,57 +114,57 @@ namespace EtiVo.Control
 			this.panel1.Controls.Add(this.processButton);
 			this.panel1.Controls.Add(this.closeButton);
 			this.panel1.Dock = DockStyle.Bottom;
-			this.panel1.Location = (new System.Drawing.Point(0, 390));
-			this.panel1.Name = ("panel1");
-			this.panel1.Size = (new System.Drawing.Size(784, 40));
-			this.panel1.TabIndex = (2);
+			this.panel1.Location = new System.Drawing.Point(0, 390);
+			this.panel1.Name = "panel1";
+			this.panel1.Size = new System.Drawing.Size(784, 40);
+			this.panel1.TabIndex = 2;
 			this.panel1.Paint += new System.Windows.Forms.PaintEventHandler(this.panel1_Paint);
 			// 
 			// label1
 			// 
-			this.label1.Location = (new System.Drawing.Point(8, 8));
-			this.label1.Name = ("label1");
-			this.label1.Size = (new System.Drawing.Size(80, 24));
-			this.label1.TabIndex = (3);
-			this.label1.Text = ("Profile to use:");
+			this.label1.Location = new System.Drawing.Point(8, 8);
+			this.label1.Name = "label1";
+			this.label1.Size = new System.Drawing.Size(80, 24);
+			this.label1.TabIndex = 3;
+			this.label1.Text = "Profile to use:";
 			this.label1.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
 			// 
 			// profileCombo
 			// 
 			this.profileCombo.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-			this.profileCombo.Location = (new System.Drawing.Point(88, 8));
-			this.profileCombo.Name = ("profileCombo");
-			this.profileCombo.Size = (new System.Drawing.Size(200, 21));
-			this.profileCombo.TabIndex = (2);
+			this.profileCombo.Location = new System.Drawing.Point(88, 8);
+			this.profileCombo.Name = "profileCombo";
+			this.profileCombo.Size = new System.Drawing.Size(200, 21);
+			this.profileCombo.TabIndex = 2;
 			// 
 			// processButton
 			// 
-			this.processButton.Enabled = (false);
-			this.processButton.Location = (new System.Drawing.Point(304, 8));
-			this.processButton.Name = ("processButton");
-			this.processButton.Size = (new System.Drawing.Size(88, 23));
-			this.processButton.TabIndex = (1);
-			this.processButton.Text = ("Process");
+			this.processButton.Enabled = false;
+			this.processButton.Location = new System.Drawing.Point(304, 8);
+			this.processButton.Name = "processButton";
+			this.processButton.Size = new System.Drawing.Size(88, 23);
+			this.processButton.TabIndex = 1;
+			this.processButton.Text = "Process";
 			this.processButton.Click += new EventHandler(this.processButton_Click);
 			// 
 			// closeButton
 			// 
-			this.closeButton.Anchor = (AnchorStyles.Top | AnchorStyles.Right);
+			this.closeButton.Anchor = AnchorStyles.Top | AnchorStyles.Right;
 			this.closeButton.DialogResult = System.Windows.Forms.DialogResult.Cancel;
-			this.closeButton.Location = (new System.Drawing.Point(688, 8));
-			this.closeButton.Name = ("closeButton");
-			this.closeButton.Size = (new System.Drawing.Size(88, 24));
-			this.closeButton.TabIndex = (0);
-			this.closeButton.Text = ("Close");
+			this.closeButton.Location = new System.Drawing.Point(688, 8);
+			this.closeButton.Name = "closeButton";
+			this.closeButton.Size = new System.Drawing.Size(88, 24);
+			this.closeButton.TabIndex = 0;
+			this.closeButton.Text = "Close";
 			this.closeButton.Click += new EventHandler(this.closeButton_Click);
 			// 
 			// statusBar
 			// 
-			this.statusBar.Location = (new System.Drawing.Point(0, 430));
-			this.statusBar.Name = ("statusBar");
-			this.statusBar.ShowPanels = (true);
-			this.statusBar.Size = (new System.Drawing.Size(784, 24));
-			this.statusBar.TabIndex = (3);
+			this.statusBar.Location = new System.Drawing.Point(0, 430);
+			this.statusBar.Name = "statusBar";
+			this.statusBar.ShowPanels = true;
+			this.statusBar.Size = new System.Drawing.Size(784, 24);
+			this.statusBar.TabIndex = 3;
 			// 
 			// sourceList
 			// 
@@ -173,54 +173,54 @@ namespace EtiVo.Control
 																	this.sourceStatusColumn,
 																	this.progressColumn});
 			this.sourceList.Dock = DockStyle.Top;
-			this.sourceList.FullRowSelect = (true);
-			this.sourceList.GridLines = (true);
+			this.sourceList.FullRowSelect = true;
+			this.sourceList.GridLines = true;
 			this.sourceList.HeaderStyle = ColumnHeaderStyle.Nonclickable;
-			this.sourceList.Location = (new System.Drawing.Point(0, 0));
-			this.sourceList.Name = ("sourceList");
-			this.sourceList.Size = (new Size(784, 56));
-			this.sourceList.TabIndex = (6);
-			this.sourceList.View = (View.Details);
+			this.sourceList.Location = new System.Drawing.Point(0, 0);
+			this.sourceList.Name = "sourceList";
+			this.sourceList.Size = new Size(784, 56);
+			this.sourceList.TabIndex = 6;
+			this.sourceList.View = View.Details;
 			this.sourceList.SelectedIndexChanged += new EventHandler(this.sourceList_SelectedIndexChanged);
 			// 
 			// sourceNameColumn
 			// 
-			this.sourceNameColumn.Text = ("Source Name");
-			this.sourceNameColumn.Width = (190);
+			this.sourceNameColumn.Text = "Source Name";
+			this.sourceNameColumn.Width = 190;
 			// 
 			// sourceStatusColumn
 			// 
-			this.sourceStatusColumn.Text = ("Status");
-			this.sourceStatusColumn.Width = (82);
+			this.sourceStatusColumn.Text = "Status";
+			this.sourceStatusColumn.Width = 82;
 			// 
 			// progressColumn
 			// 
-			this.progressColumn.Text = ("Progress");
-			this.progressColumn.Width = (474);
+			this.progressColumn.Text = "Progress";
+			this.progressColumn.Width = 474;
 			// 
 			// splitter1
 			// 
 			this.splitter1.Dock = DockStyle.Top;
-			this.splitter1.Location = (new Point(0, 56));
-			this.splitter1.Name = ("splitter1");
-			this.splitter1.Size = (new Size(784, 3));
-			this.splitter1.TabIndex = (7);
-			this.splitter1.TabStop = (false);
+			this.splitter1.Location = new Point(0, 56);
+			this.splitter1.Name = "splitter1";
+			this.splitter1.Size = new Size(784, 3);
+			this.splitter1.TabIndex = 7;
+			this.splitter1.TabStop = false;
 			// 
 			// ManualQueueForm
 			// 
-			this.AutoScaleBaseSize = (new System.Drawing.Size(5, 13));
-			this.CancelButton = (this.closeButton);
-			this.ClientSize = (new System.Drawing.Size(784, 454));
+			this.AutoScaleBaseSize = new System.Drawing.Size(5, 13);
+			this.CancelButton = this.closeButton;
+			this.ClientSize = new System.Drawing.Size(784, 454);
 			this.Controls.Add(this.showList);
 			this.Controls.Add(this.splitter1);
 			this.Controls.Add(this.sourceList);
 			this.Controls.Add(this.panel1);
 			this.Controls.Add(this.statusBar);
 			this.Icon = (Icon)(resources.GetObject("$this.Icon"));
-			this.MinimumSize = (new System.Drawing.Size(792, 488));
-			this.Name = ("ManualQueueForm");
-			this.Text = ("Queue Shows");
+			this.MinimumSize = new System.Drawing.Size(792, 488);
+			this.Name = "ManualQueueForm";
+			this.Text = "Queue Shows";
 			this.Load += new EventHandler(this.ManualQueueForm_Load);
 			this.panel1.ResumeLayout(false);
 			this.ResumeLayout(false);
