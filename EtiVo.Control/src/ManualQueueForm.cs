@@ -542,7 +542,7 @@ namespace EtiVo.Control
                 offset = 1;
             }
 
-            processButton.Enabled = (showList.CheckedItems.Count + offset) > 0 ? true : false;
+            processButton.Enabled = (showList.CheckedItems.Count + offset) > 0;
        }
 
         private void processButton_Click(object sender, System.EventArgs e)
