@@ -267,11 +267,11 @@ namespace EtiVo.Control
                     if ( isSelected || videoSourceItem.SourceStatus == SourceStatus.Waiting || videoSourceItem.SourceStatus == SourceStatus.Idle)
                     {
                         // We only want to do this if we absolutely have to
-                        QueueListResult queuedItems = Connection.Server.GetNotQueuedList(videoSourceItem.Name) as QueueListResult;
+                        QueueListResult notQueuedItems = Connection.Server.GetNotQueuedList(videoSourceItem.Name) as QueueListResult;
 						
-                        if (isSelected && queuedItems != null)
+                        if (isSelected && notQueuedItems != null)
                         {
-                            queueListResult = queuedItems;
+                            queueListResult = notQueuedItems;
                         }
                     }
                 }
