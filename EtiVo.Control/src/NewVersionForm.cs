@@ -166,10 +166,10 @@ namespace EtiVo.Control
 
         private void webBrowser_DocumentComplete(object sender, AxSHDocVw.DWebBrowserEvents2_DocumentCompleteEvent e)
         {
-            string test = e.uRL as string;
+            string url = e.uRL as string;
             // Only the blank page is filled; a document finishing loading for any other URL, such
             // as a link the user follows, is left alone.
-            if (String.Compare(test, "about:", true) == 0)
+            if (String.Compare(url, "about:", true) == 0)
             {
                 IHTMLDocument2 doc = (IHTMLDocument2)this.webBrowser.Document;
 

@@ -358,14 +358,14 @@ namespace EtiVo.Control
                     newVersionLink = null;
                 }
 
-                string st = statusResult.NewVersion;
-                if (!SharedUtils.IsNullOrEmpty(st))
+                string newVersion = statusResult.NewVersion;
+                if (!SharedUtils.IsNullOrEmpty(newVersion))
                 {
                     try
                     {
                         // A malformed version string throws here and is swallowed, so no balloon
                         // is shown for it.
-                        Version v = new Version(st);
+                        Version v = new Version(newVersion);
 
                         // Only a version higher than any seen in this run raises a balloon, so the
                         // 1 s timer does not repeat it. The StatusUtils checks can still suppress
@@ -376,11 +376,11 @@ namespace EtiVo.Control
 
                             bool show= StatusUtils.ShouldShowVersionBaloon();
 
-                            if (show && StatusUtils.ShouldShowThisVersion(st))
+                            if (show && StatusUtils.ShouldShowThisVersion(newVersion))
                             {
 
 
-                                string baloon = string.Format("New Version {0} is available!", st);
+                                string baloon = string.Format("New Version {0} is available!", newVersion);
                                 string desc = statusResult.NewVersionDescription;
 
                                 SafeShowBaloon(baloon, desc, NotifyIconEx.NotifyInfoFlags.Info, 30000, ShowNewVersionInfo);
@@ -670,9 +670,9 @@ namespace EtiVo.Control
                 {
                     uri = "http://localhost/etivoweb";
                 }
-                ProcessStartInfo i = new ProcessStartInfo("explorer.exe", "\"" + uri + "\"");
+                ProcessStartInfo startInfo = new ProcessStartInfo("explorer.exe", "\"" + uri + "\"");
 
-                Process.Start(i);
+                Process.Start(startInfo);
             }
         }
 
