@@ -12,9 +12,9 @@ namespace EtiVo.Lib.UI
 		public static void TurnFlat(Control ctrl)
 		{
 			SetFlat(ctrl);
-			foreach(Control ctrl2 in ctrl.Controls)
+			foreach(Control child in ctrl.Controls)
 			{
-				TurnFlat(ctrl2);
+				TurnFlat(child);
 			}
 		}
 		/// <summary>

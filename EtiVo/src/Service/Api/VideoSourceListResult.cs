@@ -41,16 +41,16 @@ namespace EtiVo.Service.Api
 						if (base.Reader.Name == EtiVo.Lib.XmlStrings.Session.VideoSource) {
 							// GetAttribute gives null for a missing attribute, so an item can
 							// carry null fields; no attribute is checked or converted here.
-							string m_Name = base.Reader.GetAttribute(EtiVo.Lib.XmlStrings.Session.Name);
-							string m_Type = base.Reader.GetAttribute(EtiVo.Lib.XmlStrings.Session.Type);
-							string m_Progress = base.Reader.GetAttribute(EtiVo.Lib.XmlStrings.Session.Progress);
-							string m_SourceStatus = base.Reader.GetAttribute(EtiVo.Lib.XmlStrings.Session.SourceStatus);
+							string name = base.Reader.GetAttribute(EtiVo.Lib.XmlStrings.Session.Name);
+							string type = base.Reader.GetAttribute(EtiVo.Lib.XmlStrings.Session.Type);
+							string progress = base.Reader.GetAttribute(EtiVo.Lib.XmlStrings.Session.Progress);
+							string sourceStatus = base.Reader.GetAttribute(EtiVo.Lib.XmlStrings.Session.SourceStatus);
 
 							VideoSourceItem item = new VideoSourceItem();
-							item.Name = m_Name;
-							item.Type = m_Type;
-							item.SourceStatusString = m_SourceStatus;
-							item.Progress = m_Progress;
+							item.Name = name;
+							item.Type = type;
+							item.SourceStatusString = sourceStatus;
+							item.Progress = progress;
 							m_list.Add(item);
 						}
 						break;
