@@ -192,14 +192,14 @@ namespace EtiVo.Service.Api
                     return null;
 
                 TimeSpan elapsed = DateTime.Now - m_lastStatusChangeDate;
-                double percentComplete = ( double )( this.PercentComplete ) / 100.0;
+                double percentComplete = this.PercentComplete / 100.0;
                 // At zero percent the division below would be infinite, so no estimate is
                 // returned.
                 if ( percentComplete == 0 )
                     return null;
                 // Total time is the elapsed time scaled up by the fraction done. For example, 10
                 // minutes elapsed at 25% gives 40 minutes total and 30 minutes remaining.
-                TimeSpan estimated = TimeSpan.FromSeconds( ( double )elapsed.TotalSeconds / percentComplete );
+                TimeSpan estimated = TimeSpan.FromSeconds( elapsed.TotalSeconds / percentComplete );
                 estimated = estimated - elapsed;
 
                 // Only the hours, minutes and seconds parts are shown, so whole days drop out. A
