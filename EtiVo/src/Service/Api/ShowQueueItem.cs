@@ -253,7 +253,7 @@ namespace EtiVo.Service.Api
             get { return m_remoteShowDirectory; }
         }
 
-        private int m_previewImageCount = -1;
+        private int m_previewImageCount = Lib.XmlStrings.Session.PreviewImageCountNotReady;
         public int PreviewImageCount
         {
             get { return m_previewImageCount; }
@@ -269,7 +269,7 @@ namespace EtiVo.Service.Api
         {
             // The count stays at -1 until a PreviewPictureImageCount element arrives, so a
             // reported count of zero still counts as ready.
-            get { return m_previewImageCount != -1; }
+            get { return m_previewImageCount != Lib.XmlStrings.Session.PreviewImageCountNotReady; }
         }
 
 #region private parser methods
