@@ -248,7 +248,7 @@ namespace EtiVo.Service.UI
 				} finally {
 					// Disposed even on early return or exception so the encoder does not outlive
 					// the test.
-					if (encoder != null) ((IDisposable)encoder).Dispose();
+					if (encoder != null) encoder.Dispose();
 				}
 			} catch (Exception ex) {
 				ErrorReportForm errorForm = new ErrorReportForm(ex.Message, "Unknown.", ex.ToString());
@@ -498,7 +498,7 @@ namespace EtiVo.Service.UI
 						if (result.InitComplete > 0 && result.InitComplete < 1) {
 							// Maps InitComplete (0 to 1) into this stage's range, e.g. 0.5 with
 							// from 50 and count 49 gives item 74.
-							SetItem(fromStep + (int)((double)result.InitComplete * (double)countSteps));
+							SetItem(fromStep + (int)(result.InitComplete * countSteps));
 						}
 						System.Threading.Thread.Sleep(500);
 					} while (!result.IsReady && Utils.IsNullOrEmpty(result.InitFailReason));

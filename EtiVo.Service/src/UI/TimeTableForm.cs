@@ -463,7 +463,7 @@ namespace EtiVo.Service.UI {
 						// This is the reverse of the mapping in SetCurrentTimeTable: index 0
 						// becomes '1' (Sunday) and index 6 becomes '7' (Saturday), in checkbox
 						// order.
-						days += (char) (i + (int) '1');
+						days += (char) (i + '1');
 					}
 				}
 
