@@ -415,16 +415,16 @@ namespace EtiVo.Service.UI {
 			
 			// Enable/Disable days checkboxes
 			foreach (CheckBox c in m_daysCheckboxes) {
-				c.Enabled = !(item == null);
+				c.Enabled = item != null;
 				c.Checked = false;
 			}
 
 			// Enable/Disable remove button
-			this.removeTimetableButton.Enabled = !(item == null);
+			this.removeTimetableButton.Enabled = item != null;
 
 			// Enable/Disable time range fields
-			this.fromTextbox.Enabled = !(item == null);
-			this.toTextbox.Enabled = !(item == null);
+			this.fromTextbox.Enabled = item != null;
+			this.toTextbox.Enabled = item != null;
 
 			// Both boxes are emptied before the selected values are loaded, so an empty selection
 			// leaves them blank.
