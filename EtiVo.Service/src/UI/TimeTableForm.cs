@@ -515,12 +515,12 @@ namespace EtiVo.Service.UI {
 			}
 
 			try {
-				// Here "from" holds the To box and "to" holds the From box, so the check fails
-				// when To is at or before From; for example, 13:00 - 13:00 is rejected. If either
-				// box does not parse, the exception is swallowed and the order is not checked.
-				TimeSpan from = TimeTableSettings.StringToTimeSpan(this.toTextbox.Text);
-				TimeSpan to = TimeTableSettings.StringToTimeSpan(this.fromTextbox.Text);
-				if (from <= to) {
+				// The check fails when To is at or before From; for example, 13:00 - 13:00 is
+				// rejected. If either box does not parse, the exception is swallowed and the order
+				// is not checked.
+				TimeSpan to = TimeTableSettings.StringToTimeSpan(this.toTextbox.Text);
+				TimeSpan from = TimeTableSettings.StringToTimeSpan(this.fromTextbox.Text);
+				if (to <= from) {
 					MessageBox.Show(this, "The 'From time' field needs to be before the 'To time' field (So if 'From time' is set to 13:00, 'From time' has to be anything 00:00 to 12:59)");
 					e.Cancel = true;
 				}
