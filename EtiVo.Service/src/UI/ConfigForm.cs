@@ -2512,21 +2512,21 @@ namespace EtiVo.Service.UI
 			if (this.m_currentRemoteEncoder != null)
 			{
 				RemoteEncoderSettings res = (RemoteEncoderSettings)this.m_currentRemoteEncoder.Tag;
-				string port = this.encoderStressTextbox.Text;
-				int pnum = 0;
-				if (!Utils.IsNullOrEmpty(port))
+				string stressText = this.encoderStressTextbox.Text;
+				int stress = 0;
+				if (!Utils.IsNullOrEmpty(stressText))
 				{
 					try
 					{
 						// The text is parsed as a short, so values outside -32768..32767 keep the
 						// default of 0.
-						pnum = short.Parse(port);
+						stress = short.Parse(stressText);
 					}
 					catch
 					{
 					}
 				}
-				res.Stress = pnum;
+				res.Stress = stress;
 			}
 		}
 
