@@ -2984,9 +2984,9 @@ namespace EtiVo.Service.UI
 				return;
 
 			EncoderProfileSettings src = this.m_writer.EncoderProfileSettingsCollection[source];
-			EncoderProfileSettings target2 = this.m_writer.EncoderProfileSettingsCollection[target];
+			EncoderProfileSettings dst = this.m_writer.EncoderProfileSettingsCollection[target];
 
-			this.m_writer.EncoderProfileSettingsCollection.Swap(src, target2);
+			this.m_writer.EncoderProfileSettingsCollection.Swap(src, dst);
 			this.FillEncoderProfilesList();
 			this.encoderProfileList.Items[target].Selected = true;
 		}
@@ -3017,9 +3017,9 @@ namespace EtiVo.Service.UI
 				return;
 
 			RemoteEncoderSettings src = this.m_writer.RemoteEncoderSettingsCollection[source];
-			RemoteEncoderSettings target2 = this.m_writer.RemoteEncoderSettingsCollection[target];
+			RemoteEncoderSettings dst = this.m_writer.RemoteEncoderSettingsCollection[target];
 
-			this.m_writer.RemoteEncoderSettingsCollection.Swap(src, target2);
+			this.m_writer.RemoteEncoderSettingsCollection.Swap(src, dst);
 			this.FillRemoteEncoderList();
 			this.remoteEncodersList.Items[target].Selected = true;
 		}
@@ -3086,12 +3086,12 @@ namespace EtiVo.Service.UI
 			{
 				RemoteEncoderSettings res = (RemoteEncoderSettings)this.m_currentRemoteEncoder.Tag;
 				TimeTableSettingsCollection st = res.TimeTableSettingsCollection;
-				TimeTableSettingsCollection st2 = st.Clone();
+				TimeTableSettingsCollection backup = st.Clone();
 				TimeTableForm f = new TimeTableForm(res.TimeTableSettingsCollection, this.m_writer);
 				DialogResult r = f.ShowDialog(this);
 				if (r == DialogResult.Cancel)
 				{
-					res.TimeTableSettingsCollection = st2;
+					res.TimeTableSettingsCollection = backup;
 				}
 			}
 		}

@@ -230,12 +230,12 @@ namespace EtiVo.Service.UI
 					encoder.RunEncoder();
 
 					TestProgressForEncoder	enctest = new TestProgressForEncoder(encoder);
-					TestForm form2 = new TestForm(enctest);
-					form2.Text = "Transcoding...";
-					form2.Description = "Trying to trancode the file now, this may take a while.";
+					TestForm progressForm = new TestForm(enctest);
+					progressForm.Text = "Transcoding...";
+					progressForm.Description = "Trying to trancode the file now, this may take a while.";
 					// Cancelling the progress dialog returns without checking the output; the
 					// encoder is still disposed by the inner finally.
-					if (form2.ShowDialog(this) == DialogResult.Cancel) {
+					if (progressForm.ShowDialog(this) == DialogResult.Cancel) {
 						return;
 					}
 					string file = encoder.OutputFileName;
@@ -243,8 +243,8 @@ namespace EtiVo.Service.UI
 						MessageBox.Show(this, "Could not find the generated file. You may want to consult your logs.", "EtiVo", MessageBoxButtons.OK, MessageBoxIcon.Stop);
 						return;
 					}
-					EncoderTestFileResultForm form3 = new EncoderTestFileResultForm(file);
-					form3.ShowDialog(this);
+					EncoderTestFileResultForm resultForm = new EncoderTestFileResultForm(file);
+					resultForm.ShowDialog(this);
 				} finally {
 					// Disposed even on early return or exception so the encoder does not outlive
 					// the test.
