@@ -243,29 +243,29 @@ namespace EtiVo.Service.UI
 				{
 					try
 					{
-						ShowQueueItem si1 = (ShowQueueItem) qlr.List[i];
-						foreach( Api.VideoFile vf1 in si1.VideoFileCollection )
+						ShowQueueItem showItem = (ShowQueueItem) qlr.List[i];
+						foreach( Api.VideoFile videoFile in showItem.VideoFileCollection )
 						{
-							string localPath1 = null;
-							foreach( ShowUri su in vf1.ShowUriCollection )
+							string localPath = null;
+							foreach( ShowUri su in videoFile.ShowUriCollection )
 							{
 								if( String.Compare( su.Protocol, "FILE", true ) == 0 )
 								{
-									localPath1 = su.Uri;
+									localPath = su.Uri;
 									break;
 								}
 							}
 							// A video file without a FILE uri skips the rest of that show's files.
-							if( localPath1 == null )
+							if( localPath == null )
 								break;
-							localPath1 = new Uri( localPath1 ).LocalPath;
-							if( File.Exists( localPath1 ) )
+							localPath = new Uri( localPath ).LocalPath;
+							if( File.Exists( localPath ) )
 							{
 								// Compares local write times; with from at MinValue every existing
 								// file matches.
-								if( File.GetLastWriteTime( localPath1 ) >= m_from )
+								if( File.GetLastWriteTime( localPath ) >= m_from )
 								{
-									m_server.RegenerateMetaData( si1.ShowName, Path.GetFileName( localPath1 ) );
+									m_server.RegenerateMetaData( showItem.ShowName, Path.GetFileName( localPath ) );
 									// Cancel is checked only after a regeneration request, so
 									// skipped files never end the run early.
 									if( m_cancel ) return;
