@@ -31,12 +31,9 @@ namespace EtiVo.Service.Management
 			if (Utils.IsNullOrEmpty(typeName))
 				return;
 
-			Type classType;
-
 			// If the type cannot be found, m_info stays null, so Description reads empty and
 			// ShortName falls back to the type name.
-			classType = Utils.GetAddinType(typeName);
-			m_actualType = classType;
+			m_actualType = Utils.GetAddinType(typeName);
 			m_info = null;
 			if (m_actualType != null)
 			{
