@@ -72,7 +72,7 @@ namespace EtiVo.Service
 					string videoFileName = item.ShowInfo.ReadRuntimeSetting ("OriginalVideoFile");
 					etiVoServer.SetEncoderDetail ("SRC", videoFileName);
 					etiVoServer.SetEncoderDetail ("WORK", item.FullDirectory);
-					etiVoServer.SetEncoderDetail ("RESULT", Utils.CutFileNameLength (item.SafeSignature, 47));
+					etiVoServer.SetEncoderDetail ("RESULT", Utils.CutFileNameLength (item.SafeSignature, Utils.MaxShowFileNameLength));
 					etiVoServer.SetEncoderDetail ("TRANS", Path.Combine (item.LocationInfo.Dir, item.WmeFileToUse));
 
 					etiVoServer.RunEncoder();
@@ -151,7 +151,7 @@ namespace EtiVo.Service
 								throw new Exception ("Unable to connect to EtiVo Server.");
 							}
 							CodeResult result = (CodeResult)etiVoServer.GetEncoderAvailability();
-							if (result.ResultNumber == 411) {
+							if (result.ResultNumber == (int)ReturnCode.EncoderUnavailable) {
 								m_nextConnectionAttempt = DateTime.Now + new TimeSpan (0, 10, 0);
 								m_failedToConnect = true;
 								return false;

@@ -243,7 +243,7 @@ namespace EtiVo.Service
         internal string MakeLocalFileName(string fileName)
         {
             // if the file name is too long, truncate it.
-            fileName = Utils.CutFileNameLength(fileName, 47);
+            fileName = Utils.CutFileNameLength(fileName, Utils.MaxShowFileNameLength);
 
             return Path.Combine(FullDirectory, fileName);
         }        
@@ -310,7 +310,7 @@ namespace EtiVo.Service
             this.LocationInfo = QueueManager.GetViableWorkDirectory();
 
             // shorten the filename if it's too long so it works on FAT32 and also on windows SMB
-            this.SubDirectory = Utils.CutFileNameLength(this.SubDirectory, 97);
+            this.SubDirectory = Utils.CutFileNameLength(this.SubDirectory, Utils.MaxShowDirNameLength);
 
             // if the directory already exists, stick -x in there until it becomes unique.
             string fullDir = Path.Combine(LocationInfo.Dir, SubDirectory);
