@@ -227,17 +227,17 @@ namespace EtiVo.Service
 					{
 						m_encoderMode = true;
 					}
-					else if (pTemp == "TESTPREVIEWS")
+					else if (pTemp == CommandLine.TestPreviewImage)
 					{
 						m_testImageGeneration = true;
 					}
-					else if (pTemp.StartsWith("PREVIEWSOURCE:"))
+					else if (pTemp.StartsWith(CommandLine.TestPreviewImageSource))
 					{
-						m_testImageSource = pArg.Substring(1 + "PREVIEWSOURCE:".Length);
+						m_testImageSource = pArg.Substring(1 + CommandLine.TestPreviewImageSource.Length);
 					}
-					else if (pTemp.StartsWith("PREVIEWTARGET:"))
+					else if (pTemp.StartsWith(CommandLine.TestPreviewImageTarget))
 					{
-						m_testImageTarget = pArg.Substring(1 + "PREVIEWTARGET:".Length);
+						m_testImageTarget = pArg.Substring(1 + CommandLine.TestPreviewImageTarget.Length);
 					}
 					else if (pTemp.StartsWith("P"))
 					{
