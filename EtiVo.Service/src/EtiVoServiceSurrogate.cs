@@ -419,8 +419,7 @@ namespace EtiVo.Service
 			catch (Exception e)
 			{
 				string sErr = "Error while trying to run the server. \n" + e.Message + "\n Extra info: " + e.ToString();
-				string sDialogErr = sErr;
-				Console.WriteLine(sDialogErr);
+				Console.WriteLine(sErr);
 			}
 
 			return 0;
@@ -1109,12 +1108,11 @@ namespace EtiVo.Service
 			}
 
 			string sErr = "Error while trying to run the server. \n" + e.Message + "\n Extra info: " + e.ToString();
-			string sDialogErr = sErr;
 			SetStartupFailure(e);
 			
 			if (m_runningAsService && !m_test)
 			{
-				System.Windows.Forms.MessageBox.Show(sDialogErr, "EtiVo encountered an error.", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error, System.Windows.Forms.MessageBoxDefaultButton.Button1, System.Windows.Forms.MessageBoxOptions.ServiceNotification);
+				System.Windows.Forms.MessageBox.Show(sErr, "EtiVo encountered an error.", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error, System.Windows.Forms.MessageBoxDefaultButton.Button1, System.Windows.Forms.MessageBoxOptions.ServiceNotification);
 			}
 
 			throw e;

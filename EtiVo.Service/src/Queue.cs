@@ -98,7 +98,7 @@ namespace EtiVo.Service
 						if (peek == null)
 							break;
 
-						if ((object)last == (object)peek)
+						if (last == peek)
 							break;
 					}
 				}

@@ -599,7 +599,7 @@ namespace EtiVo.Service
 					m_processedItems.Add(item);
 				}
 
-				((Addin.VideoSource) item.Source).PendingQueue.Enqueue(item);
+				item.Source.PendingQueue.Enqueue(item);
 			}
 		}
 

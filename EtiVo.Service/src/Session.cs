@@ -956,7 +956,6 @@ namespace EtiVo.Service
 				tinfo.AdvanceCount();
 			}
 
-			int temp;
 			if (showType != null)
 			{
 				ShowType type = ShowType.TV;
@@ -992,7 +991,7 @@ namespace EtiVo.Service
 					continue;
 
 				writer.WriteStartElement("Title");
-				writer.WriteAttributeString("TotalCount", ((temp = info.Count)).ToString());
+				writer.WriteAttributeString("TotalCount", info.Count.ToString());
 				writer.WriteAttributeString("ShowType", info.ShowType.ToString());
 				writer.WriteString(info.Title);
 				writer.WriteEndElement();
