@@ -165,17 +165,17 @@ namespace EtiVo.Service
 		internal void BoostItem(QueueItem queueItem) {
 			lock (m_lock) {
 				QueueItem match = null;
-				int counter = 0;
+				int index = 0;
 				foreach (QueueItem item in m_queue) {
 					if (CaseInsensitiveComparer.DefaultInvariant.Compare(queueItem.Signature, item.Signature) == 0) {
 						match = item;
 						break;
 					}
-					counter++;
+					index++;
 				}
 				if (match != null) {
 					match.PriorityItem = true;
-					m_queue.RemoveAt(counter);
+					m_queue.RemoveAt(index);
 					m_queue.Insert(0, match);
 				}
 			}
@@ -255,11 +255,11 @@ namespace EtiVo.Service
 		/// </summary>
 		internal bool IsQueueEmpty {
 			get {
-				bool count;
+				bool empty;
 				lock (m_lock) {
-					count = (m_queue.Count == 0);
+					empty = (m_queue.Count == 0);
 				}
-				return count;
+				return empty;
 			}
 		}
 

@@ -68,12 +68,12 @@ namespace EtiVo.Service
             string showSubdir = Path.Combine(workDir, dirName) + ".show";
 
             string showXml = Path.Combine(showSubdir, ShowInfoXml);
-            QueueItem item3 = null;
-            bool hasItem3 = File.Exists(showXml);
+            QueueItem item = null;
+            bool hasShowXml = File.Exists(showXml);
 
             // Older folders hold only ShowInfo.xml. The newer file is generated from it once, and
             // any failure here just leaves the directory looking invalid.
-            if (!hasItem3)
+            if (!hasShowXml)
             {
                 string showInfo = Path.Combine(showSubdir, "ShowInfo.xml");
                 if (File.Exists(showInfo))
@@ -85,28 +85,28 @@ namespace EtiVo.Service
                         MfsFtpShowInfoReader.CreateShowInfo(showInfo, newInfo);
 
                         newInfo.SaveAs(showXml);
-                        hasItem3 = File.Exists(showXml);                        
+                        hasShowXml = File.Exists(showXml);                        
                     }
                     catch{}
                     
                 }
             }
 
-            if (hasItem3)
+            if (hasShowXml)
             {
-                item3 = new QueueItem(manager);
+                item = new QueueItem(manager);
 
                 // The ShowInfo is built from the location and the ".show" folder name, not from
                 // the XML path, so SubDirectory has to match that folder.
                 ShowInfo showInfo = new ShowInfo(locationInfo, Path.GetFileName(showSubdir));
                 showInfo.ReadExtendedInfo();
 
-                item3.LocationInfo = locationInfo;
-                item3.SubDirectory = dirName + ".show";
-                item3.ShowInfo = showInfo;
+                item.LocationInfo = locationInfo;
+                item.SubDirectory = dirName + ".show";
+                item.ShowInfo = showInfo;
                 // InitFromDisk rolls back interrupted states. A false result (a Failed item) keeps
                 // the item out of the queue entirely.
-                if (!item3.InitFromDisk())
+                if (!item.InitFromDisk())
                     return null;
             }
             else
@@ -114,7 +114,7 @@ namespace EtiVo.Service
                 LoggerService.Log(LogType.Info, LogMod.QueueItem, "Could not find ShowInfo.xml or EtiVo.xml. Directory is invalid.");
             }
                         
-            return item3;
+            return item;
         }
 
         private static string NextFilePart(string fileName, ref int currPlace)

@@ -194,19 +194,19 @@ namespace EtiVo.Service
 			else if (cmd == "LC")
 			{
 				QueueItem[] items = Listener.QueueManager.GetProcessingItems();
-				QueueItem[] items2 = new QueueItem[items.Length];
+				QueueItem[] finishedItems = new QueueItem[items.Length];
 				int count = 0;
 				// only include failed and success
 				foreach (QueueItem item in items)
 				{
 					if (item.Status == Status.Failed || item.Status == Status.Success)
 					{
-						items2[count] = item;
+						finishedItems[count] = item;
 						count++;
 					}
 				}
 				// do not use filtering
-				ProcessQueueItems(items2, "");
+				ProcessQueueItems(finishedItems, "");
 				ret = ReturnCode.DataFollows;
 			}
 			else if (cmd == "LR")
@@ -963,13 +963,13 @@ namespace EtiVo.Service
 				{
 					type = ShowType.Movie;
 				}
-				ArrayList list2 = new ArrayList(titles.Count);
+				ArrayList filteredTitles = new ArrayList(titles.Count);
 				foreach (TitleInfo info in titles)
 				{
 					if (info.ShowType == type)
-						list2.Add(info);
+						filteredTitles.Add(info);
 				}
-				titles = list2;
+				titles = filteredTitles;
 			}
 			if (sortBy != null)
 			{
@@ -1178,16 +1178,16 @@ namespace EtiVo.Service
 			}
 			else
 			{
-				ArrayList list2 = null;
-				list2 = new ArrayList(list.Count);
+				ArrayList matches = null;
+				matches = new ArrayList(list.Count);
 				filter = filter.ToUpper();
 				foreach (QueueItem item in list)
 				{
 					if (item.Signature.ToUpper().IndexOf(filter) > -1)
-						list2.Add(item);
+						matches.Add(item);
 				}
-				items = new QueueItem[list2.Count];
-				list2.CopyTo(items);
+				items = new QueueItem[matches.Count];
+				matches.CopyTo(items);
 			}
 			WriteQueueItemList(items);
 			return ReturnCode.DataFollows;
