@@ -432,7 +432,7 @@ namespace EtiVo.Service {
     internal static bool ShouldLog(LogType type) {
       // Lower enum values are more severe: a type is logged when its value is at or below the
       // configured level.
-      return ((int)type <= (int)LogLevel);
+      return (type <= LogLevel);
     }
 
     /// <summary>

@@ -24,7 +24,7 @@ namespace EtiVo.Service {
 			m_parsed = ParseSearchString();
 			// One bit per parsed term, so more than 63 terms overflow the shift; with 3 terms the
 			// target is 0b111 = 7.
-			m_neededCoverage = ((ulong) 1 << (int) m_parsed.Count) - 1;
+			m_neededCoverage = ((ulong) 1 << m_parsed.Count) - 1;
 			foreach (QueueItem item in items) {
 				m_currentItem = item;
 				// Coverage accumulates across all fields of one item, so terms may be matched in

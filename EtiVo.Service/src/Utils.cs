@@ -398,7 +398,7 @@ namespace EtiVo.Service {
 			// A missing, unparsable or zero day count leaves DateTime.MinValue, which marks "no
 			// date". Day 1 is 1970-01-02.
 			if (days != 0) {
-				TimeSpan day = TimeSpan.FromDays((double)days);
+				TimeSpan day = TimeSpan.FromDays(days);
 				DateTime t1970 = new DateTime(1970, 1, 1, 0, 0, 0);
 				ret = t1970 + day;
 			}
@@ -424,7 +424,7 @@ namespace EtiVo.Service {
 			// Bad or missing seconds count as zero, so the result falls back to midnight of that
 			// day.
 			if (seconds != 0) {
-				secs = TimeSpan.FromSeconds((double)seconds);
+				secs = TimeSpan.FromSeconds(seconds);
 			}
 			DateTime days = DateFromDays(daysSince1970);
 			DateTime ret = days + secs;
