@@ -41,8 +41,7 @@ namespace EtiVo.Service {
 		  string fileName = el.GetAttribute("Wme");
 		  // An unknown or empty file name leaves the setting null, so WmeFileToUse falls back to
 		  // the first encoder setting.
-		  EncoderSetting m_wmeFileToUse = Config.EncoderSettingCollection[fileName];
-		  this.m_wmeFileToUse = m_wmeFileToUse;
+		  m_wmeFileToUse = Config.EncoderSettingCollection[fileName];
 
 		  XmlElement filtersEl = (XmlElement)el.SelectSingleNode("Filter");
 		  if (filtersEl != null) {

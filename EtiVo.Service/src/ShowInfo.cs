@@ -237,8 +237,7 @@ namespace EtiVo.Service
 			{
 				stream.Close();
 			}
-			XmlDocument d = null;
-			d = ShowInfoDocument;
+			XmlDocument d = ShowInfoDocument;
 
 			// No document means the load failed; the show remains listed with an error text as its
 			// episode.

@@ -42,8 +42,7 @@ namespace EtiVo.Service {
 					using (MetaDataEditor editor = new MetaDataEditor()) {
 						editor.Open(LocalFileName);
 						// try to load the attributes, but catch all exceptions and log an error.
-						object tempAttr = editor.GetAttribute(WMAttributes.EncodingSettings);
-						string encodingSettings = tempAttr as string;
+						string encodingSettings = editor.GetAttribute(WMAttributes.EncodingSettings) as string;
 						if (!Utils.IsNullOrEmpty(encodingSettings)) {
 							// try to split the content into two
 							string[] settingsData = encodingSettings.Split(new char[] { ':' }, 2);
