@@ -114,8 +114,8 @@ namespace EtiVo.Service {
 			int cnt = 0;
 			foreach (char c in m_searchString) {
 				cnt++;
-				bool flag, append, commit;
-				flag = true;
+				bool updateLast, append, commit;
+				updateLast = true;
 				append = false;
 				commit = false;
 				if (c == ' ') {
@@ -134,7 +134,7 @@ namespace EtiVo.Service {
 					if (inside) {
 						inside = false;
 						commit = true;
-						flag = false;
+						updateLast = false;
 						last = ' ';
 					} else if (last == ' ' || last == '-') {
 						inside = true;
@@ -155,7 +155,7 @@ namespace EtiVo.Service {
 					}
 					neg = false;
 				}
-				if (flag) {
+				if (updateLast) {
 					last = c;
 				}
 			}

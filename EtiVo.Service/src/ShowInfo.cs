@@ -671,9 +671,9 @@ namespace EtiVo.Service
 
 			writer.WriteStartElement(collName);
 			
-			foreach (string actor in coll)
+			foreach (string name in coll)
 			{
-				writer.WriteElementString(itemName, actor);
+				writer.WriteElementString(itemName, name);
 			}
 
 			writer.WriteEndElement();

@@ -318,13 +318,13 @@ namespace EtiVo.Service {
 
 		// Used to instantiate addin methods (ApplicationRecord, TiVoFileSet etc.)
 		internal static object CreateAddinObject(string name) {
-			string mc = string.Empty;
-			Assembly a = GetAddinAssembly(name, ref mc);
+			string typeName = string.Empty;
+			Assembly a = GetAddinAssembly(name, ref typeName);
 			const BindingFlags Flags = BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public;
 			// Returns null when no type matches the name, ignoring case. Callers must check for
 			// that.
 			object ret = a.CreateInstance(
-				mc,
+				typeName,
 				true,   // Ignore case
 				Flags,  // We use both public + private constructors here
 				null,   // The binder - null is default
@@ -335,13 +335,13 @@ namespace EtiVo.Service {
 		}
 
 		internal static Type GetAddinType(string name) {
-			string mc = string.Empty;
-			Assembly a = GetAddinAssembly(name, ref mc);
-			Type t = a.GetType(mc, false);  // Case matters
+			string typeName = string.Empty;
+			Assembly a = GetAddinAssembly(name, ref typeName);
+			Type t = a.GetType(typeName, false);  // Case matters
 			if (t == null) {
 				throw new AddinInitializationException(
 					string.Format("The '{0}' class could not be found in assembly {1}.",
-					mc,
+					typeName,
 					a.FullName));
 			}
 			return t;
@@ -560,10 +560,10 @@ namespace EtiVo.Service {
 			}
 			string msg = e.Message;
 			string action = string.Empty;
-			string apply = string.Empty;
+			string help = string.Empty;
 			if (eve != null) {
 				action = eve.Action;
-				apply = eve.Help;
+				help = eve.Help;
 			}
 			string sttr = e.StackTrace;
 			XmlDocument doc = new XmlDocument();
@@ -573,8 +573,8 @@ namespace EtiVo.Service {
 			if (!IsNullOrEmpty(action)) {
 				Xml.CreateChildIfMissing(root, "Action", action);
 			}
-			if (!IsNullOrEmpty(apply)) {
-				Xml.CreateChildIfMissing(root, "Help", apply);
+			if (!IsNullOrEmpty(help)) {
+				Xml.CreateChildIfMissing(root, "Help", help);
 			}
 			Xml.CreateChildIfMissing(root, "Details", e.ToString());
 			doc.Save(EtiVoErrorLogFile);
