@@ -615,8 +615,8 @@ namespace EtiVo.Service {
     }
 
     /// <summary>
-    /// Unlike the other lists, this one has no default: it stays null when no locations are
-    /// configured and is read again on every call.
+    /// Unlike the other lists, this one has no default: it is empty when no locations are
+    /// configured.
     /// </summary>
     internal static LocationInfo[] LocationInfo {
       get {
