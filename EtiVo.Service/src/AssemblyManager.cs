@@ -201,7 +201,7 @@ namespace EtiVo.Service
 			ArrayList retVal = new ArrayList();
 			foreach(Type type in types)
 			{
-				object[] attr = (object[])type.GetCustomAttributes(
+				object[] attr = type.GetCustomAttributes(
 					attributeType, true);
 
 				if (attr.Length > 0)

@@ -96,7 +96,7 @@ namespace EtiVo.Service
                     }
 
                     LoggerService.Log(LogType.Info, LogMod.Queue, "Recieved list. Starting to process.");
-                    double doneMultiplier = (double)0;
+                    double doneMultiplier = 0;
                     string progressString;
 
                     foreach (string line in fileNameList)
