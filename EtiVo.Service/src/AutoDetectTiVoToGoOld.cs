@@ -44,11 +44,11 @@ namespace EtiVo.Service {
 		  // Test all the 256 ip addresses on our local subnet to see what responds. With timeout, this could take some time. 
 		  // Let's limit the concurrent threads to testing to the size of the maximum thread pool available. 
 
-		  int listThreads, completionPortThreads;
-		  ThreadPool.GetMaxThreads(out listThreads, out completionPortThreads);
+		  int workerThreads, completionPortThreads;
+		  ThreadPool.GetMaxThreads(out workerThreads, out completionPortThreads);
 		  // Only half the pool's worker limit is used for probes, so pool threads stay free for
 		  // downloads running at the same time.
-		  listThreads = listThreads / 2;	// in case the server is actually fetching shows.
+		  workerThreads = workerThreads / 2;	// in case the server is actually fetching shows.
 
 		  // Get our ip address.
 		  string name = Environment.MachineName;
@@ -69,9 +69,9 @@ namespace EtiVo.Service {
 		  // end a loop that needed to reach 255 with this condition.
 		  for (byte i = 0; i < 255; i++) {
 
-			// This throttles the scan to listThreads probes in flight. WaitUntilDone returning
+			// This throttles the scan to workerThreads probes in flight. WaitUntilDone returning
 			// true ends the job early.
-			while (m_currentCount >= listThreads) {
+			while (m_currentCount >= workerThreads) {
 
 			  if (WaitUntilDone(100)) {
 				return;

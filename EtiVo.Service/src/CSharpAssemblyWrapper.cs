@@ -46,8 +46,8 @@ namespace EtiVo.Service {
       StringCollection imports = new StringCollection();
       string line = String.Empty;
       Logger.Log("----------------- Processing file...");
-      using (StreamReader sw = File.OpenText(FileName)) {
-        while ((line = sw.ReadLine()) != null) {
+      using (StreamReader reader = File.OpenText(FileName)) {
+        while ((line = reader.ReadLine()) != null) {
           source.Add(line);
         }
       }

@@ -21,7 +21,7 @@ namespace EtiVo.Service {
 	/// <summary>
 	/// Our logging object.
 	/// </summary>
-	protected Logger j = new Logger(LogMod.FtpFetcher);
+	protected Logger m_logger = new Logger(LogMod.FtpFetcher);
 
 	private object m_lockForRemove = new object();
 
@@ -43,7 +43,7 @@ namespace EtiVo.Service {
 
 	  if (files.Length > 0) {
 		// Found our cached files. Delete them.
-		j.Log(LogType.Info, "Found {0} cached files belonging to the VideoSource {1}. Queuing them for deletion.", files.Length, this.Name);
+		m_logger.Log(LogType.Info, "Found {0} cached files belonging to the VideoSource {1}. Queuing them for deletion.", files.Length, this.Name);
 		ThreadPool.QueueUserWorkItem(new WaitCallback(DeleteFilesJob), files);
 	  }
 	}
@@ -53,7 +53,7 @@ namespace EtiVo.Service {
 
 	  foreach (string file in files) {
 		// Delete it.
-		j.Log(LogType.Info, "Deleting {0} from temp directory.", Path.GetFileName(file));
+		m_logger.Log(LogType.Info, "Deleting {0} from temp directory.", Path.GetFileName(file));
 		try {
 		  File.Delete(file);
 		} catch { }

@@ -26,7 +26,7 @@ namespace EtiVo.Service {
 		/// to care about threading.
 		/// </summary>
 		protected override void UnsafeReadFileList() {
-			const string tyCommand = "/ty";
+			const string tyDirectory = "/ty";
 			EnterpriseDT.Net.Ftp.FTPClient ftp = null;
 			int fetchTime = 0;
 			int showInfoTime = 0;
@@ -57,7 +57,7 @@ namespace EtiVo.Service {
 								--maxRetryCount;
 								m_fac.SetProgress ("Connecting to MfsFtp...");
 								ftp = m_fac.CreateFtpClient();
-								ftp.ChDir(tyCommand);
+								ftp.ChDir(tyDirectory);
 								m_fac.SetProgress ("Getting the file list from MfsFtp...");
 								list = ftp.DirDetails("");
 								break;

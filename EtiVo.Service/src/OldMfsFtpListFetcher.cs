@@ -40,7 +40,7 @@ namespace EtiVo.Service
                 try
                 {
                     Hashtable currentHash = m_fac.CurrentShowHash;
-                    Hashtable threshold = new Hashtable();
+                    Hashtable newShowList = new Hashtable();
 
                     // No earlier list means the source has never completed a listing.
                     if (currentHash == null)
@@ -96,27 +96,27 @@ namespace EtiVo.Service
                     }
 
                     LoggerService.Log(LogType.Info, LogMod.Queue, "Recieved list. Starting to process.");
-                    double doneMultiplier = 0;
+                    double count = 0;
                     string progressString;
 
                     foreach (string line in fileNameList)
                     {
-                        doneMultiplier++;
+                        count++;
                         // Example: the 3rd of 12 entries gives (3 / 12) * 100 = 25%.
-                        int percentDone = (int)((doneMultiplier / fileNameList.Length) * 100);
+                        int percentDone = (int)((count / fileNameList.Length) * 100);
                         progressString = string.Format(CultureInfo.InvariantCulture, "{0}% complete", percentDone);
                         m_fac.SetProgress(progressString);
                         if (Utils.IsNullOrEmpty(line))
                             continue;
 
                         string fileName = Utils.FileNameFromFtpLine(line);
-                        string unTrimFileName = fileName.Trim();
+                        string videoKey = fileName.Trim();
                         // Removes the trailing ".ty", leaving the key, to which ".xml" and ".ty"
                         // are added. A name without ".ty" is no show and is passed over.
-                        if (!unTrimFileName.EndsWith(".ty", StringComparison.OrdinalIgnoreCase))
+                        if (!videoKey.EndsWith(".ty", StringComparison.OrdinalIgnoreCase))
                             continue;
-                        unTrimFileName = unTrimFileName.Substring(0, unTrimFileName.Length - 3);
-                        fileName = unTrimFileName + ".xml";
+                        videoKey = videoKey.Substring(0, videoKey.Length - 3);
+                        fileName = videoKey + ".xml";
 
                         if (fileName.StartsWith("{ Recording"))
                             continue;
@@ -135,7 +135,7 @@ namespace EtiVo.Service
                         {
                             // The key is the name without extension; a show listed in the previous
                             // pass keeps its existing QueueItem.
-                            existing = (QueueItem)currentHash[unTrimFileName];
+                            existing = (QueueItem)currentHash[videoKey];
                         }
 
                         if (existing == null)
@@ -182,7 +182,7 @@ namespace EtiVo.Service
                                         continue;
                                     }
 
-                                    string remoteTyFileName = unTrimFileName + ".ty";
+                                    string remoteTyFileName = videoKey + ".ty";
                                     long remoteTyFileSize = Utils.SizeFromFtpLine(line);
 
                                     showInfo.WriteRuntimeSetting("RemoteTYFileName", remoteTyFileName);
@@ -208,13 +208,13 @@ namespace EtiVo.Service
                         {
                             // Hashtable.Add throws on a duplicate key, which aborts the whole
                             // listing and marks the source Bad.
-                            threshold.Add(unTrimFileName, existing);
+                            newShowList.Add(videoKey, existing);
                         }
                     }
 
                     // Replaced only after a complete pass; shows no longer on the recorder drop
                     // out here.
-                    m_fac.CurrentShowHash = threshold;
+                    m_fac.CurrentShowHash = newShowList;
                     m_fac.LastSuccessfulList = DateTime.Now;
                     m_fac.SetStatus(SourceStatus.Ok);
                     m_fac.SetProgress(string.Empty);
