@@ -110,7 +110,7 @@ namespace EtiVo.Service
 			// from the URL that contains the file, read in just the .TY file
 			string locTYFileName = Path.GetFileName (urlTYFileName);
 			// from the file all together (with path) create the folder first.
-			string resultFile = item.MakeLocalFileName (Utils.CutFileNameLength(locTYFileName, 47));
+			string resultFile = item.MakeLocalFileName (Utils.CutFileNameLength(locTYFileName, Utils.MaxShowFileNameLength));
 			int retries = 3;
 			do {
 				retries --;
