@@ -9,7 +9,7 @@ namespace EtiVo.Service.Management
 {
 	#region ConfigWriter
 	/// <summary>
-	/// A class that is used to load configuration settings from the EtiVoServer.config file
+	/// A class that is used to load configuration settings from the Settings.Xml file
 	/// </summary>
 	public class ConfigWriter : IDisposable
 	{
@@ -102,7 +102,7 @@ namespace EtiVo.Service.Management
 		}
 
 		/// <summary>
-		/// Whether or not we should watch for changes to the EtiVoServer.config file
+		/// Whether or not we should watch for changes to the Settings.Xml file
 		/// </summary>
 		public bool WatchForChanges
 		{
